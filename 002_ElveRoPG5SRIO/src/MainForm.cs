@@ -547,7 +547,7 @@ namespace ElveRo.PG5.SRIO
          }
          else
          {
-            Network.Symbol sym = mediaMappingView2.SelectSymbol(errInfo.Station, errInfo.Module, errInfo.Symbol);
+            TreeListView.Node sym = mediaMappingView2.SelectSymbol(errInfo.Station, errInfo.Module, errInfo.Symbol);
             if (sym == null)
             {
                string sMsg = getString("M010", "Symbol not found");
@@ -2633,7 +2633,7 @@ namespace ElveRo.PG5.SRIO
          if (m_OnUpdateEventHandler != null)
          {
             // The old ID is sent, and it equals the new one.
-            UpdateEventArgs.EventType type = (oldStation.StationName != newStation.StationName) ? UpdateEventArgs.EventType.ChangeStationName : UpdateEventArgs.EventType.ModifyStation;
+            UpdateEventArgs.EventType type = (oldStation.StationName != newStation.StationName) ? UpdateEventArgs.EventType.RenameStation : UpdateEventArgs.EventType.ModifyStation;
 
             UpdateEventArgs args = new UpdateEventArgs(type, oldStation.StationID);
             m_OnUpdateEventHandler(this, args);
@@ -4066,7 +4066,7 @@ namespace ElveRo.PG5.SRIO
          stn.Description = sDescription;
          stn.HasProgram = false;
          stn.Address = Utils.GetIPAddress(sDevicePath);
-         stn.LanverexDevFileTime = DateTime.FromFileTime(0L);
+         stn.SaiaDevFileTime = DateTime.FromFileTime(0L);
 
          // The Project Manager is updated before the station joins the local network.
          if (!UpdateSPMDevice("Modify", sStationName, stn))

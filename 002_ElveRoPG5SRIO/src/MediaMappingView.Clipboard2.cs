@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 using ElveRo.PG5;
 using ElveRo.PG5.Build;
-using ElveRo.PG5.GUIControls;
 
-using Utils = ElveRo.PG5.GUIControls.Utils;
 using Network = ElveRo.PG5.SRIO.Network;
 using Action = ElveRo.PG5.SRIO.Action;
 

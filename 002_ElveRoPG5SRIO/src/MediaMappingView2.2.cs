@@ -453,21 +453,21 @@ namespace ElveRo.PG5.SRIO
                 Program.Bug();
                 return false;
             }
-            FoundNode.Cells[(int)ColNum.Master_Name].Text = symbols.MasterName;
-            FoundNode.Cells[(int)ColNum.Master_Address].Text = symbols.MasterAddress;
-            FoundNode.Cells[(int)ColNum.Master_Comment].Text = symbols.MasterComment;
+            FoundNode.Cells[(int)ColNum.MasterSymbol].Text = symbols.MasterName;
+            FoundNode.Cells[(int)ColNum.MasterAdds].Text = symbols.MasterAddress;
+            FoundNode.Cells[(int)ColNum.MasterComment].Text = symbols.MasterComment;
             // Only the base address row (SymbolOffset -1) shows a transfer rate; symbol rows under
             // it leave that column alone.
             if (tagData.SymbolOffset == -1) {
                 string rate = string.Format("{0}ms", symbols.TransferRate);
-                FoundNode.Cells[(int)ColNum.Trnsfr_Rate].Text = rate;
+                FoundNode.Cells[(int)ColNum.Timing].Text = rate;
             }
             // Station types without slave columns have fewer cells, so the slave name, address and
             // comment are written only when the row reaches the Comment column.
-            if (FoundNode.Cells.Count >= (int)ColNum.Comment) {
-                FoundNode.Cells[(int)ColNum.Slave_Name].Text = symbols.SlaveName;
-                FoundNode.Cells[(int)ColNum.Slave_Address].Text = symbols.SlaveAddress;
-                FoundNode.Cells[(int)ColNum.Comment].Text = symbols.SlaveComment;
+            if (FoundNode.Cells.Count >= (int)ColNum.SlaveComment) {
+                FoundNode.Cells[(int)ColNum.SlaveSymbol].Text = symbols.SlaveName;
+                FoundNode.Cells[(int)ColNum.SlaveAdds].Text = symbols.SlaveAddress;
+                FoundNode.Cells[(int)ColNum.SlaveComment].Text = symbols.SlaveComment;
             }
             return true;
         }
@@ -506,16 +506,16 @@ namespace ElveRo.PG5.SRIO
                         break;
                     }
                     if (bMaster) {
-                        node.Cells[(int)ColNum.Master_Address].Text = ns.MasterAddress;
+                        node.Cells[(int)ColNum.MasterAdds].Text = ns.MasterAddress;
                     } else {
-                        node.Cells[(int)ColNum.Slave_Address].Text = ns.SlaveAddress;
+                        node.Cells[(int)ColNum.SlaveAdds].Text = ns.SlaveAddress;
                     }
                 }
             }
             // A data transfer module shows its address range in its own label, so that label is
             // rebuilt as well.
             if (Network.IsDataTransferID(module.ModuleID)) {
-                ParentNode.Cells[(int)ColNum.Master_Name].Text = GetModuleText(module);
+                ParentNode.Cells[(int)ColNum.MasterSymbol].Text = GetModuleText(module);
             }
             treeListView1.EndUpdate();
             return true;
@@ -832,13 +832,13 @@ namespace ElveRo.PG5.SRIO
                             int index = treeListView1.FocusedCell.Index;
                             ColNum location = (ColNum)index;
                             switch (location) {
-                              case ColNum.Master_Name:
-                              case ColNum.Slave_Name:
+                              case ColNum.MasterSymbol:
+                              case ColNum.SlaveSymbol:
                                 sText = sPasteSymbol;
                                 bEnabled = true;
                                 break;
-                              case ColNum.Master_Address:
-                              case ColNum.Slave_Address:
+                              case ColNum.MasterAdds:
+                              case ColNum.SlaveAdds:
                                 // Only a base address row (offset -1) accepts a pasted address;
                                 // symbol addresses are derived from it.
                                 if (td.BaseIndex >= 0 && td.SymbolOffset == -1) {
@@ -846,8 +846,8 @@ namespace ElveRo.PG5.SRIO
                                     bEnabled = true;
                                 }
                                 break;
-                              case ColNum.Master_Comment:
-                              case ColNum.Comment:
+                              case ColNum.MasterComment:
+                              case ColNum.SlaveComment:
                                 sText = sPasteComment;
                                 bEnabled = true;
                                 break;
@@ -864,7 +864,7 @@ namespace ElveRo.PG5.SRIO
                         bEnabled = true;
                     } else if (treeListView1.FocusedCell != null) {
                         ColNum selectedColumnType = (ColNum)treeListView1.FocusedCell.Index;
-                        if (selectedColumnType <= ColNum.Master_Comment) {
+                        if (selectedColumnType <= ColNum.MasterComment) {
                             bEnabled = true;
                         } else if (stn != null && stn.HasProgram) {
                             bEnabled = true;
@@ -878,14 +878,14 @@ namespace ElveRo.PG5.SRIO
                     // The cross reference list is also allowed on a named diagnostic flag row; the
                     // cell count check guards rows without a name cell.
                     if (sID == "idCrossReferenceList" && td.StationID == -1
-                        && node.Cells.Count > (int)ColNum.Master_Address && !string.IsNullOrEmpty(node.Cells[(int)ColNum.Master_Name].Text)) {
+                        && node.Cells.Count > (int)ColNum.MasterAdds && !string.IsNullOrEmpty(node.Cells[(int)ColNum.MasterSymbol].Text)) {
                         bEnabled = true;
                     } else {
                         if (td.sModuleID != null && td.BaseIndex >= 0 
                             && !(sID == "idGotoDefinition" && td.SymbolOffset == -1)  && treeListView1.FocusedCell != null) {
                                 int index = treeListView1.FocusedCell.Index;
                                 ColNum selectedColumnType = (ColNum)index;
-                                if (selectedColumnType <= ColNum.Master_Comment) {
+                                if (selectedColumnType <= ColNum.MasterComment) {
                                     bEnabled = true;
                                 } else if (stn != null && stn.HasProgram) {
                                     bEnabled = true;
@@ -949,7 +949,7 @@ namespace ElveRo.PG5.SRIO
               case "idAddToWatchWindow":
                 // Columns past the transfer rate hold slave data that cannot be watched, so the
                 // command stays disabled there.
-                if (selectedCell > ColNum.Trnsfr_Rate) {
+                if (selectedCell > ColNum.Timing) {
                     break;
                 }
                 if (HasSelectedSymbols(true)) {

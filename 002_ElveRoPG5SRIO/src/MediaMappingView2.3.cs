@@ -130,7 +130,7 @@ namespace ElveRo.PG5.SRIO
                                     return;
                                 }
                                 Network.Symbol symbol = module.Symbols[symbolIndex];
-                                symbolNode.Cells[(int)ColNum.MasterAddress].Text = symbol.MasterAddress;
+                                symbolNode.Cells[(int)ColNum.MasterAdds].Text = symbol.MasterAddress;
                                 if (symbolNode.Item != null)
                                     treeListView1.Invalidate(symbolNode.Item.Bounds);
                             }
@@ -388,7 +388,7 @@ namespace ElveRo.PG5.SRIO
                                     return;
                                 }
                                 Network.Symbol symbol = module.Symbols[symbolIndex];
-                                symbolNode.Cells[(int)ColNum.SlaveAddress].Text = symbol.SlaveAddress;
+                                symbolNode.Cells[(int)ColNum.SlaveAdds].Text = symbol.SlaveAddress;
                                 if (symbolNode.Item != null)
                                     treeListView1.Invalidate(symbolNode.Item.Bounds);
                             }

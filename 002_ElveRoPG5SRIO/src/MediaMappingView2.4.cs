@@ -4,14 +4,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using SDevConf;
 using System.Xml.XPath;
 using ElveRo.PG5.LanguageManagement;
-using ElveRo.PG5.BuildHelpers;
-using ElveRo.PG5.SioHelpers;
-using ElveRo.PG5.SDevConf;
-using Network = ElveRo.PG5.BuildHelpers.Network;
-using TreeListView;
+using static TreeListView;
 
 namespace ElveRo.PG5.SRIO {
 	#region MediaMappingView2 Class

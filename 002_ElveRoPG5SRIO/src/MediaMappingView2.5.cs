@@ -7,10 +7,8 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using ElveRo.PG5;
 using ElveRo.PG5.LanguageManagement;
-using ElveRo.PG5.Lanverex;
-using ElveRo.PG5.SRIO.IO;
 
-using TreeListView;
+using static TreeListView;
 
 namespace ElveRo.PG5.SRIO
 {
@@ -156,7 +154,7 @@ namespace ElveRo.PG5.SRIO
                     return;
                 }
 
-                symbol.Type = node.Cells[(int)ColNum.Type].Text;
+                symbol.Type = node.Cells[(int)ColNum.MasterType].Text;
                 symbol.MasterAddress = node.Cells[(int)ColNum.MasterAdds].Text;
                 symbol.MasterComment = node.Cells[(int)ColNum.MasterComment].Text;
 

@@ -177,7 +177,7 @@ namespace ElveRo.PG5.SRIO
                 }
                 symbol = module.Symbols[index];
 
-                if (clipFormat == ClipFormat.Text)
+                if (clipFormat == ClipFormat.Names)
                 {
                     if (sbSymbols.Length > 0)
                     {

@@ -57,8 +57,8 @@ namespace ElveRo.PG5.SRIO
                     bMoveInSameBaseAddr = true;
                 }
             }
-            bool bDestMaster = (destCol != (int)ColNum.MasterData);
-            bool bOrigMaster = (clipData != null && clipData.Column != (int)ColNum.MasterData);
+            bool bDestMaster = (destCol != (int)ColNum.SlaveSymbol);
+            bool bOrigMaster = (clipData != null && clipData.Column != (int)ColNum.SlaveSymbol);
 
             TreeListView.Node stDst = ViewFindSymbol(tdDest);
             if (stDst == null || stDst.Item == null)
@@ -234,12 +234,12 @@ namespace ElveRo.PG5.SRIO
 
                 // Update symbol fields in the media mapping view.
                 stDst.Cells[destCol].Text = sSlaveData;
-                // The field passed as the comment is shown in the MasterTag or SlaveTag column,
+                // The field passed as the comment is shown in the MasterComment or SlaveComment column,
                 // and an empty one leaves that cell as it was. The destination column itself
                 // receives the symbol name.
                 if (!string.IsNullOrEmpty(sMasterTagNames))
                 {
-                    ColNum col = bDestMaster ? ColNum.MasterTag : ColNum.SlaveTag;
+                    ColNum col = bDestMaster ? ColNum.MasterComment : ColNum.SlaveComment;
                     stDst.Cells[(int)col].Text = sMasterTagNames;
                 }
                 stDst.Selected = true;
@@ -370,8 +370,8 @@ namespace ElveRo.PG5.SRIO
             // same value as bDestMaster in DoPasteSymbols and picks the side the saved originals
             // go back to. bDestMaster here equals the paste's bOrigMaster, which is the side a cut
             // cleared.
-            bool bOrigMaster = origCol != (int)ColNum.MasterData;
-            bool bDestMaster = (clipData != null && clipData.Column != (int)ColNum.MasterData);
+            bool bOrigMaster = origCol != (int)ColNum.SlaveSymbol;
+            bool bDestMaster = (clipData != null && clipData.Column != (int)ColNum.SlaveSymbol);
 
             // Clone tag data object so it can be freely changed.
             TagData td = new TagData(tdDest);
@@ -702,9 +702,9 @@ namespace ElveRo.PG5.SRIO
             if (moveOp)
             {
                 TagData tdSrc = clipData.TagData;
-                // Columns before SlaveData belong to the manager side. UndoPasteBaseAddress
+                // Columns before Dir belong to the manager side. UndoPasteBaseAddress
                 // applies the same test when it restores the source.
-                bool bSrcMaster = clipData.Column < (int)ColNum.SlaveData;
+                bool bSrcMaster = clipData.Column < (int)ColNum.Dir;
                 Program.Network.UpdateBaseAddress(tdSrc.StationID,
                     tdSrc.sModuleID,
                     bSrcMaster,
@@ -767,7 +767,7 @@ namespace ElveRo.PG5.SRIO
             if (moveOp && clipData != null)
             {
                 TagData tdSrc = clipData.TagData;
-                bool bSrcMaster = clipData.Column < (int)ColNum.SlaveData;
+                bool bSrcMaster = clipData.Column < (int)ColNum.Dir;
                 Program.Network.UpdateBaseAddress(tdSrc.StationID,
                     tdSrc.sModuleID,
                     bSrcMaster,
@@ -796,7 +796,7 @@ namespace ElveRo.PG5.SRIO
                     Program.Bug();
                     return false;
                 }
-                bool bSrcMaster = clipData.Column < (int)ColNum.SlaveData;
+                bool bSrcMaster = clipData.Column < (int)ColNum.Dir;
                 int iCol = bSrcMaster ? (int)ColNum.MasterAdds : (int)ColNum.SlaveAdds;
                 if (node.Cells.Count <= iCol)
                 {
@@ -941,8 +941,8 @@ namespace ElveRo.PG5.SRIO
                 return;
             }
             ColNum iSelCell = (ColNum)treeListView1.SelectedCellIndex;
-            // Every selected cell index up to and including SlaveData counts as the manager side.
-            bool bMaster = iSelCell <= ColNum.SlaveData;
+            // Every selected cell index up to and including Dir counts as the manager side.
+            bool bMaster = iSelCell <= ColNum.Dir;
             bool bEditWithDC = false;
             bool bReadOnly = Program.Network.IsReadOnly;
             List<TagData> symbols = new List<TagData>();
@@ -1404,9 +1404,9 @@ namespace ElveRo.PG5.SRIO
                     // Should have worked. Ignore bug
                     continue;
                 }
-                // iSelCell is one value for all rows. A selected cell at SlaveData or later
+                // iSelCell is one value for all rows. A selected cell at Dir or later
                 // therefore skips every row, and the empty-list error follows.
-                if (iSelCell >= ColNum.SlaveData)
+                if (iSelCell >= ColNum.Dir)
                 {
                     // Watch Window can only watch from the master.
                     continue;

@@ -7,7 +7,6 @@ using System.Text;
 using System.IO;
 using System.Collections.Generic;
 
-using ElveRo.PG5.Tools;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.Build;
 
@@ -43,7 +42,6 @@ namespace ElveRo.PG5.SRIO
         protected static String sSlot = null;				// 'Slot'
         protected static String sTransferDisabled = null;	// 'Transfer Disabled'
 
-        protected static StringBuilder ModuleTextBuilder = new StringBuilder();
 
         protected Brush readOnlyBackBrush = Brushes.Gainsboro;
         protected Brush rootBackBrush = Brushes.Tan;
@@ -980,30 +978,6 @@ namespace ElveRo.PG5.SRIO
         protected string ValidateSlaveComment(ref object data, object tag, int index, bool bModified)
         {
             return validateComment(false, data, tag, index, bModified);
-        }
-        #endregion
-        #region TagData
-        /// <summary>
-        /// Identifies which model object a tree node shows. Use -1 or null for levels that do not
-        /// apply: the diagnostic rows use all -1, a station row sets only StationID, and a module
-        /// row adds sModuleID.
-        /// </summary>
-        public class TagData
-        {
-            readonly public int StationID = -1;			// Key into Program.Network.Stations
-            readonly public string sModuleID = null;	// Key into Program.Network.Station[StationID].Modules
-            readonly public int BaseIndex = -1;			// Key into Program.Network.Station[StationID].Modules.Symbols[BaseIndex]
-            readonly public int SymbolOffset = -1;		// iBaseIndex + iSymbolOffset + 1 = index into Program.Network.Station[StationID].Modules.Symbols[i]
-
-            public TagData(int StationID, string sModuleID, int BaseIndex, int SymbolOffset)
-            {
-                this.StationID = StationID;
-                // Keeps a separate copy of the module ID string so the tag does not share the
-                // caller's instance.
-                this.sModuleID = (sModuleID == null) ? null : String.Copy(sModuleID);
-                this.BaseIndex = BaseIndex;
-                this.SymbolOffset = SymbolOffset;
-            }
         }
         #endregion
     }

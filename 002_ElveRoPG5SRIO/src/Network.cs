@@ -14,13 +14,9 @@ using ElveRo.PG5;
 using ElveRo.PG5.DevConfAuto;
 using ElveRo.PG5.Messages;
 using ElveRo.PG5.Build;
-using ElveRo.PG5.XmlTemplateManager;
-using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.LanguageManagement;
 
 
-using ElveRo.PG5.SaiaUtils;
 
 
 
@@ -835,7 +831,7 @@ namespace ElveRo.PG5.SRIO
                 // into CR LF here.
                 stn.Description = s.Replace("\\n", "\r\n"); // restore line breaks in Description field
 
-                stn.FilePath = SaiaLib.GetFullPath(sPathDir, iniFile.GetEntryValue(nStnSection, "Path"));
+                stn.FilePath = LanverexLib.GetFullPath(sPathDir, iniFile.GetEntryValue(nStnSection, "Path"));
                 string sAddress = iniFile.GetEntryValue(nStnSection, "Adds");
                 stn.Address = Utils.NormalizeIPAdds(sAddress); // Remove leading zeroes
 
@@ -1446,7 +1442,7 @@ namespace ElveRo.PG5.SRIO
                         swriter.WriteLine("Desc={0}", stn.Description.Replace("\r\n", "\\n"));
                         // Paths are stored relative to the file's folder, so the project can be
                         // moved.
-                        swriter.WriteLine("Path={0}", SaiaLib.GetRelativePath(sPathDir, stn.FilePath));
+                        swriter.WriteLine("Path={0}", LanverexLib.GetRelativePath(sPathDir, stn.FilePath));
                         swriter.WriteLine("Adds={0}", stn.Address);
                         swriter.WriteLine("ProgramVersion={0}", stn.ProgramVersion);
                         swriter.WriteLine("Program={0}", stn.HasProgram ? "1" : "0");

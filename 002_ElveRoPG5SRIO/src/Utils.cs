@@ -413,7 +413,7 @@ namespace ElveRo.PG5.SRIO
 
             System.Diagnostics.Process process = new System.Diagnostics.Process();
             process.StartInfo.UseShellExecute = false;
-            process.StartInfo.FileName = Path.Combine(SaiaLib.GetSaiaPG5ApplicationDirectory(), "SDevConf52.exe");
+            process.StartInfo.FileName = Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "SDevConf52.exe");
 
             if (!string.IsNullOrEmpty(sCmdLine))
             {
@@ -474,7 +474,7 @@ namespace ElveRo.PG5.SRIO
 
                     if (PG5Messaging.IsWindow(process.MainWindowHandle))
                     {
-                        PG5Messaging.ShowWindow(process.MainWindowHandle, (int)PG5Messaging.ShowCommands.SW_SHOW);
+                        PG5Messaging.ShowWindow(process.MainWindowHandle, 5 /* SW_SHOW */);
                         PG5Messaging.SetForegroundWindow(process.MainWindowHandle); 
                         break;
                     }
@@ -495,7 +495,7 @@ namespace ElveRo.PG5.SRIO
 
             System.Diagnostics.Process process = new System.Diagnostics.Process();
             process.StartInfo.UseShellExecute = false;
-            process.StartInfo.FileName = Path.Combine(SaiaLib.GetSaiaPG5ApplicationDirectory(), "Spm52.exe");
+            process.StartInfo.FileName = Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "Spm52.exe");
             process.StartInfo.Arguments = string.Format("\"{0}\"", sProjectPath);
 
             try
@@ -643,13 +643,13 @@ namespace ElveRo.PG5.SRIO
                 }
             }
 
-            SaiaLib.WriteSettingsString(sAppName, "Columns", sName, m_sb.ToString());
+            LanverexLib.WriteSettingsString(sAppName, "Columns", sName, m_sb.ToString());
         }
 
         /// <summary>Restores the width off a column in a listview from the registry.</summary>
         static public void RestoreColumnWidths(ListView listView, string sAppName, string sName, int[] defWidths)
         {
-            string sWidths = SaiaLib.ReadSettingsString(sAppName, "Columns", sName);
+            string sWidths = LanverexLib.ReadSettingsString(sAppName, "Columns", sName);
             // An empty setting splits into one empty field, which only matches a single-column
             // list.
             string[] fields = sWidths.Split(',');
@@ -811,7 +811,7 @@ namespace ElveRo.PG5.SRIO
 			{
 				System.Diagnostics.Process process = new System.Diagnostics.Process();
 				process.StartInfo.UseShellExecute = false;
-                process.StartInfo.FileName = Path.Combine(SaiaLib.GetSaiaPG5ApplicationDirectory(), "Sww52.exe");
+                process.StartInfo.FileName = Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "Sww52.exe");
 
 				// check if a watch window file exists.
 				string sWwFilePath = Path.ChangeExtension(sDevPath, ".5ww");
@@ -900,7 +900,7 @@ namespace ElveRo.PG5.SRIO
 
         public static bool CanRenameGlobalSymbolReferences()
         {
-            string value = SaiaLib.GetSPMOption("RenamePublicSymbols"); // returns null in project manager has been closed.
+            string value = LanverexLib.GetSPMOption("RenamePublicSymbols"); // returns null in project manager has been closed.
 
             // Renaming is allowed unless the option is exactly "0", including when the option
             // cannot be read.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using ElveRo.PG5.Printing;
-using ElveRo.PG5.SRIO.GUI;
 
 namespace ElveRo.PG5.SRIO.Printing {
 
