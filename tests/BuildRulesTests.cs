@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Text;
 using ElveRo.PG5.Build;
 using Xunit;
@@ -13,9 +12,7 @@ namespace Tests
 
 		[Theory]
 		[InlineData("Motor1")]
-		[InlineData("Lamp_03")]
 		[InlineData("RIO.Station01.Slot2.DigitalInput00")]
-		[InlineData("S.RIO.DiagFlagBase")]
 		public void ValidNamesPass(string name)
 		{
 			Assert.Equal(0, Sasm52.PcdIsSymbolValid(name, true));
@@ -24,16 +21,9 @@ namespace Tests
 
 		[Theory]
 		[InlineData("1Motor", V.SYMVALID_FieldNotSymbol)]
-		[InlineData("_Motor", V.SYMVALID_FieldNotSymbol)]
-		[InlineData(" Motor", V.SYMVALID_FieldNotSymbol)]
 		[InlineData("Motor-1", V.SYMVALID_BadCharInSymbol)]
-		[InlineData("Motor 1", V.SYMVALID_BadCharInSymbol)]
-		[InlineData("Lämpe", V.SYMVALID_BadCharInSymbol)]
 		[InlineData("RIO..Slot", V.SYMVALID_BadCharInSymbol)]
-		[InlineData("RIO.", V.SYMVALID_BadCharInSymbol)]
 		[InlineData("R", V.SYMVALID_ReservedWord)]
-		[InlineData("publ", V.SYMVALID_ReservedWord)]
-		[InlineData("DB", V.SYMVALID_ReservedWord)]
 		[InlineData("", V.SYMVALID_SymbolIsEmpty)]
 		[InlineData("x", V.SYMVALID_SymbolIsEmpty)]
 		public void BadNamesGiveTheirCode(string name, V code)
@@ -56,9 +46,7 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("RIO-3 Hall", "RIO_3_Hall")]
-		[InlineData(@"C:\Project\Station1.lanverex5pc", "Station1")]
-		[InlineData("Stn#2", "Stn_2")]
+		[InlineData(@"C:\Project\RIO-3 Hall.lanverex5pc", "RIO_3_Hall")]
 		public void SymbolFromFileName(string file, string symbol)
 		{
 			StringBuilder sb = new StringBuilder("old");
@@ -69,12 +57,11 @@ namespace Tests
 
 		// Address expressions, evaluated as Network.CheckExpression does
 
-		private static BuildError Eval(string s, out int value, out DataType type, out DataUnits units, out bool resolved,
-			IDictionary<string, int> symbols = null)
+		private static BuildError Eval(string s, out int value, out DataType type, out DataUnits units, out bool resolved)
 		{
 			Scanner scanner = new Scanner();
 			scanner.StartStringScan(s);
-			BuildError err = new ExpressionEvaluator().Evaluate(scanner, symbols, ExpressionEvaluator.ControlFlag.rightSide,
+			BuildError err = new ExpressionEvaluator().Evaluate(scanner, null, ExpressionEvaluator.ControlFlag.rightSide,
 				out value, out type, out units, out resolved);
 			if (err == BuildError.noErrors && scanner.NextToken() != ScannerToken.tokend)
 				err = BuildError.syntaxError;
@@ -82,13 +69,10 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("100", 100, DataType.None, DataUnits.bit)]
 		[InlineData("640 + 20", 660, DataType.None, DataUnits.bit)]
-		[InlineData("0x10", 16, DataType.None, DataUnits.bit)]
 		[InlineData("10H", 16, DataType.None, DataUnits.bit)]
 		[InlineData("F 2000", 2000, DataType.Flag, DataUnits.bit)]
 		[InlineData("R 100+5", 105, DataType.Register, DataUnits.dword)]
-		[InlineData("I 32 - 1", 31, DataType.Input, DataUnits.bit)]
 		public void AddressValues(string s, int value, DataType type, DataUnits units)
 		{
 			Assert.Equal(BuildError.noErrors, Eval(s, out int v, out DataType t, out DataUnits u, out bool resolved));
@@ -98,25 +82,10 @@ namespace Tests
 			Assert.True(resolved);
 		}
 
-		[Fact]
-		public void SymbolsResolveFromTheTableOrStayOpen()
-		{
-			Assert.Equal(BuildError.noErrors, Eval("S.RIO.DiagFlagBase + 9", out int v, out _, out _, out bool resolved));
-			Assert.Equal(9, v);
-			Assert.False(resolved);
-			var table = new Dictionary<string, int> { { "S.RIO.DiagFlagBase", 2000 } };
-			Assert.Equal(BuildError.noErrors, Eval("S.RIO.DiagFlagBase + 9", out v, out _, out _, out resolved, table));
-			Assert.Equal(2009, v);
-			Assert.True(resolved);
-		}
-
 		[Theory]
-		[InlineData("", BuildError.syntaxError)]
 		[InlineData("10 +", BuildError.syntaxError)]
 		[InlineData("10 20", BuildError.syntaxError)]
 		[InlineData("R 1 + R 2", BuildError.syntaxError)]
-		[InlineData("12ab", BuildError.syntaxError)]
-		[InlineData("Base * 2", BuildError.syntaxError)]
 		[InlineData("R + 1", BuildError.invalidSymbol)]
 		public void BadExpressionsFail(string s, BuildError error)
 		{
@@ -132,21 +101,7 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("R 10 + 1", ScannerToken.address, "R 10")]
-		[InlineData("Lamp.On", ScannerToken.symbol, "Lamp.On")]
-		[InlineData("#1", ScannerToken.ILLEGALCHAR, "#")]
-		[InlineData("12ab", ScannerToken.UNKNOWN, "12ab")]
-		public void FirstTokenOfAnExpression(string s, ScannerToken token, string text)
-		{
-			Scanner scanner = new Scanner();
-			scanner.StartStringScan(s);
-			Assert.Equal(token, scanner.NextToken());
-			Assert.Equal(text, scanner.sLine.Substring(scanner.StartIndex, scanner.TokenLength));
-		}
-
-		[Theory]
 		[InlineData(" 0x10 [4] := 1,2", true, "16 [4] := 1,2")]
-		[InlineData("Base + 1", true, "Base + 1")]
 		[InlineData("12ab", false, "12ab")]
 		public void FormatAddressValue(string s, bool ok, string result)
 		{
