@@ -134,7 +134,7 @@ namespace Syncfusion.Windows.Forms.Grid
 			if (!e.Cancel)
 			{
 				Color color = style.TextColor.IsEmpty ? SystemColors.WindowText : style.TextColor;
-				GridStaticCellRenderer.DrawText(g, e.DisplayText, style.GdipFont, rect, style, style.Enabled ? color : SystemColors.GrayText, false);
+				GridStaticCellRenderer.DrawText(g, e.DisplayText, style.GdipFont, rect, style, style.Enabled || !style.TextColor.IsEmpty ? color : SystemColors.GrayText, false);
 			}
 		}
 
