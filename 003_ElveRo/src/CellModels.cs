@@ -3,13 +3,14 @@ using Syncfusion.Windows.Forms.Grid;
 using System.Windows.Forms;
 using System.Drawing;
 
+namespace ElveRo.PG5.Grid {
 /// <summary>
 /// Standard data-bound tree cell model that only swaps in the renderer below.
 /// </summary>
-class GridTreeCellModel : GridDataBoundTreeCellModel
+public class TreeCellModel : GridDataBoundTreeCellModel
 {
     // Constructor
-    public GridTreeCellModel(GridModel grid)
+    public TreeCellModel(GridModel grid)
         : base(grid)
     {
     }
@@ -63,4 +64,5 @@ class GridTreeCellRenderer : GridDataBoundTreeCellRenderer
         // call base renderer
         base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
     }
+}
 }

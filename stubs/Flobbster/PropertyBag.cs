@@ -1,4 +1,4 @@
-// Stand-in for the Flobbster.Windows.Forms PropertyBag, written from its callers in 003 ResourceForm.cs and ViewProps.cs.
+// Stand-in for the Flobbster.Windows.Forms PropertyBag (with the PropertySpecTags/PropertySpecOptions rows), written from its callers in 003 ResourceForm.cs and ViewProps.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -50,6 +50,39 @@ namespace Flobbster.Windows.Forms
 		{
 			EditorTypeName = editor == null ? null : editor.AssemblyQualifiedName;
 			ConverterTypeName = string.IsNullOrEmpty(typeConverter) ? null : typeConverter;
+		}
+	}
+
+	// A row whose value is picked from ValuesList by the editor given (ViewProps' StringBoolPairEditor).
+	public class PropertySpecTags : PropertySpec
+	{
+		public List<string> ValuesList { get; set; } = new List<string>();
+
+		public PropertySpecTags(string name, string type, string category, string description, string defaultValue, Type editor, string typeConverter)
+			: base(name, type, category, description, defaultValue, editor, typeConverter) { }
+	}
+
+	// A text row shown as a drop-down list of ValuesList.
+	public class PropertySpecOptions : PropertySpec
+	{
+		public List<string> ValuesList { get; set; } = new List<string>();
+
+		public PropertySpecOptions(string name) : base(name, typeof(string))
+		{
+			ConverterTypeName = typeof(OptionsConverter).AssemblyQualifiedName;
+		}
+	}
+
+	public class OptionsConverter : StringConverter
+	{
+		public override bool GetStandardValuesSupported(ITypeDescriptorContext context) { return true; }
+		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context) { return true; }
+
+		public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+		{
+			PropertyBag bag = context == null ? null : context.Instance as PropertyBag;
+			int i = bag == null ? -1 : bag.Properties.IndexOf(context.PropertyDescriptor.Name);
+			return new StandardValuesCollection(i < 0 ? new string[0] : ((PropertySpecOptions)bag.Properties[i]).ValuesList.ToArray());
 		}
 	}
 

@@ -110,6 +110,9 @@ namespace ElveRo.PG5.SymbolDB
 			public LevelDataTableDataTable()
 			{
 				Symbols.AddSymbolColumns(this, false);
+				// rows other than symbols (root, groups, new-symbol rows) get ids from GROUP_OFFSET on
+				Columns["ID"].AutoIncrement = true;
+				Columns["ID"].AutoIncrementSeed = Symbols.GROUP_OFFSET;
 				DataColumn c = Columns.Add("GrID", typeof(int));
 				c.AutoIncrement = true;
 				c.AutoIncrementSeed = Symbols.GROUP_OFFSET;

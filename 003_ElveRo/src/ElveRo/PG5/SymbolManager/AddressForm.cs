@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using ElveRo.PG5.LanverexLib;
 using ElveRo.PG5.SymbolDB;
 using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Grid;

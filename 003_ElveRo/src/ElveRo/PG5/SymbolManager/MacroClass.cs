@@ -82,7 +82,9 @@ namespace ElveRo.PG5.SymbolManager
             Expression = 0,
             Name = 1,
             Comment = 2,
-            Tag = 3
+            Tag = 3,
+            Address = 4,
+            Value = 5
         }
         /// <summary>
         /// 0 is Expression.

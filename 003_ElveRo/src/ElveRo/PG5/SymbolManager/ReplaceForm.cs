@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using ElveRo.PG5.MDIManagement;
 using ElveRo.PG5.HelpManagement;
 
 namespace ElveRo.PG5.SymbolManager

@@ -6,11 +6,7 @@ namespace ElveRo.PG5.SymbolManager
     using System.Drawing;
     using System.IO;
     using System.Windows.Forms;
-    using DockingWindowLibrary;
-    using ElveRo.PG5.Compiler;
     using ElveRo.PG5.LanguageManagement;
-    using ElveRo.PG5.ProjectManagement;
-    using ElveRo.PG5.RunTimeModel;
     using ElveRo.PG5.SymbolDB;
     using Syncfusion.Windows.Forms.Grid;
     using Syncfusion.Windows.Forms.Tools;

@@ -7,8 +7,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using ElveRo.PG5.SymbolDB;
 using Syncfusion.Windows.Forms.Grid;
-using ElveRo.PG5.Utility;
-using SymbolManager.Properties;
 using ElveRo.PG5.Build;
 
 namespace ElveRo.PG5.SymbolManager

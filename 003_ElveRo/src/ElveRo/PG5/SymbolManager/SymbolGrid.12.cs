@@ -11,10 +11,7 @@ using System.Windows.Forms;
 
 using Syncfusion.Windows.Forms.Grid;
 
-using ElveRo.PG5.Symbol;
 using ElveRo.PG5.SymbolDB;
-using ProjectDB;
-using ProjectGeneratorDB;
 
 #endregion Using
 

@@ -18,7 +18,6 @@ using Syncfusion.Grouping;
 using Syncfusion.GridHelperClasses;
 using Syncfusion.Windows.Forms.Tools;
 
-using SBDImp;
 using ElveRo.PG5.SymbolDB;
 namespace ElveRo.PG5.SymbolManager
 {
@@ -108,24 +107,24 @@ namespace ElveRo.PG5.SymbolManager
                 // empty strings.
                 if (sKey.Length > 0)
                 {
-                    if (ad != null)
+                    if (ShowFindResultsEvent != null)
                     {
-                        ad.Invoke(sKey, sArg);
+                        ShowFindResultsEvent.Invoke(sKey, sArg);
                     }
                 }
                 else
                 {
-                    if (ah != null)
+                    if (ShowErrorMsgEvent != null)
                     {
-                        ah.Invoke(sKey, sArg);
+                        ShowErrorMsgEvent.Invoke(sKey, sArg);
                     }
                 }
             }
             else
             {
-                if (ah != null)
+                if (ShowErrorMsgEvent != null)
                 {
-                    ah.Invoke(sKey, sArg);
+                    ShowErrorMsgEvent.Invoke(sKey, sArg);
                 }
 
             }

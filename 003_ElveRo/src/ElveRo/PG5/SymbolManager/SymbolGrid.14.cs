@@ -11,7 +11,6 @@ using System.Windows.Forms;
 namespace ElveRo.PG5.SymbolManager
 {
     using ElveRo.PG5.SymbolDB;
-    using ElveRo.PG5.Utils;
 
     public partial class SymbolGrid : UserControl
     {
@@ -684,9 +683,9 @@ namespace ElveRo.PG5.SymbolManager
                     }
                     // When a handler is set, a non-local symbol in a local table is passed to it
                     // instead of sending a goto request.
-                    if ((int)dr["ScopeID"] != (int)Symbols.Scopes.sLocal && Filter.DataSource == UsedDataSource.local && af != null)
+                    if ((int)dr["ScopeID"] != (int)Symbols.Scopes.sLocal && Filter.DataSource == UsedDataSource.local && SymbolSelectedEvent != null)
                     {
-                        af((int)dr["ID"], 0);
+                        SymbolSelectedEvent((int)dr["ID"], 0);
                         return;
                     }
                     if (Filter.DataSource == UsedDataSource.@global || string.Compare(System.IO.Path.GetExtension(m_Symbols.FOwner), ".pcd", StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(System.IO.Path.GetExtension(m_Symbols.FOwner), ".pcx", StringComparison.OrdinalIgnoreCase) == 0)

@@ -197,7 +197,7 @@ namespace ElveRo.PG5.SymbolManager
       moveUpToolStripMenuItem.Enabled = !m_DB.ImportDB && !insideBuildingBlock;
 
       // Online data editing is offered only for Bool, Int and Float symbols on a connected set.
-      bool bVariant = (dataType == SDataType.Bool || dataType == SDataType.Int || dataType == SDataType.Float);
+      bool bVariant = (dataType == SDataType.Bool || dataType == SDataType.Integer || dataType == SDataType.Float);
       bool editDataEnabled = m_Symbols.Online && rowCanChange && bVariant;
       this.editDataToolStripMenuItem.Enabled = editDataEnabled;
       createReferenceToolStripMenuItem.Enabled = rowCanChange && !this.gdbSyms.Model.ReadOnly && !m_Symbols.ReadOnly && !this.ReadOnly && !m_DB.ImportDB && !insideBuildingBlock;

@@ -15,7 +15,6 @@ namespace ElveRo.PG5.SymbolManager
   using Syncfusion.Windows.Forms.Grid;
 
   using ElveRo.PG5.SymbolDB;
-  using ElveRo.PG5.SPCDImporter;
   using System.Diagnostics;
 
   /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Data;
 
 using ElveRo.PG5.SymbolDB;
-using ElveRo.PG5.GenericPresentationLibrary;
 
 
 namespace ElveRo.PG5.SymbolManager

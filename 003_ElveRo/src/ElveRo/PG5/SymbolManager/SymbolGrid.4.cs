@@ -5,7 +5,6 @@ using System.IO;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using ElveRo.PG5.SRMDB;
 using Syncfusion.Windows.Forms.Grid;
 using ExcelLikeUI;
 

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
-using StringResources;
 
 using ElveRo.PG5.Diagnostics;
 using ElveRo.PG5.SymbolDB;

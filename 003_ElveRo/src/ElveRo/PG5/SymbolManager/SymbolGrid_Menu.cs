@@ -17,13 +17,10 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 
 using ElveRo.PG5.Build;
-using ElveRo.PG5.DBInterface;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.SymUtils;
 using ElveRo.PG5.SymbolDB;
-using ElveRo.PG5.SUPort;
-using ElveRo.Saialib;
 
 
 namespace ElveRo.PG5.SymbolManager
@@ -696,8 +693,8 @@ namespace ElveRo.PG5.SymbolManager
                                             }
                                             catch (Exception exf)
                                             {
-                                                if (ah != null)
-                                                    ah(id.ToString(), exf.Message);
+                                                if (ShowErrorMsgEvent != null)
+                                                    ShowErrorMsgEvent(id.ToString(), exf.Message);
                                             }
                                             //38814
                                             if (sClaimed.Length > 0)
@@ -759,10 +756,10 @@ namespace ElveRo.PG5.SymbolManager
 
         private void tbTree_Click(object sender, EventArgs e)
         {
-            if (ai != null)
+            if (ShowTreeEvent != null)
             {
                 CloseEditing();
-                ai(tbTree.CheckState == CheckState.Unchecked);
+                ShowTreeEvent(tbTree.CheckState == CheckState.Unchecked);
             }
         }
 

@@ -7,16 +7,15 @@ using System.Collections;
 using System.Collections.Generic;
 using Syncfusion.Windows.Forms.Grid;
 using System.Runtime.InteropServices;
-using ElveRo.PG5.CommonControls;
 
 namespace ElveRo.PG5.SymbolManager
 {
-  public delegate void CloseDlgDelegate(int SymbolID, TagEditDlg p_dlg);
+  public delegate void CloseDlgDelegate(int SymbolID, Form p_dlg);
   
   /// <summary>
   /// Dialog for editing the tag groups assigned to symbols.
   /// </summary>
-  public class TagEditDlg : System.Windows.Forms.Form
+  public partial class TagEditDlg : System.Windows.Forms.Form
   {
     const uint WM_KEYDOWN = 0x100;
     // called back

@@ -12,7 +12,6 @@ using System.Drawing.Design;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.SymbolDB;
 
-using Flobbster;
 using Flobbster.Windows.Forms;
 
 

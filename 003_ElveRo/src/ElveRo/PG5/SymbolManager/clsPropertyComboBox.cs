@@ -8,8 +8,6 @@ using System.IO;
 using System.CodeDom.Compiler;
 using System.Reflection;
 using Microsoft.CSharp;
-using ElveRo.PG5.Lanverex;
-using ElveRo.PG5.Lanverex.Util;
 
 namespace ElveRo.PG5.SymbolManager
 {
