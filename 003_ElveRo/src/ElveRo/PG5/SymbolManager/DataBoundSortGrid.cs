@@ -6,15 +6,14 @@ using Syncfusion.Windows.Forms.Grid;
 
 namespace ElveRo.PG5.SymbolManager
 {
-	/// <summary>
-	/// The symbol grid's data bound grid: it sorts by header click through SortColumnHandlerEvent
-	/// (step 0 before, step 1 after the new sort column is set) instead of the built-in sort, moves rows
-	/// by dragging their row header, and finds the data rows behind grid rows.
-	/// </summary>
+	// The symbol grid's data bound grid: it sorts by header click through SortColumnHandlerEvent
+	// (step 0 before, step 1 after the new sort column is set) instead of the built-in sort, moves rows
+	// by dragging their row header, and finds the data rows behind grid rows.
 	public class DataBoundSortGrid : GridDataBoundGrid
 	{
 		public bool m_bListView, m_bIgnoreSelChange, m_bCellClickMoved, m_bCellClicked, m_bDragStarted, m_bEditingClosed;
-		public Point m_tcc;
+		// the cell the current cell moves to (where to go on after an edit closed by the move)
+		public Point m_tcc { get; set; }
 		public string SortColumnName = "Name";
 		public bool SortAsc = true;
 		public bool InRowMove;
@@ -31,6 +30,7 @@ namespace ElveRo.PG5.SymbolManager
 		{
 			AllowDrop = true;
 			CellClick += OnSortCellClick;
+			CurrentCellMoving += (s, e) => m_tcc = new Point(e.ColIndex, e.RowIndex);
 		}
 
 		public DataRow GetDataRow(int p_row)
@@ -56,7 +56,6 @@ namespace ElveRo.PG5.SymbolManager
 		void OnSortCellClick(object sender, GridCellClickEventArgs e)
 		{
 			m_bCellClicked = true;
-			m_tcc = new Point(e.ColIndex, e.RowIndex);
 			if (e.RowIndex != 0)
 				return;
 			e.Cancel = true;

@@ -25,10 +25,8 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Asks what to do with a symbol that clashes with an existing one (by name or by address):
-	/// overwrite/update it, create a new one (where allowed) or skip, optionally for all further clashes.
-	/// </summary>
+	// Asks what to do with a symbol that clashes with an existing one (by name or by address):
+	// overwrite/update it, create a new one (where allowed) or skip, optionally for all further clashes.
 	public class ImportForm : Form
 	{
 		TextBox m_Existing = new TextBox { ReadOnly = true, Dock = DockStyle.Top }, m_New = new TextBox { ReadOnly = true, Dock = DockStyle.Top };
@@ -66,9 +64,7 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Edits the content (InitValue) of a TEXT symbol; CloseEvent tells the grid when it closes.
-	/// </summary>
+	// Edits the content (InitValue) of a TEXT symbol; CloseEvent tells the grid when it closes.
 	public class TextEditDlg : Form
 	{
 		TextBox m_Text = new TextBox { Multiline = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Both, AcceptsReturn = true };
@@ -104,9 +100,7 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Edits a view filter in a property grid; OK refreshes the views attached to it.
-	/// </summary>
+	// Edits a view filter in a property grid; OK refreshes the views attached to it.
 	public class ViewPropForm : Form
 	{
 		PropertyGrid m_Grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
@@ -128,9 +122,7 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Picks entries of TagList; Values is the comma separated list of the checked ones.
-	/// </summary>
+	// Picks entries of TagList; Values is the comma separated list of the checked ones.
 	public class TagSelectDlg : Form
 	{
 		CheckedListBox m_List = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
@@ -160,9 +152,7 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Sets the parameters of a macro function and the sets it runs on; Apply raises ApplyValues.
-	/// </summary>
+	// Sets the parameters of a macro function and the sets it runs on; Apply raises ApplyValues.
 	public class ParameterDlg : Form
 	{
 		DataGridView m_Params = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
@@ -207,11 +197,9 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Online access to the data of the controller the project is connected to (data blocks and
-	/// media). No controller link exists here: the values live in this process's memory image of
-	/// the controller, per project and address.
-	/// </summary>
+	// Online access to the data of the controller the project is connected to (data blocks and
+	// media). No controller link exists here: the values live in this process's memory image of
+	// the controller, per project and address.
 	public class EditData
 	{
 		static Dictionary<string, List<uint>> s_Image = new Dictionary<string, List<uint>>(StringComparer.OrdinalIgnoreCase);

@@ -8,10 +8,8 @@ using ElveRo.PG5.SymbolDB;
 
 namespace ElveRo.PG5.SymbolManager
 {
-	/// <summary>
-	/// Moves public symbols of a file into the device's Global.sy5: they are added there as public
-	/// symbols and become external declarations in their own file.
-	/// </summary>
+	// Moves public symbols of a file into the device's Global.sy5: they are added there as public
+	// symbols and become external declarations in their own file.
 	public class GlobalSymHandler
 	{
 		string m_File;
@@ -76,10 +74,8 @@ namespace ElveRo.PG5.SymbolManager
 
 namespace ElveRo.PG5.Importer
 {
-	/// <summary>
-	/// Reads the content of a TEXT or DB symbol from its program source: the line
-	/// "Name TEXT|DB [addr] [size] content" where the content is a quoted text or comma separated values.
-	/// </summary>
+	// Reads the content of a TEXT or DB symbol from its program source: the line
+	// "Name TEXT|DB [addr] [size] content" where the content is a quoted text or comma separated values.
 	public class PcdImporter
 	{
 		public bool GetTextDBData(object p_owner, Symbols p_ds, int p_id)
@@ -121,10 +117,8 @@ namespace ElveRo.PG5.Importer
 
 namespace ElveRo.PG5.SymbolManager.ClipboardView
 {
-	/// <summary>
-	/// Raises ClipboardChanged when the clipboard's content changes (WM_CLIPBOARDUPDATE to the window
-	/// whose handle is assigned).
-	/// </summary>
+	// Raises ClipboardChanged when the clipboard's content changes (WM_CLIPBOARDUPDATE to the window
+	// whose handle is assigned).
 	public class ClipboardChangeNotifier : NativeWindow
 	{
 		const int WM_CLIPBOARDUPDATE = 0x031D;

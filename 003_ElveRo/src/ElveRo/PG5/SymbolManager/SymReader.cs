@@ -11,11 +11,9 @@ namespace ElveRo.PG5.SymbolManager
 	[Flags]
 	public enum SymbolFlags { SYM_NONE = 0, SYM_EXTERN_IMPORT = 1, SYM_EXPORT = 2, SYM_STD_SLOW = 4, SYM_VOLATILE = 8, SYM_CONST = 16, SYM_ROM = 32 }
 
-	/// <summary>
-	/// Reads symbol declarations from text, one a line: [EXTN|GLOBAL] Name [EQU] Type [Expression] [;Comment].
-	/// "EXTN a, b" declares imported names, "PUBL" lines (exports, read by the caller) are passed over,
-	/// a line starting with "TYPE" yields a TYPE item, lines starting with ';' are comments.
-	/// </summary>
+	// Reads symbol declarations from text, one a line: [EXTN|GLOBAL] Name [EQU] Type [Expression] [;Comment].
+	// "EXTN a, b" declares imported names, "PUBL" lines (exports, read by the caller) are passed over,
+	// a line starting with "TYPE" yields a TYPE item, lines starting with ';' are comments.
 	public class SymReader : IDisposable
 	{
 		public enum ItemType { TYPE, PCD_SYMBOL, GLOBAL_SYMBOL, C_SYMBOL }
@@ -130,10 +128,8 @@ namespace ElveRo.PG5.SymbolManager
 		}
 	}
 
-	/// <summary>
-	/// Checks that text is a symbol definition the reader takes: its first declaration line has a valid
-	/// name and a known type. The fields found are returned.
-	/// </summary>
+	// Checks that text is a symbol definition the reader takes: its first declaration line has a valid
+	// name and a known type. The fields found are returned.
 	public class SymbolChecker
 	{
 		public enum SymbolFields { Name, Type, Expression, Comment }

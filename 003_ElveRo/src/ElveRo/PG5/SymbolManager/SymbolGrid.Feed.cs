@@ -26,7 +26,7 @@ namespace ElveRo.PG5.SymbolManager
 
 		#region data feed
 
-		// Shows the symbols of the data base; without a filter, the whole file.
+		// Shows the symbols of the data base, expanded; without a filter, the whole file.
 		public void SetDataSet(SymbolDataBase p_db)
 		{
 			m_DB = p_db;
@@ -40,6 +40,7 @@ namespace ElveRo.PG5.SymbolManager
 			}
 			else
 				CreateViewTables();
+			ExpandAll();
 		}
 
 		public void AddHandler(object p_db)
@@ -96,7 +97,6 @@ namespace ElveRo.PG5.SymbolManager
 			for (int i = 1; i < m_Tables.Count; i++)
 				AddRelations((DataTable)m_Tables[i - 1], (DataTable)m_Tables[i], i);
 			ConnectToGridEvents();
-			gdbSyms.ExpandAll();
 		}
 
 		// the level table holding the row of a group

@@ -15,10 +15,8 @@ namespace ElveRo.PG5.SymUtils
 		public int ErrorID;
 	}
 
-	/// <summary>
-	/// A symbol file format: the symbol editor imports through OpenFile (into a scratch data base) and
-	/// exports the chosen symbols through SaveFileFromID. Errors of the last call are kept for the caller.
-	/// </summary>
+	// A symbol file format: the symbol editor imports through OpenFile (into a scratch data base) and
+	// exports the chosen symbols through SaveFileFromID. Errors of the last call are kept for the caller.
 	public interface ISymbolDBHandler
 	{
 		string Description { get; }
@@ -30,10 +28,8 @@ namespace ElveRo.PG5.SymUtils
 		void GetErrorMessage(int index, ref StErrorMessage msg);
 	}
 
-	/// <summary>
-	/// Finds the symbol file formats: the handlers in this library and in the SymPlugin*.dll files
-	/// beside it.
-	/// </summary>
+	// Finds the symbol file formats: the handlers in this library and in the SymPlugin*.dll files
+	// beside it.
 	public static class SymbolPluginHelpers
 	{
 		public static ArrayList LoadPluginList(string p_path)
@@ -67,10 +63,8 @@ namespace ElveRo.PG5.SymUtils
 		}
 	}
 
-	/// <summary>
-	/// The editor's own symbol file (.sy5): the symbol data set's XML, as SymbolDataBase.OpenModule reads it.
-	/// An export holds the chosen symbols with their groups, tags and data block elements.
-	/// </summary>
+	// The editor's own symbol file (.sy5): the symbol data set's XML, as SymbolDataBase.OpenModule reads it.
+	// An export holds the chosen symbols with their groups, tags and data block elements.
 	public class Sy5SymbolHandler : ISymbolDBHandler
 	{
 		List<StErrorMessage> m_Errors = new List<StErrorMessage>();
