@@ -53,6 +53,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SelectSymbolErrorOpensTheGroupAndSelectsTheSymbol()
+		{
+			SymbolDataBase db = NewDB();
+			using (Form f = new Form()) {
+				SymbolGrid sg = Show(f, db);
+				DataBoundSortGrid grid = (DataBoundSortGrid)typeof(SymbolGrid).GetField("gdbSyms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sg);
+				typeof(SymbolGrid).GetMethod("CollapseAllHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sg, null);
+				Assert.Equal(4, grid.Model.RowCount);
+				sg.AddHandler(db);
+				db.SelectSymbolError((int)Find(db, "Plant.Motor")["ID"]);
+				Assert.Equal("Motor", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+			}
+		}
+
+		[Fact]
 		public void ImportSymbolFileAddsTheSymbolsOfASymbolFile()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "i10-import.sy5");

@@ -77,23 +77,14 @@ namespace ElveRo.PG5.SymbolManager
 				CreateGroupTables();
 		}
 
-		// binds the level tables: level 0 (the root row) is the grid's table, each further level is
-		// related to the one above by GroupID -> GrID
+		// binds the level tables (there are always two or more): level 0 (the root row) is the grid's
+		// table, each further level is related to the one above by GroupID -> GrID
 		private void ConnectToGrid()
 		{
 			DataSet ds = new DataSet("SymbolView");
 			ds.Tables.Add((DataTable)m_Tables[0]);
 			gdbSyms.DataSource = ds;
 			gdbSyms.Binder.DataMember = ds.Tables[0].TableName;
-			if (m_Tables.Count == 1) {
-				EnableUpdate(false, true);
-				gdbSyms.DataSource = ds;
-				gdbSyms.Binder.DataMember = ds.Tables[0].TableName;
-				m_Levels.Clear();
-				m_Levels.Add(gdbSyms.Binder.RootHierarchyLevel);
-				SetLevelColumns(gdbSyms.Binder.RootHierarchyLevel, 0);
-				EnableUpdate(true, true);
-			}
 			for (int i = 1; i < m_Tables.Count; i++)
 				AddRelations((DataTable)m_Tables[i - 1], (DataTable)m_Tables[i], i);
 			ConnectToGridEvents();
