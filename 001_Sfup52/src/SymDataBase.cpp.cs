@@ -470,14 +470,14 @@ internal partial class Module1
 
     internal static unsafe int PreCreateWindow(CSymbolView* __unmanaged_this, tagCREATESTRUCTW* cs) => Module1.CView_PreCreateWindow((CView*) __unmanaged_this, cs);
 
-    internal static unsafe ElveRo.PG5.SymbolManager.SymbolEditor GetEditor(CSymbolView* __unmanaged_this)
+    internal static unsafe ElveRo.PG5.SymbolManager.SymbolGrid GetEditor(CSymbolView* __unmanaged_this)
     {
       // Returns null when no control site exists yet. Callers check for null before use.
       CWinFormsControlSite* site = (CWinFormsControlSite*) *(int*)((IntPtr)__unmanaged_this + 236);
       Control control = null;
       if (site != null)
         control = Module1.CWinFormsControlSite_GetControl(site);
-      return (ElveRo.PG5.SymbolManager.SymbolEditor) (object) control;
+      return (ElveRo.PG5.SymbolManager.SymbolGrid) (object) control;
     }
 
     internal static unsafe void SetManager(CSymbolView* __unmanaged_this, CObject* pMan)

@@ -54,7 +54,7 @@ namespace Sfup52
 
 		internal static unsafe void DeleteObject(void* p)
 		{
-			global::Sfup52.Module1.delete(p);
+			global::Module1.delete(p);
 		}
 
 		internal static unsafe void* AllocateObject(uint nSize)

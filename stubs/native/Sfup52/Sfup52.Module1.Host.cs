@@ -1,0 +1,115 @@
+// Stand-in for the CRT, Win32, MFC and editor-native functions (short obfuscated names as called) the glue's Sfup52.Module1 calls.
+using System;
+using System.Text;
+using System.Windows.Forms;
+using ElveRo.PG5.OnlineWindow;
+
+namespace Sfup52
+{
+	internal partial class Module1
+	{
+		internal static unsafe void* @new(uint n) => global::Module1.OperatorNew(n);
+		internal static unsafe void* calloc(uint n, uint size) => global::Module1.OperatorNew(n * size);
+		internal static unsafe void free(void* p) { }
+
+		internal static unsafe void* _recalloc(void* p, uint n, uint size)
+		{
+			void* q = global::Module1.OperatorNew(n * size);
+			uint old = *(uint*)((byte*)p - 16);
+			Buffer.MemoryCopy(p, q, n * size, Math.Min(old, n * size));
+			return q;
+		}
+
+		internal static unsafe void ___CxxCallUnwindDelDtor(delegate*<void*, void> f, void* p) => f(p);
+		internal static unsafe int _atexit_m(delegate*<void> f) => 0;
+		internal static void ben() { }
+
+		internal static void AfxThrowInvalidArgException() { throw new CInvalidArgException(); }
+		internal static void AfxThrowMemoryException() { throw new CMemoryException(); }
+		internal static void AfxThrowOleException(int sc) { throw new COleException(sc); }
+
+		internal static uint LastError;
+		internal static uint GetLastError() => LastError;
+
+		internal static unsafe int WideCharToMultiByte(uint codePage, uint flags, char* s, int n, sbyte* d, int size, sbyte* defaultChar, int* usedDefault)
+		{
+			byte[] b = (codePage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(28591)).GetBytes(new string(s, 0, n));
+			if (size == 0)
+				return b.Length;
+			if (size < b.Length)
+			{
+				LastError = 122;
+				return 0;
+			}
+			for (int i = 0; i < b.Length; i++)
+				d[i] = (sbyte)b[i];
+			return b.Length;
+		}
+
+		static unsafe AFX_MODULE_STATE* s_moduleState;
+		internal static unsafe AFX_MODULE_STATE* AfxGetModuleState() => s_moduleState != null ? s_moduleState : (s_moduleState = (AFX_MODULE_STATE*)@new(8));
+
+		internal static unsafe uint RegisterWindowMessageW(char* name) => global::Module1.RegisterWindowMessageW(name);
+		internal static unsafe HWND__* GetFocus() => global::Module1.GetFocus();
+		internal static unsafe HWND__* GetParent(HWND__* h) => global::Module1.GetParent(h);
+		internal static unsafe CWnd* cmz(HWND__* h) => global::Module1.CWnd_FromHandle(h);
+		internal static unsafe CWnd* cna(HWND__* h, uint id, int deep) => global::Module1.CWnd_GetDescendantWindow(h, (int)id, deep);
+		internal static unsafe int cno(CObject* o, CRuntimeClass* c) => global::Module1.CObject_IsKindOf(o, c);
+		internal static unsafe void cpm(CWnd* w) => global::Module1.DestroyWindow(w);
+
+		// The names' data is not in the source.
+		internal static unsafe char* od, rg, sz, vd, xg, yz, abd;
+		internal static uint ka, oz, ru, tl, vz, xr, zn;
+
+		// Runtime classes of the views, message maps, view construction.
+		static unsafe CRuntimeClass* s_rcAdjust, s_rcUpdate, s_rcFind, s_rcMessage;
+		internal static unsafe CRuntimeClass* cpn() => global::Module1.WinFormsView_GetThisClass();
+		internal static unsafe CRuntimeClass* bim() => global::Module1.RuntimeClass(ref s_rcAdjust, cpn());
+		internal static unsafe CRuntimeClass* cig() => global::Module1.RuntimeClass(ref s_rcUpdate, cpn());
+		internal static unsafe AFX_MSGMAP* bir() => global::Module1.SymbolView_GetThisMessageMap();
+		internal static unsafe AFX_MSGMAP* blp() => bir();
+		internal static unsafe AFX_MSGMAP* boy() => bir();
+		internal static unsafe int cpr(CView* v, tagCREATESTRUCTW* cs) => 1;
+		internal static unsafe int cpp(CView* v, CPrintInfo* pInfo) => 0;
+		internal static unsafe void cps(CWinFormsView* v) { }
+
+		internal static unsafe CAdjustView* bio(CAdjustView* v)
+		{
+			*(int*)v = (int)bim();
+			AllocHandle((bs*)((byte*)&v->m_thisEvents + 4));
+			return v;
+		}
+
+		internal static unsafe CFindView* blm(CFindView* v)
+		{
+			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcFind, cpn());
+			AllocHandle((fl*)((byte*)&v->m_thisEvents + 4));
+			return v;
+		}
+
+		internal static unsafe CMessageView* bov(CMessageView* v)
+		{
+			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcMessage, cpn());
+			global::Module1.GcRootInit((GcRootProxy*)((byte*)&v->m_thisEvents + 4));
+			return v;
+		}
+
+		internal static unsafe CMessageView.delegate_proxy_type bpo(fq* f, CMessageView* v) => global::Module1.GetProxy((msclr.delegate_map.@internal.DelegateProxyFactory*)f, v);
+		internal static unsafe FBoxUpdates cio(CUpdateView* v) => (FBoxUpdates)GetSiteControl(v->m_pSite);
+		internal static unsafe void cip(CUpdateView* v, CObject* manager) { }
+
+		// The editor's adjust manager handlers and its block's adjust variables.
+		internal static unsafe void bkx(CObject* manager, int data, int data1) { }
+		internal static unsafe void bfy(CAdjustManager* m) { }
+		internal static unsafe void bgd(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void bgg(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void bgh(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void bgj(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void bgk(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe CFB_ADJUST_VAR* cop(CFBox* f) => f->m_pFirstVar;
+		internal static unsafe int cnx(CFB_ADJUST_VAR* v) => 1;
+		internal static unsafe void cnq(CFB_ADJUST_VAR* v) { }
+		internal static unsafe void cnr(CFB_ADJUST_VAR* v) { }
+		internal static unsafe void clw(ATL.aw* t) { }
+	}
+}
