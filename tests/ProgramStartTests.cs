@@ -27,6 +27,7 @@ namespace Tests
 		{
 			Program.sMasterPath = null;
 			Program.ReturnValue = 0;
+			Program.MainForm = null;
 			Program.Network = new Network();
 			Program.MainForm = new MainForm(args);
 			Program.PG5Messaging = new PG5Messaging(Program.MainForm, "Lanverex52:RioConfiguratorWnd");

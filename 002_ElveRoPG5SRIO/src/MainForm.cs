@@ -1742,7 +1742,7 @@ namespace ElveRo.PG5.SRIO
             
           // An open Project Manager window is restored and brought forward. Only when none exists
           // is a new one started with the master path.
-          Utils.OpenProjectManager(Program.sMasterPath);            
+          Utils.OpenProjectManager(Program.sProjectPath);            
       }
       #endregion Command processing
 
@@ -3907,8 +3907,63 @@ namespace ElveRo.PG5.SRIO
             return;
          }
 
-         IniFile iniFile = new IniFile();
-         iniFile.Read(sChgPath);
+         // Started headless (/renamesymbols=): the network is read here and written back renamed.
+         bool bHeadless = !Program.Network.bFileRead;
+         if (bHeadless && !Program.Network.Read(Path.Combine(Path.GetDirectoryName(sCpuPath), Network.RioFileName), true))
+         {
+            return;
+         }
+
+         // The change file holds "old=new" lines under its [<network file>] line.
+         foreach (string sLine in File.ReadAllLines(sChgPath, Encoding.Default))
+         {
+            int p = sLine.IndexOf('=');
+            if (p > 0 && sLine[0] != '[')
+            {
+               RenameSymbol(sLine.Substring(0, p), sLine.Substring(p + 1));
+            }
+         }
+
+         if (bHeadless && Program.Network.IsModified)
+         {
+            Program.Network.Write(null);
+         }
+      }
+
+      /// <summary>
+      /// A symbol renamed elsewhere (the Lanverex52.RenameSymbols message or a change file): the
+      /// manager symbols of that name take the new name.
+      /// </summary>
+      public void RenameSymbol(string sOldName, string sNewName)
+      {
+         foreach (Network.Station stn in Program.Network.Stations)
+         {
+            bool bRenamed = false;
+            foreach (List<Network.Module> modules in new[] { stn.Modules, stn.DataTransfers })
+            {
+               foreach (Network.Module module in modules ?? new List<Network.Module>())
+               {
+                  foreach (Network.Symbol sym in module.Symbols)
+                  {
+                     if (string.Compare(sym.MasterName, sOldName, StringComparison.OrdinalIgnoreCase) == 0)
+                     {
+                        sym.MasterName = sNewName;
+                        bRenamed = true;
+                     }
+                  }
+               }
+            }
+
+            if (bRenamed)
+            {
+               Program.Network.IsModified = true;
+               Program.Network.ForceRebuild(Program.Network.MasterPath);
+               if (m_OnUpdateEventHandler != null)
+               {
+                  m_OnUpdateEventHandler(this, new UpdateEventArgs(UpdateEventArgs.EventType.ModifyStation, stn.StationID));
+               }
+            }
+         }
       }
       #endregion Copy and validate
 

@@ -4055,7 +4055,15 @@ namespace ElveRo.PG5.SRIO
                       "{0}:\n{1}",
                       localizedDeviceConfiguratorMissing,
                       sPath);
-                Program.MainForm.Error(localizedStationConfigurationWarning);
+                // Headless commands (/validate) run before Program.MainForm exists: the error goes to
+                // the Project Manager's output and fails the command.
+                if (Program.MainForm == null)
+                {
+                    LanverexLib.SPGDisplayMessage(localizedStationConfigurationWarning + "\n", Interop.Pm.PMMESSAGE.PMMESSAGE_ERROR);
+                    Program.ReturnValue = 1;
+                }
+                else
+                    Program.MainForm.Error(localizedStationConfigurationWarning);
                 return (false);
             }
 

@@ -207,7 +207,18 @@ namespace ElveRo.PG5.SRIO
 				PG5Messaging.GlobalGetAtomName((ushort)m.LParam, sb, 260);
 				string sOldName = sb.ToString();
 
-				mainForm.RenameSymbols(sOldName, sNewName);
+				mainForm.RenameSymbol(sOldName, sNewName);
+			}
+			// a file was saved: a molecule holds the file path, an atom the device path
+			else if (m.Msg == msgNotifyFileSaved)
+			{
+				sb.Length = 0;
+				PG5Messaging.GlobalGetMoleculeName((ushort)m.WParam, sb, sbMaxLen);
+				string sFilePath = sb.ToString();
+				sb.Length = 0;
+				PG5Messaging.GlobalGetAtomName((ushort)m.LParam, sb, 260);
+				mainForm.OnSPMNotifyFileSaved(sb.ToString(), sFilePath);
+				m.Result = (IntPtr)1;
 			}
 			// some other application asking for our main window handle
 			else if (m.Msg == msgGetWindowHandle)
