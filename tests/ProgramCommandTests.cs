@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using ElveRo.PG5.SRIO;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
@@ -67,6 +68,29 @@ namespace Tests
 			((EventHandler)typeof(BarItem).GetField("Click", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item))(item, EventArgs.Empty);
 			Application.DoEvents();
 		}
+
+		// sends a registered message to a window as another program does, and returns the answer
+		static IntPtr Send(Form to, string name, IntPtr w, IntPtr l)
+		{
+			Message m = Message.Create(to.Handle, (int)PG5Messaging.RegisterWindowMessage("Lanverex52." + name), w, l);
+			object[] a = { m };
+			typeof(Form).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(to, a);
+			Application.DoEvents();
+			return ((Message)a[0]).Result;
+		}
+
+		static IntPtr Atom(string s) => (IntPtr)PG5Messaging.GlobalAddAtom(s);
+
+		static string AtomName(IntPtr a)
+		{
+			StringBuilder sb = new StringBuilder(260);
+			PG5Messaging.GlobalGetAtomName((ushort)a, sb, 260);
+			return sb.ToString();
+		}
+
+		TreeListView Tree => ProgramFixture.Field<TreeListView>(form.MediaMappingView, "treeListView1");
+
+		string Selected => ((TreeListView.Node)Tree.SelectedItems[0].Tag).Cells[1].Text;
 
 		public void Dispose()
 		{
@@ -138,6 +162,46 @@ namespace Tests
 			Assert.True(form.IsDisposed);
 			Assert.Contains(Symbols(ReadBack()), s => s.MasterName == "Renamed.Sym");
 			Assert.DoesNotContain(Symbols(ReadBack()), s => s.MasterName == old);
+		}
+
+		[Fact]
+		public void ModifiedCommandRereadsTheStationAndWritesTheNetwork()
+		{
+			string hw = Dir("RIO_02/RIO_02.5hw");
+			File.WriteAllText(hw, File.ReadAllText(hw).Replace("192.168.12.12", "192.168.12.42"));
+			Start("/modified=" + Dir("RIO_02/RIO_02.lanverex5pc"));
+			Assert.Equal("192.168.12.42", Program.Network.Stations[1].Address);
+			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
+			Assert.Contains(stations.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>(), s => s.Text == "192.168.12.42");
+			Assert.Equal("192.168.12.42", ReadBack().Stations[1].Address);
+		}
+
+		[Fact]
+		public void MessagesFromOtherProgramsAreAnswered()
+		{
+			Start();
+			Form pgm = Program.PG5Messaging;
+			string rio = Path.Combine(Path.GetDirectoryName(master), Network.RioFileName);
+			Assert.Equal(master, AtomName(Send(pgm, "GetDevicePath", IntPtr.Zero, IntPtr.Zero)));
+			Assert.Equal(form.Handle, Send(pgm, "GetWindowHandle", IntPtr.Zero, IntPtr.Zero));
+			Assert.Equal((IntPtr)1, Send(pgm, "IsFileEdited", IntPtr.Zero, Atom(rio)));
+			Assert.Equal(IntPtr.Zero, Send(pgm, "AnyChangedFiles", IntPtr.Zero, IntPtr.Zero));
+			string old = Symbols(Program.Network).First(s => s.MasterName.Length > 0).MasterName;
+			Send(pgm, "RenameSymbols", Atom("Renamed.Sym"), Atom(old));
+			Assert.Contains(Symbols(Program.Network), s => s.MasterName == "Renamed.Sym");
+			Assert.Equal((IntPtr)2, Send(pgm, "IsFileEdited", IntPtr.Zero, Atom(rio)));
+			Assert.Equal((IntPtr)1, Send(pgm, "AnyChangedFiles", IntPtr.Zero, IntPtr.Zero));
+			Send(pgm, "SaveIfModified", IntPtr.Zero, IntPtr.Zero);
+			Assert.False(Program.Network.IsModified);
+			Assert.Contains(Symbols(ReadBack()), s => s.MasterName == "Renamed.Sym");
+			string sym = Symbols(Program.Network).Last(s => s.MasterName.Length > 0).MasterName;
+			Assert.Equal((IntPtr)0x3030, Send(pgm, "CommandLine", (IntPtr)PG5Messaging.GlobalAddMolecule("/device=\"" + master + "\" /sym=" + sym), IntPtr.Zero));
+			Assert.Equal(sym, Selected);
+			Tree.ClearSelectedNodes();
+			Send(pgm, "NotifyFileSaved", (IntPtr)PG5Messaging.GlobalAddMolecule(Dir("RIO_02/RIO_02.saiadev")), Atom(Dir("RIO_02/RIO_02.lanverex5pc")));
+			Assert.True(Tree.Nodes[0].ChildNodes[2].Selected);
+			Send(form, "Shutdown", IntPtr.Zero, IntPtr.Zero);
+			Assert.True(form.IsDisposed);
 		}
 
 		[Theory]
