@@ -64,7 +64,7 @@ namespace Tests
 		// runs a menu command as its menu item's Click does
 		void Click(string id)
 		{
-			BarItem item = ProgramFixture.Field<BarItem>(form, id);
+			BarItem item = ProgramFixture.Field<MainFrameBarManager>(form, "mainFrameBarManager1").Items.Single(i => i.ID == id);
 			((EventHandler)typeof(BarItem).GetField("Click", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item))(item, EventArgs.Empty);
 			Application.DoEvents();
 		}
@@ -87,6 +87,10 @@ namespace Tests
 			PG5Messaging.GlobalGetAtomName((ushort)a, sb, 260);
 			return sb.ToString();
 		}
+
+		static object Call(object o, string method, params object[] a) => o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, a);
+
+		ListView Errors => ProgramFixture.Field<ListView>(ProgramFixture.Field<Control>(form, "messageWindow1"), "list");
 
 		TreeListView Tree => ProgramFixture.Field<TreeListView>(form.MediaMappingView, "treeListView1");
 
@@ -202,6 +206,181 @@ namespace Tests
 			Assert.True(Tree.Nodes[0].ChildNodes[2].Selected);
 			Send(form, "Shutdown", IntPtr.Zero, IntPtr.Zero);
 			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void SaveWritesTheNetworkFile()
+		{
+			Start();
+			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<RadioButton>(f, "radioButtonBroadcast").Checked = true)))
+				Click("idNetworkProperties");
+			Assert.True(Program.Network.IsModified);
+			Click("idSaveMediaMapping");
+			Assert.False(Program.Network.IsModified);
+			Assert.True(ReadBack().Broadcast);
+		}
+
+		[Fact]
+		public void ExitAsksToSaveAndWritesTheGlobalSymbolRenames()
+		{
+			Start();
+			Network.Symbol sym = Symbols(Program.Network).First(s => s.MasterName.Length > 0);
+			string old = sym.MasterName;
+			sym.OriginalMasterName = old;
+			sym.MasterName = "New.Name";
+			sym.bMasterSymbolRenamable = true; // as read from a saved network file
+			Program.Network.IsModified = true;
+			// the Rename button needs the Project Manager: the dialog's own writer runs as Rename calls it after that check
+			using (Dialogs d = new Dialogs(Dialogs.Answer(DialogResult.Yes), f => { Call(f, "renameGlobalSymbols", false); f.DialogResult = DialogResult.Yes; }))
+			{
+				Click("idExit");
+				Assert.Contains("Save changes", d.Seen[0]);
+				Assert.StartsWith("RenameGlobalSymbolsForm2", d.Seen[1]);
+			}
+			Assert.True(form.IsDisposed);
+			Assert.Contains(old + "=New.Name", File.ReadAllLines(Path.Combine(Path.GetDirectoryName(master), "Sym", "_RIO Network.saiachg")));
+			Assert.Contains(Symbols(ReadBack()), s => s.MasterName == "New.Name");
+		}
+
+		[Fact]
+		public void RenumberIDsIsUndoneAndRedone()
+		{
+			Start();
+			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<NumericUpDown>(f, "numericStation").Value = 10)))
+				Click("idRenumberIDs");
+			// the manager takes the first ID
+			Assert.Equal(new[] { 10, 11, 12 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
+			Click("idUndo");
+			Assert.Equal(new[] { 0, 1, 2 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
+			Click("idRedo");
+			Assert.Equal(new[] { 10, 11, 12 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
+		}
+
+		[Fact]
+		public void RenumberMasterAddressesIsUndone()
+		{
+			Start();
+			string[] before = Symbols(Program.Network).Select(s => s.MasterAddress).ToArray();
+			using (new Dialogs(Dialogs.Press("buttonOK", f => { Dialogs.Get<RadioButton>(f, "radioButtonAbsolute").Checked = true; Dialogs.Get<NumericUpDown>(f, "numericFlag").Value = 1000; })))
+				Click("idRenumberMasterAddresses");
+			Assert.True(Program.Network.bMasterUsesAbsAddressing);
+			Assert.NotEqual(before, Symbols(Program.Network).Select(s => s.MasterAddress));
+			Click("idUndo");
+			Assert.Equal(before, Symbols(Program.Network).Select(s => s.MasterAddress));
+		}
+
+		[Fact]
+		public void TransferRateOverviewChangesTheRates()
+		{
+			Start();
+			Network.Station stn = Program.Network.Stations[0];
+			Network.Module module = stn.Modules[0];
+			int old = module.Symbols[0].TransferRate;
+			List<TransferRatesOverviewForm.ChangedRate> rates = new List<TransferRatesOverviewForm.ChangedRate> { new TransferRatesOverviewForm.ChangedRate { StationID = stn.StationID, sModuleID = module.ModuleID, BaseIndex = 0, iOldRate = old, iNewRate = 800 } };
+			using (new Dialogs(f => { ((TransferRatesOverviewForm)f).ChangedRateList = rates; f.DialogResult = DialogResult.OK; }))
+				Click("idTransferRateOverview");
+			Assert.Equal(800, module.Symbols[0].TransferRate);
+			Click("idUndo");
+			Assert.Equal(old, module.Symbols[0].TransferRate);
+		}
+
+		[Fact]
+		public void ViewCommandsHideAndShowTheWindows()
+		{
+			Start();
+			foreach (string[] v in new[] { new[] { "idNetworkWindow", "networkView1" }, new[] { "idMediaMappingWindow", "mediaMappingView2" }, new[] { "idMessagesWindow", "messageWindow1" } })
+			{
+				Control view = ProgramFixture.Field<Control>(form, v[1]);
+				Click(v[0]);
+				Assert.False(view.Visible);
+				Click(v[0]);
+				Assert.True(view.Visible);
+			}
+			Click("idToolBar");
+			Assert.Equal(0, (int)(ProgramFixture.Field<Bar>(form, "bar2").BarStyle & BarStyle.Visible));
+		}
+
+		[Fact]
+		public void ValidateNetworkFillsTheErrorsWindowAndGoesToTheStation()
+		{
+			Start();
+			using (Dialogs d = new Dialogs())
+			{
+				Click("idValidateNetwork");
+				Assert.Contains("no errors", d.Seen.Single());
+			}
+			Program.Network.Stations[1].Address = Program.Network.Stations[0].Address;
+			Click("idValidateNetwork");
+			Assert.Equal(new[] { "ER_0008", "ER_0008" }, Errors.Items.Cast<ListViewItem>().Select(i => i.Text));
+			Errors.Items[1].Selected = true;
+			Call(ProgramFixture.Field<Control>(form, "messageWindow1"), "OnItemActivate", null, EventArgs.Empty);
+			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
+			Assert.Equal("RIO_02", stations.SelectedItems.Cast<ListViewItem>().Single().SubItems[1].Text);
+		}
+
+		[Fact]
+		public void BroadcastErrorOpensNetworkProperties()
+		{
+			string hw = Path.ChangeExtension(master, ".5hw");
+			File.WriteAllText(hw, File.ReadAllText(hw).Replace("PcdType=30", "PcdType=56"));
+			Start();
+			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<RadioButton>(f, "radioButtonBroadcast").Checked = true)))
+				Click("idNetworkProperties");
+			Assert.Equal("ER_0018", Errors.Items[0].Text);
+			Errors.Items[0].Selected = true;
+			using (Dialogs d = new Dialogs())
+			{
+				Call(ProgramFixture.Field<Control>(form, "messageWindow1"), "OnItemActivate", null, EventArgs.Empty);
+				Assert.StartsWith("NetworkPropertiesForm", d.Seen.Single());
+			}
+		}
+
+		[Fact]
+		public void OptionsAreSaved()
+		{
+			Start();
+			Options options = ProgramFixture.Field<Options>(form, "Options");
+			string was = options.Get("UseDesktopDocking", "1");
+			try
+			{
+				using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<CheckBox>(f, "checkBoxDesktopDocking").Checked = was != "1")))
+					Click("idOptions");
+				Options read = new Options();
+				read.Load(Path.Combine(ElveRo.PG5.LanverexLib.GetLanverexPG5LocalDirectory(), "SRio52Options.ini"));
+				Assert.Equal(was == "1" ? "0" : "1", read.Get("UseDesktopDocking", "?"));
+			}
+			finally
+			{
+				options.Set("UseDesktopDocking", was);
+				options.Save();
+			}
+		}
+
+		[Fact]
+		public void HostProgramsTakeTheirOwnPathWhenNoneRuns()
+		{
+			Start();
+			using (Dialogs d = new Dialogs())
+			{
+				Click("idProjectManager");
+				Click("idHelpContents");
+				Click("idDefaultConfiguration");
+				Click("idImportRIO");
+				Click("idNewStation");
+				foreach (ListViewItem i in ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items)
+					i.Selected = true;
+				Click("idRenumberIPAddresses");
+				Click("idStationProperties");
+				Click("idDeviceConfigurator");
+				Click("idAbout");
+				// Project Manager and Device Configurator (not found): no message
+				Assert.Equal(7, d.Seen.Count);
+				Assert.Contains("Can't open help file", d.Seen[0]);
+				Assert.Contains("Failed to start Device Configurator", d.Seen[1]);
+				Assert.All(d.Seen.Skip(2).Take(4), s => Assert.Contains("not open in Project Manager", s));
+				Assert.StartsWith("AboutForm", d.Seen[6]);
+			}
+			Assert.True(File.Exists(Dir("Default RIO Configuration.5hw")));
 		}
 
 		[Theory]

@@ -3406,7 +3406,7 @@ namespace ElveRo.PG5.SRIO
 
          //keep the old IDs for undo, only the first time
          bool bRedo = action.UndoData != null;
-         // Each block is saved only when its first value is above 0: station IDs first, then the
+         // Each block is saved only when its first value is above 0: the manager and station IDs first, then the
          // TransferID of every base symbol. For example, FirstStationID 0 with FirstDataID 10
          // saves only the transfer IDs. UndoRenumberIDs reads Param1 and Param2 to know which
          // blocks the list holds.
@@ -3415,6 +3415,7 @@ namespace ElveRo.PG5.SRIO
             List<int> undoData = new List<int>();
             if (firstStationID > 0)
             {
+               undoData.Add(Program.Network.MasterID);
                foreach (Network.Station stn in Program.Network.Stations)
                {
                   undoData.Add(stn.StationID);
@@ -3480,6 +3481,7 @@ namespace ElveRo.PG5.SRIO
             int index = 0;
             if (firstStationID > 0)
             {
+               Program.Network.MasterID = undoData[index++];
                foreach (Network.Station stn in Program.Network.Stations)
                {
                   stn.StationID = undoData[index++];

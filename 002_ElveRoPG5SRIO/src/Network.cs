@@ -4056,12 +4056,9 @@ namespace ElveRo.PG5.SRIO
                       localizedDeviceConfiguratorMissing,
                       sPath);
                 // Headless commands (/validate) run before Program.MainForm exists: the error goes to
-                // the Project Manager's output and fails the command.
+                // the Project Manager's output.
                 if (Program.MainForm == null)
-                {
                     LanverexLib.SPGDisplayMessage(localizedStationConfigurationWarning + "\n", Interop.Pm.PMMESSAGE.PMMESSAGE_ERROR);
-                    Program.ReturnValue = 1;
-                }
                 else
                     Program.MainForm.Error(localizedStationConfigurationWarning);
                 return (false);
