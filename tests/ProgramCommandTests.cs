@@ -357,6 +357,46 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PrintCommandsOpenTheirDialogsAndPrintToAFile()
+		{
+			Start();
+			using (Dialogs d = new Dialogs())
+			{
+				Click("idPrintSetup");
+				Click("idPrintPreview");
+				Click("idPrint");
+				Assert.Equal(new[] { "PrintSetupForm", "PrintPreviewForm" }, d.Seen.Take(2).Select(s => s.Split(':')[0]));
+				Assert.Equal(3, d.Seen.Count);
+			}
+			// no printer here: the print dialog offers a file, written as PrintToFile does
+			string ps = Path.Combine(Path.GetDirectoryName(master), "print.ps");
+			Call(ProgramFixture.Field<object>(form, "printManager"), "PrintToFile", ps);
+			Assert.StartsWith("%!PS", File.ReadAllText(ps));
+		}
+
+		[Fact]
+		public void NewRioAddsTheStationWithItsModules()
+		{
+			Start();
+			// DoNewStation stops at the Project Manager check and has it make the device's files; past them it runs these steps
+			Directory.CreateDirectory(Dir("RIO_03"));
+			foreach (string f in Directory.GetFiles(Dir("RIO_02")))
+				File.Copy(f, Dir("RIO_03/RIO_03" + Path.GetExtension(f)));
+			Network.Station stn = new Network.Station(Program.Network.Stations[1], true) { StationName = "RIO_03", FilePath = Dir("RIO_03/RIO_03.lanverex5pc") };
+			stn.StationID = Program.Network.GetNewStationID();
+			Assert.True(Program.Network.AddStation(stn, true) >= 0);
+			Program.Network.UpdateIPSettingsInConfigFiles(stn, stn.Address = "192.168.12.13", "255.255.255.0", "192.168.12.1");
+			ProgramFixture.Field<MainForm.UpdateEventHandler>(form, "m_OnUpdateEventHandler")(form, new UpdateEventArgs(UpdateEventArgs.EventType.AddStation, stn.StationID));
+			Call(form, "StationModified", stn);
+			Assert.Equal("192.168.12.13", stn.Address);
+			Assert.Equal(2, stn.Modules.Count);
+			Assert.Equal(3, ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items.Count);
+			Assert.Equal(4, Tree.Nodes[0].ChildNodes.Count);
+			Assert.Equal(3, ReadBack().Stations.Count);
+			Assert.Empty(Errors.Items);
+		}
+
+		[Fact]
 		public void HostProgramsTakeTheirOwnPathWhenNoneRuns()
 		{
 			Start();

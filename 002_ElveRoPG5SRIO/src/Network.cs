@@ -4913,7 +4913,7 @@ namespace ElveRo.PG5.SRIO
                     "IPModule", "IPSubnetmask", sSubnetMask, s);
             if (sDefaultRouter != null)
                 Utils.WritePrivateProfileString(
-                    "IPModule", "IPAddress", sDefaultRouter, s);
+                    "IPModule", "IPDefaultRouter", sDefaultRouter, s);
             // Null arguments make the profile API flush its cache, so the values are on disk
             // before the XML step.
             Utils.WritePrivateProfileString(null, null, null, s); // flush
