@@ -301,7 +301,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ValidateNetworkFillsTheErrorsWindowAndGoesToTheStation()
+		public void ValidateNetworkFillsTheErrorsWindowAndGoesToTheStationOrSymbol()
 		{
 			Start();
 			using (Dialogs d = new Dialogs())
@@ -316,6 +316,47 @@ namespace Tests
 			Call(ProgramFixture.Field<Control>(form, "messageWindow1"), "OnItemActivate", null, EventArgs.Empty);
 			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
 			Assert.Equal("RIO_02", stations.SelectedItems.Cast<ListViewItem>().Single().SubItems[1].Text);
+			Program.Network.Stations[1].Address = "192.168.12.12";
+			Network.Symbol sym = Symbols(Program.Network).Last(s => !s.IsBaseSymbol && s.MasterName.Length > 0);
+			string row = sym.MasterName; // the view still shows the name the symbol had
+			sym.MasterName = "9Bad";
+			Click("idValidateNetwork");
+			Errors.Items[0].Selected = true;
+			Call(ProgramFixture.Field<Control>(form, "messageWindow1"), "OnItemActivate", null, EventArgs.Empty);
+			Assert.Equal(row, Selected);
+		}
+
+		[Theory]
+		[InlineData("name", "ER_0017")]
+		[InlineData("ip", "ER_0007")]
+		[InlineData("master ip", "ER_0016")]
+		[InlineData("id", "ER_0009")]
+		[InlineData("symbol", "ER_0004")]
+		[InlineData("same symbol", "ER_0005")]
+		[InlineData("base address", "ER_0014")]
+		[InlineData("overlap", "ER_0002")]
+		public void ValidationFindsEachFault(string fault, string id)
+		{
+			Start();
+			Network nt = Program.Network;
+			Network.Symbol[] syms = Symbols(nt).Where(s => !s.IsBaseSymbol && s.MasterName.Length > 0).ToArray();
+			switch (fault)
+			{
+				case "name": nt.Stations[0].StationName = "_RIO"; break;
+				case "ip": nt.Stations[0].Address = "192.168.300.1"; break;
+				case "master ip": nt.Stations[0].Address = "192.168.12.10"; break;
+				case "id": nt.Stations[1].StationID = nt.Stations[0].StationID; break;
+				case "symbol": syms[0].MasterName = "9Bad"; break;
+				case "same symbol": syms[1].MasterName = syms[0].MasterName; break;
+				case "base address": Symbols(nt).First(s => s.IsBaseSymbol).MasterAddress = "x+"; break;
+				case "overlap":
+					Network.Symbol[] b = Symbols(nt).Where(s => s.IsBaseSymbol).GroupBy(s => s.Type).First(g => g.Count() > 1).ToArray();
+					b[0].MasterAddress = b[1].MasterAddress = "20000";
+					break;
+			}
+			ElveRo.PG5.Messages.MessageList ml = new ElveRo.PG5.Messages.MessageList();
+			Assert.False(nt.ValidateNetwork(ml));
+			Assert.Equal(id, ml.Messages.Cast<ElveRo.PG5.Messages.MessageData>().Select(m => m.MessageIDString).Distinct().Single());
 		}
 
 		[Fact]
