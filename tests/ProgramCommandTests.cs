@@ -252,6 +252,7 @@ namespace Tests
 			Assert.Equal(new[] { 10, 11, 12 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
 			Click("idUndo");
 			Assert.Equal(new[] { 0, 1, 2 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
+			Assert.False(Program.Network.IsModified);
 			Click("idRedo");
 			Assert.Equal(new[] { 10, 11, 12 }, new[] { Program.Network.MasterID }.Concat(Program.Network.Stations.Select(s => s.StationID)));
 		}
@@ -357,6 +358,55 @@ namespace Tests
 			ElveRo.PG5.Messages.MessageList ml = new ElveRo.PG5.Messages.MessageList();
 			Assert.False(nt.ValidateNetwork(ml));
 			Assert.Equal(id, ml.Messages.Cast<ElveRo.PG5.Messages.MessageData>().Select(m => m.MessageIDString).Distinct().Single());
+		}
+
+		[Fact]
+		public void NetworkFileReadsBackTheSame()
+		{
+			Start();
+			string a = Path.Combine(Path.GetDirectoryName(master), "a.saiario"), b = Path.ChangeExtension(a, ".b");
+			Assert.True(Program.Network.Write(a));
+			Network nt = new Network();
+			Assert.True(nt.Read(a, false));
+			Assert.True(nt.Write(b));
+			Assert.Equal(File.ReadAllLines(a).Where(l => !l.StartsWith("OSVersion")), File.ReadAllLines(b).Where(l => !l.StartsWith("OSVersion")));
+			Func<Network, IEnumerable<string>> all = n => n.Stations.Select(s => s.StationName + s.Address + s.StationID + s.Description).Concat(Symbols(n).Select(s => s.MasterName + s.MasterAddress + s.SlaveName + s.SlaveAddress + s.TransferRate + s.Type));
+			Assert.Equal(all(Program.Network), all(nt));
+		}
+
+		[Fact]
+		public void RenumberingGivesAddressesInTurnOrBaseOffsets()
+		{
+			Start();
+			Network nt = Program.Network;
+			Assert.True(nt.RenumberMasterSymbols(true, 100, 2000));
+			// the sample's RIOs have digital I/O only: flags
+			int[] adds = Symbols(nt).Where(s => !s.IsBaseSymbol).Select(s => int.Parse(s.MasterAddress)).ToArray();
+			Assert.Equal(Enumerable.Range(adds[0], adds.Length), adds);
+			Assert.InRange(adds[0], 2000, 2100);
+			Assert.True(nt.RenumberMasterSymbols(false, 0, 0));
+			Network.Symbol[] syms = Symbols(nt).ToArray();
+			Assert.Equal("", syms[0].MasterAddress);
+			Assert.Equal(syms[0].MasterName + " + 1", syms[2].MasterAddress);
+		}
+
+		[Fact]
+		public void UndoKeepsTheLast32ActionsAndANewActionClearsRedo()
+		{
+			UndoRedoManager m = new UndoRedoManager();
+			List<int> undone = new List<int>();
+			for (int i = 0; i < 33; i++)
+				m.AddAction(i, "a" + i, a => { undone.Add((int)a); return true; }, a => true);
+			Assert.Equal(32, m.UndoStackCount);
+			while (m.Undo())
+				;
+			Assert.Equal(Enumerable.Range(1, 32).Reverse(), undone);
+			Assert.True(m.Redo());
+			Assert.Equal("a1", m.GetUndoDescription());
+			m.AddAction(99, "b", a => false, a => true);
+			Assert.False(m.CanRedo());
+			Assert.False(m.Undo());
+			Assert.Equal("b", m.GetUndoDescription());
 		}
 
 		[Fact]
