@@ -101,6 +101,7 @@ namespace Tests
 			if (form != null && !form.IsDisposed)
 				using (new Dialogs(Dialogs.Answer(DialogResult.No), Dialogs.Answer(DialogResult.Yes)))
 					form.Close();
+			Directory.Delete(Path.GetFullPath(Path.Combine(master, "../../..")), true);
 		}
 
 		[Fact]

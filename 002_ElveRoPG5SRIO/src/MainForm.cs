@@ -3959,7 +3959,6 @@ namespace ElveRo.PG5.SRIO
             if (bRenamed)
             {
                Program.Network.IsModified = true;
-               Program.Network.ForceRebuild(Program.Network.MasterPath);
                if (m_OnUpdateEventHandler != null)
                {
                   m_OnUpdateEventHandler(this, new UpdateEventArgs(UpdateEventArgs.EventType.ModifyStation, stn.StationID));
