@@ -481,11 +481,28 @@ namespace Tests
 			ProgramFixture.Field<MainForm.UpdateEventHandler>(form, "m_OnUpdateEventHandler")(form, new UpdateEventArgs(UpdateEventArgs.EventType.AddStation, stn.StationID));
 			Call(form, "StationModified", stn);
 			Assert.Equal("192.168.12.13", stn.Address);
+			Assert.Contains("<Item name=\"ipaddress\">192.168.12.13<", File.ReadAllText(Dir("RIO_03/RIO_03.saiadev")));
 			Assert.Equal(2, stn.Modules.Count);
 			Assert.Equal(3, ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items.Count);
 			Assert.Equal(4, Tree.Nodes[0].ChildNodes.Count);
 			Assert.Equal(3, ReadBack().Stations.Count);
 			Assert.Empty(Errors.Items);
+		}
+
+		[Fact]
+		public void ImportRioTakesOnlySmartRios()
+		{
+			Start();
+			// what Import RIO runs with the chosen file once the Project Manager is found
+			using (Dialogs d = new Dialogs())
+			{
+				Assert.False((bool)Call(form, "ImportRIO", master));
+				File.Delete(Dir("RIO_02/RIO_02.5hw"));
+				Assert.False((bool)Call(form, "ImportRIO", Dir("RIO_02/RIO_02.lanverex5pc")));
+				Assert.Contains("not an Ethernet Smart RIO", d.Seen[0]);
+				Assert.Contains("Unknown device type or missing .5hw file", d.Seen[1]);
+			}
+			Assert.Equal(2, Program.Network.Stations.Count);
 		}
 
 		[Fact]
