@@ -1741,7 +1741,7 @@ namespace ElveRo.PG5.SRIO
           }
             
           // An open Project Manager window is restored and brought forward. Only when none exists
-          // is a new one started with the master path.
+          // is a new one started with the project path.
           Utils.OpenProjectManager(Program.sProjectPath);            
       }
       #endregion Command processing
