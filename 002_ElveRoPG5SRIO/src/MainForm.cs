@@ -1741,8 +1741,8 @@ namespace ElveRo.PG5.SRIO
           }
             
           // An open Project Manager window is restored and brought forward. Only when none exists
-          // is a new one started with the master path.
-          Utils.OpenProjectManager(Program.sMasterPath);            
+          // is a new one started with the project path.
+          Utils.OpenProjectManager(Program.sProjectPath);            
       }
       #endregion Command processing
 
@@ -3406,7 +3406,7 @@ namespace ElveRo.PG5.SRIO
 
          //keep the old IDs for undo, only the first time
          bool bRedo = action.UndoData != null;
-         // Each block is saved only when its first value is above 0: station IDs first, then the
+         // Each block is saved only when its first value is above 0: the manager and station IDs first, then the
          // TransferID of every base symbol. For example, FirstStationID 0 with FirstDataID 10
          // saves only the transfer IDs. UndoRenumberIDs reads Param1 and Param2 to know which
          // blocks the list holds.
@@ -3415,6 +3415,7 @@ namespace ElveRo.PG5.SRIO
             List<int> undoData = new List<int>();
             if (firstStationID > 0)
             {
+               undoData.Add(Program.Network.MasterID);
                foreach (Network.Station stn in Program.Network.Stations)
                {
                   undoData.Add(stn.StationID);
@@ -3480,6 +3481,7 @@ namespace ElveRo.PG5.SRIO
             int index = 0;
             if (firstStationID > 0)
             {
+               Program.Network.MasterID = undoData[index++];
                foreach (Network.Station stn in Program.Network.Stations)
                {
                   stn.StationID = undoData[index++];
@@ -3907,8 +3909,62 @@ namespace ElveRo.PG5.SRIO
             return;
          }
 
-         IniFile iniFile = new IniFile();
-         iniFile.Read(sChgPath);
+         // Started headless (/renamesymbols=): the network is read here and written back renamed.
+         bool bHeadless = !Program.Network.bFileRead;
+         if (bHeadless && !Program.Network.Read(Path.Combine(Path.GetDirectoryName(sCpuPath), Network.RioFileName), true))
+         {
+            return;
+         }
+
+         // The change file holds "old=new" lines under its [<network file>] line.
+         foreach (string sLine in File.ReadAllLines(sChgPath, Encoding.Default))
+         {
+            int p = sLine.IndexOf('=');
+            if (p > 0 && sLine[0] != '[')
+            {
+               RenameSymbol(sLine.Substring(0, p), sLine.Substring(p + 1));
+            }
+         }
+
+         if (bHeadless && Program.Network.IsModified)
+         {
+            Program.Network.Write(null);
+         }
+      }
+
+      /// <summary>
+      /// A symbol renamed elsewhere (the Lanverex52.RenameSymbols message or a change file): the
+      /// manager symbols of that name take the new name.
+      /// </summary>
+      public void RenameSymbol(string sOldName, string sNewName)
+      {
+         foreach (Network.Station stn in Program.Network.Stations)
+         {
+            bool bRenamed = false;
+            foreach (List<Network.Module> modules in new[] { stn.Modules, stn.DataTransfers })
+            {
+               foreach (Network.Module module in modules ?? new List<Network.Module>())
+               {
+                  foreach (Network.Symbol sym in module.Symbols)
+                  {
+                     if (string.Compare(sym.MasterName, sOldName, StringComparison.OrdinalIgnoreCase) == 0)
+                     {
+                        sym.MasterName = sNewName;
+                        bRenamed = true;
+                     }
+                  }
+               }
+            }
+
+            if (bRenamed)
+            {
+               Program.Network.IsModified = true;
+               if (m_OnUpdateEventHandler != null)
+               {
+                  m_OnUpdateEventHandler(this, new UpdateEventArgs(UpdateEventArgs.EventType.ModifyStation, stn.StationID));
+               }
+            }
+         }
       }
       #endregion Copy and validate
 

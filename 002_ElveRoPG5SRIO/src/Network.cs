@@ -4055,7 +4055,12 @@ namespace ElveRo.PG5.SRIO
                       "{0}:\n{1}",
                       localizedDeviceConfiguratorMissing,
                       sPath);
-                Program.MainForm.Error(localizedStationConfigurationWarning);
+                // Headless commands (/validate) run before Program.MainForm exists: the error goes to
+                // the Project Manager's output.
+                if (Program.MainForm == null)
+                    LanverexLib.SPGDisplayMessage(localizedStationConfigurationWarning + "\n", Interop.Pm.PMMESSAGE.PMMESSAGE_ERROR);
+                else
+                    Program.MainForm.Error(localizedStationConfigurationWarning);
                 return (false);
             }
 
@@ -4908,7 +4913,7 @@ namespace ElveRo.PG5.SRIO
                     "IPModule", "IPSubnetmask", sSubnetMask, s);
             if (sDefaultRouter != null)
                 Utils.WritePrivateProfileString(
-                    "IPModule", "IPAddress", sDefaultRouter, s);
+                    "IPModule", "IPDefaultRouter", sDefaultRouter, s);
             // Null arguments make the profile API flush its cache, so the values are on disk
             // before the XML step.
             Utils.WritePrivateProfileString(null, null, null, s); // flush
