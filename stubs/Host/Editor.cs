@@ -13,16 +13,19 @@ public struct CSymMan
 [StructLayout(LayoutKind.Sequential, Size = 24)]
 public unsafe struct CSymbolDB
 {
-	// The native CSymbolDB keeps no state of its own for these; the host learns of changes through the views.
+	// The native CSymbolDB hands the data base's errors and status texts to the editor (the host sets these).
+	internal static System.Action<string, string> ErrorReceived;
+	internal static System.Action<string> ErrorDeleted, StatusReceived;
+
 	public class delegate_proxy_type
 	{
 		public CSymbolDB* m_p;
 		public delegate_proxy_type(CSymbolDB* p) { m_p = p; }
 		public void OnSymbolChanged(int id, string text) { }
 		public void OnShowReference(int id, string text) { }
-		public void OnErrorReceived(string key, string message) { }
-		public void OnStatusMsgReceived(string message, bool error) { }
-		public void OnErrorDeleted(string key) { }
+		public void OnErrorReceived(string key, string message) { ErrorReceived?.Invoke(key, message); }
+		public void OnStatusMsgReceived(string message, bool error) { StatusReceived?.Invoke(message); }
+		public void OnErrorDeleted(string key) { ErrorDeleted?.Invoke(key); }
 		public void OnDataBaseChanged(bool modified) { }
 	}
 }

@@ -1,9 +1,11 @@
-// Stand-in for the CRT, Win32, MFC, Codejock and editor-native functions the glue's global Module1 calls; native blocks come from memory mapped below 4 GB, since the glue keeps pointers in 32-bit slots.
+// Stand-in for the CRT, Win32, MFC, Codejock and editor-native functions the glue's global Module1 calls; native blocks come from memory mapped below 4 GB, since the glue keeps pointers and GC handles in 32-bit slots.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.VisualC.MFC;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("EditorHost")]
 
 internal partial class Module1
 {
@@ -258,7 +260,9 @@ internal partial class Module1
 	internal static unsafe void CDocument_SetModifiedFlag(CDocument* d, int flag) { d->m_bModified = flag; }
 	internal static unsafe void CDocument_OnChangedViewList(CDocument* d) { }
 	internal static unsafe void AisMessageBoxoutput(CMainFrame* f, char* msg, uint type, uint help) { MessageBox.Show(new string(msg)); }
-	internal static void NotifyManager(int manager, int data, int data1) { }
+	// A message or find view tells its manager of the activated line (the host sets this).
+	internal static Action<int, int> ManagerNotified;
+	internal static void NotifyManager(int manager, int data, int data1) { ManagerNotified?.Invoke(data, data1); }
 
 	// The editor's native symbol manager: a CSymMan owns its CSymbolDB; the view shows its data set.
 	internal static unsafe CSymbolDB* CSymbolDB_Construct(CSymbolDB* p, CObject* owner)
