@@ -91,6 +91,22 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void UnusedSymbolsOfTheGroupJoinTheListOnce()
+		{
+			CSymMan* s = SymMan("Pump.A");
+			int* list = (int*)Module1.OperatorNew(24);
+			fixed (char* cond = "FullName = 'Pump.B'", set = "FullName='Pump.B', Type='R'", used = "FullName = 'Pump.A'", none = "")
+			{
+				Module1.CSymMan_Update(s, cond, set);
+				int a = Module1.CSymMan_UpdateReference(s, used, none);
+				Module1.CSymMan_GetUnusedSymbols(s, a, (CIntList*)list);
+				Module1.CSymMan_GetUnusedSymbols(s, a, (CIntList*)list);
+			}
+			Assert.Equal(1, list[3]);
+			Assert.Equal(2, ((int*)list[1])[2]);
+		}
+
 		static int Check(int* reg, string text)
 		{
 			fixed (char* t = text)
