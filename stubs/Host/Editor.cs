@@ -13,9 +13,9 @@ public struct CSymMan
 [StructLayout(LayoutKind.Sequential, Size = 24)]
 public unsafe struct CSymbolDB
 {
-	// The native CSymbolDB hands the data base's errors and status texts to the editor (the host sets these).
+	// The native CSymbolDB hands the data base's errors to the editor (the host sets these).
 	internal static System.Action<string, string> ErrorReceived;
-	internal static System.Action<string> ErrorDeleted, StatusReceived;
+	internal static System.Action<string> ErrorDeleted;
 
 	public class delegate_proxy_type
 	{
@@ -24,7 +24,7 @@ public unsafe struct CSymbolDB
 		public void OnSymbolChanged(int id, string text) { }
 		public void OnShowReference(int id, string text) { }
 		public void OnErrorReceived(string key, string message) { ErrorReceived?.Invoke(key, message); }
-		public void OnStatusMsgReceived(string message, bool error) { StatusReceived?.Invoke(message); }
+		public void OnStatusMsgReceived(string message, bool error) { }
 		public void OnErrorDeleted(string key) { ErrorDeleted?.Invoke(key); }
 		public void OnDataBaseChanged(bool modified) { }
 	}
