@@ -43,7 +43,7 @@ public partial class TreeListView
 		return c.ValidateMethod == null ? null : c.ValidateMethod(ref data, c.OwnerNode.Tag, c.Index, false);
 	}
 
-	void BeginEdit(Node.Cell c, string text)
+	internal void BeginEdit(Node.Cell c, string text)
 	{
 		if (!EndEditing(true)) return;
 		FocusCell(c);

@@ -167,7 +167,9 @@ public partial class TreeListView : ListView
 	public void EnsureNodeVisible(Node node)
 	{
 		Reveal(node);
-		if (node.Item != null) node.Item.EnsureVisible();
+		// Mono's ListView throws here while its scroll bars are not laid out yet (e.g. during the form's Load).
+		try { if (node.Item != null) node.Item.EnsureVisible(); }
+		catch (System.ArgumentOutOfRangeException) { }
 	}
 
 	public void EnsureCellVisible(Node.Cell cell)

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using ElveRo.PG5.SRIO;
+using Xunit;
+using Action = System.Action;
+using Node = TreeListView.Node;
+
+namespace Tests
+{
+	// The program started on the sample project, with its two views and a closer for the modal dialogs a job opens.
+	public class ViewFixture : IDisposable
+	{
+		public MainForm Form;
+		public MediaMappingView2 Mmv;
+		public TreeListView Tree;
+		public ListView Stations;
+		public List<string> Shown = new List<string>();
+		public Func<Form, bool> OnModal;
+		public string Status;
+		Timer closer = new Timer { Interval = 50 };
+
+		public ViewFixture(params string[] args)
+		{
+			string master = ProgramFixture.CopySample();
+			List<string> a = new List<string>(args) { "/device=" + master };
+			Form = ProgramFixture.Start(a.ToArray());
+			Mmv = Form.MediaMappingView;
+			Tree = ProgramFixture.Field<TreeListView>(Mmv, "treeListView1");
+			Stations = ProgramFixture.Field<ListView>(Form.NetworkView, "listView1");
+			Tree.StatusBarMessageMethod = delegate(string s, bool e) { Status = s; };
+			closer.Tick += delegate
+			{
+				foreach (Form f in OpenForms())
+				{
+					if (!f.Modal) continue;
+					Shown.Add(f.GetType().Name + ": " + f.Text);
+					if (OnModal == null || !OnModal(f)) f.DialogResult = DialogResult.Cancel;
+				}
+			};
+			closer.Start();
+		}
+
+		public static List<Form> OpenForms()
+		{
+			List<Form> l = new List<Form>();
+			foreach (Form f in Application.OpenForms) l.Add(f);
+			return l;
+		}
+
+		public Node Root { get { return Tree.Nodes[0]; } }
+		// Station s (1-based as shown), slot m, row r (0 = base address row).
+		public Node Row(int s, int m, int r) { return Root.ChildNodes[s].ChildNodes[m].ChildNodes[r]; }
+
+		public void Select(params Node[] nodes)
+		{
+			Tree.ClearSelectedNodes();
+			foreach (Node n in nodes) { Tree.EnsureNodeVisible(n); n.Selected = true; }
+			nodes[0].Item.Focused = true;
+		}
+
+		public void Focus(Node n, int col)
+		{
+			Select(n);
+			ProgramFixture.Field<int>(Tree, "selCol");
+			typeof(TreeListView).GetField("selCol", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Tree, col);
+		}
+
+		// Types text into a cell's editor and ends the edit as Enter does; returns the validator's error, null when taken.
+		public string Edit(Node n, int col, string text)
+		{
+			Status = null;
+			Tree.BeginEdit(n.Cells[col], null);
+			Tree.GetEditControl().Text = text;
+			if (Tree.EndEditing(true)) return null;
+			Tree.EndEditing(false);
+			return Status;
+		}
+
+		public object Call(object o, string m, params object[] args)
+		{
+			object r = o.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+			Application.DoEvents();
+			return r;
+		}
+
+		public void Menu(string handler) { Call(Mmv, handler, Mmv, EventArgs.Empty); }
+		public void Undo() { Call(Form, "OnUndo", Form, EventArgs.Empty); }
+		public void Redo() { Call(Form, "OnRedo", Form, EventArgs.Empty); }
+		public Network.Symbol Sym(int s, int m, int r)
+		{
+			MediaMappingView2.TagData t = (MediaMappingView2.TagData)Row(s, m, r).Tag;
+			return Program.Network.FindSymbol(t.StationID, t.sModuleID, t.BaseIndex, t.SymbolOffset);
+		}
+
+		public void Dispose()
+		{
+			closer.Stop();
+			OnModal = f => { f.DialogResult = DialogResult.No; return true; };
+			closer.Start();
+			Form.Close();
+			closer.Stop();
+		}
+	}
+
+	public class ViewTests
+	{
+		[Fact]
+		public void MasterSymbolEditIsUndoneAndRedone()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				Assert.Null(v.Edit(v.Row(1, 0, 1), 1, "Door_1"));
+				Assert.Equal("Door_1", v.Sym(1, 0, 1).MasterName);
+				v.Undo();
+				Assert.Equal("RIO.RIO_01.Input00", v.Sym(1, 0, 1).MasterName);
+				Assert.Equal("RIO.RIO_01.Input00", v.Row(1, 0, 1).Cells[1].Text);
+				v.Redo();
+				Assert.Equal("Door_1", v.Row(1, 0, 1).Cells[1].Text);
+			}
+		}
+
+		[Theory]
+		[InlineData(0, 0, 0, 3, "F 100")]          // diagnostic-flag base address
+		[InlineData(1, 0, 0, 3, "F 200")]          // master base address
+		[InlineData(1, 0, 1, 4, "Front door")]     // master comment
+		[InlineData(1, 0, 0, 5, "400ms")]          // transfer rate
+		public void CellEditsAreUndone(int s, int m, int r, int col, string text)
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				string old = v.Row(s, m, r).Cells[col].Text;
+				Assert.Null(v.Edit(v.Row(s, m, r), col, text));
+				Assert.Equal(text, v.Row(s, m, r).Cells[col].Text);
+				v.Undo();
+				Assert.Equal(old, v.Row(s, m, r).Cells[col].Text);
+				v.Redo();
+				Assert.Equal(text, v.Row(s, m, r).Cells[col].Text);
+			}
+		}
+
+		[Fact]
+		public void ValidatorsRefuseBadKeysNamesAndAddresses()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				object key = '#';
+				Assert.NotNull(v.Row(1, 0, 1).Cells[1].ValidateMethod(ref key, v.Row(1, 0, 1).Tag, 1, false));
+				Assert.NotNull(v.Row(1, 0, 0).Cells[3].ValidateMethod(ref key, v.Row(1, 0, 0).Tag, 3, false));
+				Assert.NotNull(v.Edit(v.Row(1, 0, 1), 1, "1abc"));
+				Assert.NotNull(v.Edit(v.Row(1, 0, 0), 3, "F 1 +"));
+			}
+		}
+
+		[Fact]
+		public void SymbolsCopyAndPasteOntoAnotherSlot()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Select(v.Row(1, 0, 1), v.Row(1, 0, 2));
+				v.Mmv.DoCommand("idCopy");
+				Assert.Contains("RIO.RIO_01.Input00", Clipboard.GetText());
+				v.Focus(v.Row(2, 0, 1), 1);
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal("RIO.RIO_01.Input00", v.Sym(2, 0, 1).MasterName);
+				v.Undo();
+				Assert.Equal("RIO.RIO_02.Input00", v.Sym(2, 0, 1).MasterName);
+			}
+		}
+
+		[Fact]
+		public void SymbolsCutAndDeleteAreUndone()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Select(v.Row(1, 0, 1));
+				v.Mmv.DoCommand("idCut");
+				Assert.Equal("", v.Sym(1, 0, 1).MasterName);
+				v.Undo();
+				Assert.Equal("RIO.RIO_01.Input00", v.Sym(1, 0, 1).MasterName);
+				v.Select(v.Row(1, 0, 2));
+				v.Mmv.DoCommand("idDelete");
+				Assert.Equal("", v.Sym(1, 0, 2).MasterName);
+			}
+		}
+
+		[Fact]
+		public void FindAndReplaceAllIsUndone()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Mmv.DoCommand("idFind");
+				FindForm2 find = ProgramFixture.Field<FindForm2>(v.Mmv, "findForm");
+				ProgramFixture.Field<TextBox>(find, "textBox1").Text = "Output03";
+				ProgramFixture.Field<Button>(find, "buttonFindNext").PerformClick();
+				Assert.Equal("RIO.RIO_01.Output03", v.Tree.FocusedCell.Text);
+				v.Mmv.DoCommand("idFindAndReplace");
+				FindReplaceForm rep = ProgramFixture.Field<FindReplaceForm>(v.Mmv, "findReplaceForm");
+				ProgramFixture.Field<TextBox>(rep, "textBox1").Text = "RIO_02.Input";
+				ProgramFixture.Field<TextBox>(rep, "textBox2").Text = "RIO_02.In";
+				ProgramFixture.Field<Button>(rep, "buttonReplaceAll").PerformClick();
+				Assert.Equal("RIO.RIO_02.In05", v.Sym(2, 0, 6).MasterName);
+				v.Undo();
+				Assert.Equal("RIO.RIO_02.Input05", v.Sym(2, 0, 6).MasterName);
+			}
+		}
+
+		[Fact]
+		public void TransferDisabledIsUndone()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				Node slot = v.Root.ChildNodes[1].ChildNodes[1];
+				v.Select(slot);
+				v.Menu("OnTransferDisabled");
+				MediaMappingView2.TagData t = (MediaMappingView2.TagData)slot.Tag;
+				Assert.True(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
+				v.Undo();
+				Assert.False(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
+			}
+		}
+
+		[Fact]
+		public void StartSelectsTheSymbolNamedBySym()
+		{
+			using (ViewFixture v = new ViewFixture("/sym=RIO.RIO_02.Output05"))
+				Assert.Equal("RIO.RIO_02.Output05", v.Tree.FocusedNode.Cells[1].Text);
+		}
+
+		[Fact]
+		public void NetworkViewCopiesStationsAndGoesToTheirMapping()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Form.NetworkView.DoCommand("idSelectAll");
+				v.Form.NetworkView.DoCommand("idCopy");
+				List<string> files = (List<string>)Clipboard.GetData("Lanverex:RIOStationClipboardFormat");
+				Assert.Equal(3, files.Count);
+				Assert.EndsWith("RIO_02.lanverex5pc", files[2]);
+				v.Stations.Items[1].Focused = true;
+				v.Call(v.Form.NetworkView, "OnMediaMapping", v.Form.NetworkView, EventArgs.Empty);
+				Assert.True(v.Root.ChildNodes[2].Selected);
+			}
+		}
+	}
+}
