@@ -22,9 +22,15 @@ namespace Tests
 		public string Status;
 		Timer closer = new Timer { Interval = 50 };
 
-		public ViewFixture(params string[] args)
+		public ViewFixture(params string[] args) : this(false, args) { }
+
+		// With rio1Program RIO_01 has a program, so data transfer arrays and RIO symbols can be set up for it.
+		public ViewFixture(bool rio1Program, params string[] args)
 		{
 			string master = ProgramFixture.CopySample();
+			string net = Path.Combine(Path.GetDirectoryName(master), "RIO Network.saiario");
+			if (rio1Program)
+				File.WriteAllText(net, new System.Text.RegularExpressions.Regex("Program=0").Replace(File.ReadAllText(net), "Program=1", 1));
 			List<string> a = new List<string>(args) { "/device=" + master };
 			Form = ProgramFixture.Start(a.ToArray());
 			Mmv = Form.MediaMappingView;
@@ -219,6 +225,47 @@ namespace Tests
 				Assert.True(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
 				v.Undo();
 				Assert.False(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
+			}
+		}
+
+		static bool Ok(Form f, string name, string text)
+		{
+			if (!(f is DataTransferForm)) return false;
+			if (text != null) ProgramFixture.Field<TextBox>(f, name).Text = text;
+			ProgramFixture.Field<Button>(f, "buttonOK").PerformClick();
+			return true;
+		}
+
+		[Fact]
+		public void DataTransferArraysAreMadeEditedCopiedAndDeleted()
+		{
+			using (ViewFixture v = new ViewFixture(true))
+			{
+				Func<Node> stn = () => v.Root.ChildNodes[1];
+				v.Select(stn());
+				v.OnModal = f => Ok(f, "textBoxName", null);
+				v.Menu("OnNewDataTransferArray");
+				Assert.Equal(3, stn().ChildNodes.Count);
+				Assert.Contains("DataTransfer01", stn().ChildNodes[2].Cells[1].Text);
+				Assert.Null(v.Edit(v.Row(1, 2, 1), 7, "RIO_Pump"));
+				Assert.Equal("RIO_Pump", v.Sym(1, 2, 1).SlaveName);
+				v.Select(stn().ChildNodes[2]);
+				v.OnModal = f => Ok(f, "textBoxName", "Pumps");
+				v.Menu("OnEditDataTransferArray");
+				Assert.Contains("Pumps", stn().ChildNodes[2].Cells[1].Text);
+				v.Select(stn().ChildNodes[2]);
+				Assert.NotNull(v.Tree.FocusedNode);
+				Assert.NotNull(v.Tree.FocusedCell);
+				v.Mmv.DoCommand("idCopy");
+				v.Select(stn());
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal(4, stn().ChildNodes.Count);
+				v.Select(stn().ChildNodes[3]);
+				v.OnModal = f => { f.DialogResult = DialogResult.OK; return true; };
+				v.Mmv.DoCommand("idDelete");
+				Assert.Equal(3, stn().ChildNodes.Count);
+				v.Undo();
+				Assert.Equal(4, stn().ChildNodes.Count);
 			}
 		}
 

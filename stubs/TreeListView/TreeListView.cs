@@ -75,7 +75,8 @@ public partial class TreeListView : ListView
 
 	public Node.Cell FocusedCell
 	{
-		get { Node n = FocusedNode; return n != null && selCol < n.Cells.Count ? n.Cells[selCol] : null; }
+		// A row with fewer cells (station, module) spans the rest of the row with its last cell.
+		get { Node n = FocusedNode; return n != null && n.Cells.Count > 0 ? n.Cells[System.Math.Min(selCol, n.Cells.Count - 1)] : null; }
 	}
 
 	public void SetColumnProperties(int column, bool bFixed, int minWidth, int maxWidth)
