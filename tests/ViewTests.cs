@@ -269,6 +269,64 @@ namespace Tests
 			}
 		}
 
+		static bool Click(Form f, Type type, Action set)
+		{
+			if (f.GetType() != type) return false;
+			set();
+			ProgramFixture.Field<Button>(f, "buttonOK").PerformClick();
+			return true;
+		}
+
+		[Fact]
+		public void TagNamesTransferRateAndColumnsAreSetFromTheirDialogs()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Focus(v.Row(1, 0, 1), 1);
+				v.OnModal = f => Click(f, typeof(TagNamesForm), () => ProgramFixture.Field<TextBox>(f, "textBox1").Text = "Alarm");
+				v.Mmv.DoCommand("idSymbolTagNames");
+				Assert.Equal("S_RIO,Alarm", v.Sym(1, 0, 1).MasterTagNames);
+				v.Undo();
+				Assert.Equal("S_RIO", v.Sym(1, 0, 1).MasterTagNames);
+				v.Select(v.Root.ChildNodes[1]);
+				v.OnModal = f => Click(f, typeof(TransferRateForm), () => ProgramFixture.Field<ComboBox>(f, "comboBoxRate").SelectedIndex = 3);
+				v.Menu("OnTransferRate");
+				Assert.Equal("400ms", v.Row(1, 1, 0).Cells[5].Text);
+				v.Undo();
+				Assert.Equal("100ms", v.Row(1, 1, 0).Cells[5].Text);
+				v.OnModal = f => Click(f, typeof(ColumnsForm), () => ProgramFixture.Field<CheckedListBox>(f, "checkedListBox1").SetItemChecked(3, false));
+				v.Menu("OnColumns");
+				Assert.Equal(0, v.Tree.Columns[4].Width);
+			}
+		}
+
+		[Fact]
+		public void RioSymbolsAreRenamedAndRenumbered()
+		{
+			using (ViewFixture v = new ViewFixture(true))
+			{
+				v.Select(v.Root.ChildNodes[1]);
+				v.OnModal = f => Ok(f, "textBoxName", null);
+				v.Menu("OnNewDataTransferArray");
+				v.Row(1, 2, 0).Expanded = true;
+				v.Select(v.Row(1, 2, 1), v.Row(1, 2, 2));
+				v.Focus(v.Row(1, 2, 1), 7);
+				v.Select(v.Row(1, 2, 1), v.Row(1, 2, 2));
+				v.OnModal = f => Click(f, typeof(RenameSymbolsForm), () => ProgramFixture.Field<TextBox>(f, "textBoxTemplate").Text = "Pump##");
+				string old = v.Sym(1, 2, 2).SlaveName;
+				v.Mmv.DoCommand("idRenameSlaveSymbols");
+				Assert.Equal("Pump101", v.Sym(1, 2, 2).SlaveName);
+				v.Undo();
+				Assert.Equal(old, v.Sym(1, 2, 2).SlaveName);
+				v.Select(v.Root.ChildNodes[1]);
+				v.OnModal = f => Click(f, typeof(RenumAddsForm2), () => { ProgramFixture.Field<RadioButton>(f, "radioButtonAbsolute").Checked = true; ProgramFixture.Field<NumericUpDown>(f, "numericRegister").Value = 500; });
+				v.Mmv.DoCommand("idRenumberSlaveAddresses");
+				Assert.Equal("500", v.Row(1, 2, 0).Cells[9].Text);
+				v.Undo();
+				Assert.NotEqual("500", v.Row(1, 2, 0).Cells[9].Text);
+			}
+		}
+
 		[Fact]
 		public void StartSelectsTheSymbolNamedBySym()
 		{
