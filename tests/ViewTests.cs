@@ -328,6 +328,47 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TransferRatesOverviewChangesRatesUndoably()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.OnModal = f => f is TransferRatesOverviewForm && Click(f, f.GetType(), () =>
+				{
+					ListView list = ProgramFixture.Field<ListView>(f, "listView1");
+					list.Items[1].Selected = true;
+					ProgramFixture.Field<ToolStripMenuItem>(f, "id800ms").PerformClick();
+				});
+				v.Call(v.Form, "OnTransferRatesOverview", v.Form, EventArgs.Empty);
+				Assert.Equal("800ms", v.Row(1, 1, 0).Cells[5].Text);
+				Assert.Equal(800, v.Sym(1, 1, 0).TransferRate);
+				v.Undo();
+				Assert.Equal("100ms", v.Row(1, 1, 0).Cells[5].Text);
+			}
+		}
+
+		[Fact]
+		public void PrintingPutsEverySectionOnThePages()
+		{
+			using (ViewFixture v = new ViewFixture(true))
+			{
+				object pm = ProgramFixture.Field<object>(v.Form, "printManager");
+				string ps = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ps");
+				v.Call(pm, "PrintToFile", ps);
+				ElveRo.PG5.Printing.PrintDocument doc = ProgramFixture.Field<ElveRo.PG5.Printing.PrintDocument>(pm, "document");
+				List<string> titles = new List<string>();
+				foreach (ElveRo.PG5.Printing.PrintElement e in doc.BodyElements)
+					titles.Add(((ElveRo.PG5.Printing.PrintElementTable)e).Title.Text.Trim());
+				// the symbols of the one station with a program end the report
+				Assert.Equal(new[] { "Network Summary", "Manager Diagnostic Flags", "Manager Symbols", "Transfer Rates Overview" }, titles.GetRange(0, 4));
+				Assert.StartsWith("RIO_01", titles[4]);
+				Assert.Equal(5, titles.Count);
+				string text = File.ReadAllText(ps);
+				File.Delete(ps);
+				Assert.True(text.Split(new[] { "%%Page:" }, StringSplitOptions.None).Length > 2);
+			}
+		}
+
+		[Fact]
 		public void StartSelectsTheSymbolNamedBySym()
 		{
 			using (ViewFixture v = new ViewFixture("/sym=RIO.RIO_02.Output05"))
