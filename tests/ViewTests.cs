@@ -42,7 +42,8 @@ namespace Tests
 				foreach (Form f in OpenForms())
 				{
 					if (!f.Modal) continue;
-					Shown.Add(f.GetType().Name + ": " + f.Text);
+					FieldInfo msg = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+					Shown.Add(msg == null ? f.GetType().Name : (string)msg.GetValue(f));
 					if (OnModal == null || !OnModal(f)) f.DialogResult = DialogResult.Cancel;
 				}
 			};
@@ -87,10 +88,15 @@ namespace Tests
 
 		public object Call(object o, string m, params object[] args)
 		{
-			object r = o.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+			MethodInfo mi = null;
+			foreach (MethodInfo x in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+				if (x.Name == m && x.GetParameters().Length == args.Length && Array.TrueForAll(x.GetParameters(), q => args[q.Position] == null || (q.ParameterType.IsByRef ? q.ParameterType.GetElementType() : q.ParameterType).IsInstanceOfType(args[q.Position]))) mi = x;
+			object r = mi.Invoke(o, args);
 			Application.DoEvents();
 			return r;
 		}
+
+		public string StatusBar { get { return ProgramFixture.Field<StatusBarPanel>(ProgramFixture.Field<object>(Form, "statusStrip1"), "panel").Text; } }
 
 		public void Menu(string handler) { Call(Mmv, handler, Mmv, EventArgs.Empty); }
 		public void Undo() { Call(Form, "OnUndo", Form, EventArgs.Empty); }
@@ -365,6 +371,80 @@ namespace Tests
 				string text = File.ReadAllText(ps);
 				File.Delete(ps);
 				Assert.True(text.Split(new[] { "%%Page:" }, StringSplitOptions.None).Length > 2);
+			}
+		}
+
+		[Fact]
+		public void SymbolsDraggedOntoAnotherSlotAreDropped()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Focus(v.Row(1, 0, 1), 1);
+				object[] args = { null, false };
+				v.Call(v.Mmv, "GetMarkedSymbols", args);
+				Node target = v.Row(2, 0, 3);
+				v.Tree.EnsureNodeVisible(target);
+				// the drag over scrolls the target into view, the drop comes where it is then
+				Func<DragEventArgs> at = () =>
+				{
+					System.Drawing.Rectangle r = v.Tree.CellBounds(target, 1);
+					System.Drawing.Point p = v.Tree.PointToScreen(new System.Drawing.Point(r.X + 40, r.Y + r.Height / 2));
+					return new DragEventArgs((DataObject)args[0], 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Copy);
+				};
+				v.Call(v.Mmv, "OnDragOver", v.Tree, at());
+				Assert.Same(target.Cells[1], v.Tree.DropHighlightCell);
+				v.Call(v.Mmv, "OnDragDrop", v.Tree, at());
+				Assert.Equal("Symbol pasted", v.StatusBar.Trim());
+				Assert.Equal("RIO.RIO_01.Input00", v.Sym(2, 0, 3).MasterName);
+				v.Undo();
+				Assert.Equal("RIO.RIO_02.Input02", v.Sym(2, 0, 3).MasterName);
+			}
+		}
+
+		[Fact]
+		public void NetworkViewSortsByColumnAndKeepsColumnWidths()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Stations.Items[0].SubItems[4].Text = "Z";
+				v.Call(v.Form.NetworkView, "OnColumnClick", v.Stations, new ColumnClickEventArgs(4));
+				Assert.Equal("RIO_02", v.Stations.Items[0].SubItems[1].Text);
+				Assert.StartsWith("^ ", v.Stations.Columns[4].Text);
+				v.Call(v.Form.NetworkView, "OnColumnClick", v.Stations, new ColumnClickEventArgs(0));
+				Assert.Equal("RIO_01", v.Stations.Items[0].SubItems[1].Text);
+				v.Call(v.Form.NetworkView, "OnKeyDown", v.Stations, new KeyEventArgs(Keys.Control | Keys.End));
+				Assert.True(v.Stations.Items[1].Selected);
+				v.Stations.Columns[3].Width = 77;
+			}
+			using (ViewFixture v = new ViewFixture())
+			{
+				Assert.Equal(77, v.Stations.Columns[3].Width);
+				v.Stations.Columns[3].Width = 95;
+			}
+		}
+
+		[Fact]
+		public void HostProgramCommandsTakeTheirOwnPathWhenNoHostRuns()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Focus(v.Row(1, 0, 1), 1);
+				string text = null;
+				bool enabled = false, check = false;
+				Assert.True(v.Mmv.OnUpdateUI("idStationProperties", ref text, ref enabled, ref check) && enabled);
+				foreach (string m in new[] { "OnStationProperties", "OnCrossReferenceList", "OnAddToWatchWindow" })
+					v.Menu(m);
+				v.Stations.Items[0].Selected = true;
+				v.Stations.Items[0].Focused = true;
+				foreach (string id in new[] { "idStationProperties", "idPaste", "idDelete", "idImportRIO", "idRenumberIPAddresses" })
+					v.Form.NetworkView.DoCommand(id);
+				v.Call(v.Form.NetworkView, "OnNewStation", v.Form.NetworkView, EventArgs.Empty);
+				// no Project Manager, assembler or Watch Window runs here: each command says so and changes nothing
+				Assert.Contains("not open in Project Manager", v.Shown[0]);
+				Assert.StartsWith("Cross-references of RIO.RIO_01.Input00", v.Shown[1]);
+				Assert.Equal("Failed to add symbols to the Watch Window", v.Shown[2]);
+				Assert.Equal(7, v.Shown.FindAll(m => m.Contains("Project Manager") || m.Contains("two or more RIOs")).Count);
+				Assert.Equal(2, Program.Network.Stations.Count);
 			}
 		}
 

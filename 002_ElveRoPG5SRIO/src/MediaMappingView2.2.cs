@@ -941,6 +941,7 @@ namespace ElveRo.PG5.SRIO
                     }
                 }
                 break;
+              case "idStationProperties":
               case "idRIOProperties":
                 if (td != null && td.StationID != -1) {
                     bEnabled = true;
