@@ -449,6 +449,74 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CommentsBaseAddressesAndPlainTextPasteThroughTheClipboard()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Focus(v.Row(1, 0, 2), 4);
+				v.Mmv.DoCommand("idCopy");
+				Assert.Equal("Digital input 1", Clipboard.GetText().Trim());
+				v.Focus(v.Row(2, 0, 5), 4);
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal("Digital input 1", v.Sym(2, 0, 5).MasterComment);
+				Assert.Null(v.Edit(v.Row(1, 0, 0), 3, "F 300"));
+				v.Focus(v.Row(1, 0, 0), 3);
+				v.Mmv.DoCommand("idCopy");
+				v.Focus(v.Row(2, 1, 0), 3);
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal("F 300", v.Row(2, 1, 0).Cells[3].Text);
+				v.Undo();
+				Assert.Equal("", v.Row(2, 1, 0).Cells[3].Text);
+				// text from another program: one name a line onto the symbol column
+				Clipboard.SetText("Lamp_1\r\nLamp_2\r\n");
+				v.Focus(v.Row(2, 1, 1), 1);
+				string text = null;
+				bool enabled = false, check = false;
+				Assert.True(v.Mmv.OnUpdateUI("idPaste", ref text, ref enabled, ref check) && enabled);
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal("Lamp_2", v.Sym(2, 1, 2).MasterName);
+			}
+		}
+
+		[Fact]
+		public void ExpandShowAndSelectAllOfASlot()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Menu("OnExpandAll");
+				Assert.NotNull(v.Row(2, 1, 7).Item);
+				v.Menu("OnCollapseAll");
+				Assert.Null(v.Root.ChildNodes[1].Item);
+				v.Menu("OnShowModules");
+				Assert.NotNull(v.Root.ChildNodes[2].ChildNodes[1].Item);
+				Assert.Null(v.Row(2, 1, 0).Item);
+				v.Select(v.Root.ChildNodes[1].ChildNodes[0]);
+				v.Call(v.Mmv, "OnKeyDown", v.Tree, new KeyEventArgs(Keys.Control | Keys.A));
+				Assert.Equal(8, v.Tree.SelectedItems.Count);
+				Assert.True(v.Row(1, 0, 8).Selected);
+			}
+		}
+
+		[Fact]
+		public void FindNextAndReplaceOneMatch()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Mmv.DoCommand("idFindAndReplace");
+				FindReplaceForm rep = ProgramFixture.Field<FindReplaceForm>(v.Mmv, "findReplaceForm");
+				ProgramFixture.Field<TextBox>(rep, "textBox1").Text = "Output0";
+				ProgramFixture.Field<TextBox>(rep, "textBox2").Text = "Valve";
+				ProgramFixture.Field<Button>(rep, "buttonFindNext").PerformClick();
+				Assert.Equal("RIO.RIO_01.Output00", v.Tree.FocusedCell.Text);
+				ProgramFixture.Field<Button>(rep, "buttonReplace").PerformClick();
+				Assert.Equal("RIO.RIO_01.Valve0", v.Sym(1, 1, 1).MasterName);
+				Assert.Equal("RIO.RIO_01.Output01", v.Tree.FocusedCell.Text);
+				v.Undo();
+				Assert.Equal("RIO.RIO_01.Output00", v.Sym(1, 1, 1).MasterName);
+			}
+		}
+
+		[Fact]
 		public void StartSelectsTheSymbolNamedBySym()
 		{
 			using (ViewFixture v = new ViewFixture("/sym=RIO.RIO_02.Output05"))
