@@ -414,6 +414,8 @@ namespace Tests
 				Assert.Equal("RIO_01", v.Stations.Items[0].SubItems[1].Text);
 				v.Call(v.Form.NetworkView, "OnKeyDown", v.Stations, new KeyEventArgs(Keys.Control | Keys.End));
 				Assert.True(v.Stations.Items[1].Selected);
+				v.Call(v.Form.NetworkView, "ProcessCmdKey", new Message(), Keys.Tab | Keys.Shift);
+				Assert.True(v.Stations.Items[0].Selected && !v.Stations.Items[1].Selected);
 				v.Stations.Columns[3].Width = 77;
 			}
 			using (ViewFixture v = new ViewFixture())
@@ -465,8 +467,10 @@ namespace Tests
 				v.Focus(v.Row(2, 1, 0), 3);
 				v.Mmv.DoCommand("idPaste");
 				Assert.Equal("F 300", v.Row(2, 1, 0).Cells[3].Text);
-				v.Undo();
+				v.Mmv.DoCommand("idDelete");
 				Assert.Equal("", v.Row(2, 1, 0).Cells[3].Text);
+				v.Undo();
+				Assert.Equal("F 300", v.Row(2, 1, 0).Cells[3].Text);
 				// text from another program: one name a line onto the symbol column
 				Clipboard.SetText("Lamp_1\r\nLamp_2\r\n");
 				v.Focus(v.Row(2, 1, 1), 1);
@@ -533,6 +537,9 @@ namespace Tests
 				List<string> files = (List<string>)Clipboard.GetData("Lanverex:RIOStationClipboardFormat");
 				Assert.Equal(3, files.Count);
 				Assert.EndsWith("RIO_02.lanverex5pc", files[2]);
+				string text = null;
+				bool enabled = false, check = false;
+				Assert.True(v.Form.NetworkView.OnUpdateUI("idPaste", ref text, ref enabled, ref check) && enabled);
 				v.Stations.Items[1].Focused = true;
 				v.Call(v.Form.NetworkView, "OnMediaMapping", v.Form.NetworkView, EventArgs.Empty);
 				Assert.True(v.Root.ChildNodes[2].Selected);
