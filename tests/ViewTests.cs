@@ -179,6 +179,12 @@ namespace Tests
 				Assert.Equal("RIO.RIO_01.Input00", v.Sym(2, 0, 1).MasterName);
 				v.Undo();
 				Assert.Equal("RIO.RIO_02.Input00", v.Sym(2, 0, 1).MasterName);
+				// the symbol editor's own format alone, as it puts it on the clipboard
+				DataObject se = new DataObject("CF_PG5_INTERNAL", Clipboard.GetData("CF_PG5_INTERNAL"));
+				Clipboard.SetDataObject(se);
+				v.Focus(v.Row(2, 1, 4), 1);
+				v.Mmv.DoCommand("idPaste");
+				Assert.Equal("RIO.RIO_01.Input01", v.Sym(2, 1, 5).MasterName);
 			}
 		}
 
@@ -259,6 +265,9 @@ namespace Tests
 				v.OnModal = f => Ok(f, "textBoxName", "Pumps");
 				v.Menu("OnEditDataTransferArray");
 				Assert.Contains("Pumps", stn().ChildNodes[2].Cells[1].Text);
+				v.Undo();
+				Assert.Contains("DataTransfer01", stn().ChildNodes[2].Cells[1].Text);
+				v.Redo();
 				v.Select(stn().ChildNodes[2]);
 				Assert.NotNull(v.Tree.FocusedNode);
 				Assert.NotNull(v.Tree.FocusedCell);
@@ -300,6 +309,10 @@ namespace Tests
 				Assert.Equal("400ms", v.Row(1, 1, 0).Cells[5].Text);
 				v.Undo();
 				Assert.Equal("100ms", v.Row(1, 1, 0).Cells[5].Text);
+				v.Select(v.Row(1, 0, 1), v.Row(1, 0, 2));
+				v.OnModal = f => Click(f, typeof(RenameSymbolsForm), () => ProgramFixture.Field<TextBox>(f, "textBoxTemplate").Text = "Door#");
+				v.Mmv.DoCommand("idRenameMasterSymbols");
+				Assert.Equal(new[] { "Door0", "Door1" }, new[] { v.Sym(1, 0, 1).MasterName, v.Sym(1, 0, 2).MasterName });
 				v.OnModal = f => Click(f, typeof(ColumnsForm), () => ProgramFixture.Field<CheckedListBox>(f, "checkedListBox1").SetItemChecked(3, false));
 				v.Menu("OnColumns");
 				Assert.Equal(0, v.Tree.Columns[4].Width);
