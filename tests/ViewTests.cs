@@ -39,7 +39,9 @@ namespace Tests
 			Tree.StatusBarMessageMethod = delegate(string s, bool e) { Status = s; };
 			closer.Tick += delegate
 			{
-				foreach (Form f in OpenForms())
+				List<Form> open = new List<Form>();
+				foreach (Form f in Application.OpenForms) open.Add(f);
+				foreach (Form f in open)
 				{
 					if (!f.Modal) continue;
 					FieldInfo msg = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -48,13 +50,6 @@ namespace Tests
 				}
 			};
 			closer.Start();
-		}
-
-		public static List<Form> OpenForms()
-		{
-			List<Form> l = new List<Form>();
-			foreach (Form f in Application.OpenForms) l.Add(f);
-			return l;
 		}
 
 		public Node Root { get { return Tree.Nodes[0]; } }
@@ -71,7 +66,6 @@ namespace Tests
 		public void Focus(Node n, int col)
 		{
 			Select(n);
-			ProgramFixture.Field<int>(Tree, "selCol");
 			typeof(TreeListView).GetField("selCol", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Tree, col);
 		}
 
@@ -96,7 +90,7 @@ namespace Tests
 			return r;
 		}
 
-		public string StatusBar { get { return ProgramFixture.Field<StatusBarPanel>(ProgramFixture.Field<object>(Form, "statusStrip1"), "panel").Text; } }
+		public string StatusBar { get { return ProgramFixture.Field<StatusBarPanel>(ProgramFixture.Field<object>(Form, "statusStrip1"), "panel").Text.Trim(); } }
 
 		public void Menu(string handler) { Call(Mmv, handler, Mmv, EventArgs.Empty); }
 		public void Undo() { Call(Form, "OnUndo", Form, EventArgs.Empty); }
@@ -119,22 +113,8 @@ namespace Tests
 
 	public class ViewTests
 	{
-		[Fact]
-		public void MasterSymbolEditIsUndoneAndRedone()
-		{
-			using (ViewFixture v = new ViewFixture())
-			{
-				Assert.Null(v.Edit(v.Row(1, 0, 1), 1, "Door_1"));
-				Assert.Equal("Door_1", v.Sym(1, 0, 1).MasterName);
-				v.Undo();
-				Assert.Equal("RIO.RIO_01.Input00", v.Sym(1, 0, 1).MasterName);
-				Assert.Equal("RIO.RIO_01.Input00", v.Row(1, 0, 1).Cells[1].Text);
-				v.Redo();
-				Assert.Equal("Door_1", v.Row(1, 0, 1).Cells[1].Text);
-			}
-		}
-
 		[Theory]
+		[InlineData(1, 0, 1, 1, "Door_1")]         // master symbol
 		[InlineData(0, 0, 0, 3, "F 100")]          // diagnostic-flag base address
 		[InlineData(1, 0, 0, 3, "F 200")]          // master base address
 		[InlineData(1, 0, 1, 4, "Front door")]     // master comment
@@ -261,6 +241,9 @@ namespace Tests
 				Assert.Contains("DataTransfer01", stn().ChildNodes[2].Cells[1].Text);
 				Assert.Null(v.Edit(v.Row(1, 2, 1), 7, "RIO_Pump"));
 				Assert.Equal("RIO_Pump", v.Sym(1, 2, 1).SlaveName);
+				Assert.Null(v.Edit(v.Row(1, 2, 0), 9, "1000"));
+				Assert.Equal("1000", v.Sym(1, 2, 0).SlaveAddress);
+				Assert.NotNull(v.Edit(v.Row(1, 2, 0), 9, "1000+"));
 				v.Select(stn().ChildNodes[2]);
 				v.OnModal = f => Ok(f, "textBoxName", "Pumps");
 				v.Menu("OnEditDataTransferArray");
@@ -407,7 +390,7 @@ namespace Tests
 				v.Call(v.Mmv, "OnDragOver", v.Tree, at());
 				Assert.Same(target.Cells[1], v.Tree.DropHighlightCell);
 				v.Call(v.Mmv, "OnDragDrop", v.Tree, at());
-				Assert.Equal("Symbol pasted", v.StatusBar.Trim());
+				Assert.Equal("Symbol pasted", v.StatusBar);
 				Assert.Equal("RIO.RIO_01.Input00", v.Sym(2, 0, 3).MasterName);
 				v.Undo();
 				Assert.Equal("RIO.RIO_02.Input02", v.Sym(2, 0, 3).MasterName);
@@ -511,6 +494,28 @@ namespace Tests
 				v.Call(v.Mmv, "OnKeyDown", v.Tree, new KeyEventArgs(Keys.Control | Keys.A));
 				Assert.Equal(8, v.Tree.SelectedItems.Count);
 				Assert.True(v.Row(1, 0, 8).Selected);
+			}
+		}
+
+		[Theory]
+		[InlineData("rio_01.input03", false, false, "RIO.RIO_01.Input03")]
+		[InlineData("rio_01.input03", true, false, null)]     // match case
+		[InlineData("Input0", false, true, null)]              // whole word
+		[InlineData("Digital input 5", false, true, "Digital input 5")]
+		public void FindHonoursMatchCaseAndWholeWord(string text, bool matchCase, bool word, string found)
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Mmv.DoCommand("idFind");
+				FindForm2 find = ProgramFixture.Field<FindForm2>(v.Mmv, "findForm");
+				ProgramFixture.Field<TextBox>(find, "textBox1").Text = text;
+				ProgramFixture.Field<CheckBox>(find, "checkBoxMatchCase").Checked = matchCase;
+				ProgramFixture.Field<CheckBox>(find, "checkBoxMatchWord").Checked = word;
+				ProgramFixture.Field<Button>(find, "buttonFindNext").PerformClick();
+				if (found == null)
+					Assert.Equal("Find: Searched to end of list", v.StatusBar);
+				else
+					Assert.Equal(found, v.Tree.FocusedCell.Text);
 			}
 		}
 
