@@ -484,7 +484,9 @@ namespace Tests
 			using (ViewFixture v = new ViewFixture())
 			{
 				v.Menu("OnExpandAll");
-				Assert.NotNull(v.Row(2, 1, 7).Item);
+				// rows in tree order: the first diagnostic flag after its folder, the last output of RIO_02 last
+				Assert.Same(v.Row(0, 0, 1), v.Tree.Items[4].Tag);
+				Assert.Same(v.Row(2, 1, 8), v.Tree.Items[v.Tree.Items.Count - 1].Tag);
 				v.Menu("OnCollapseAll");
 				Assert.Null(v.Root.ChildNodes[1].Item);
 				v.Menu("OnShowModules");

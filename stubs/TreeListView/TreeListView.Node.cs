@@ -36,7 +36,7 @@ public partial class TreeListView
 				Node prev = index > 0 ? list[index - 1] : null;
 				while (prev != null && prev.expanded && prev.ChildNodes.Count > 0)
 					prev = prev.ChildNodes[prev.ChildNodes.Count - 1];
-				int ix = prev != null ? prev.Item.Index + 1 : node != null ? node.Item.Index + 1 : 0;
+				int ix = prev != null ? t.Items.IndexOf(prev.Item) + 1 : node != null ? t.Items.IndexOf(node.Item) + 1 : 0;
 				t.Show(n, ref ix);
 			}
 			return n;
@@ -114,7 +114,7 @@ public partial class TreeListView
 				{
 					if (value)
 					{
-						int ix = Item.Index + 1;
+						int ix = t.Items.IndexOf(Item) + 1;
 						foreach (Node c in ChildNodes.list) t.Show(c, ref ix);
 					}
 					else

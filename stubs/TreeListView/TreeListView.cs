@@ -110,10 +110,11 @@ public partial class TreeListView : ListView
 	}
 
 	// Removes the rows of n's shown subtree, n's own row too when withRow.
+	// Rows are found with Items.IndexOf: Mono's ListViewItem.Index is stale between BeginUpdate and EndUpdate.
 	void Hide(Node n, bool withRow)
 	{
 		if (n.Item == null) return;
-		int ix = n.Item.Index;
+		int ix = Items.IndexOf(n.Item);
 		int end = ix + Rows(n);
 		if (!withRow) ix++;
 		for (int i = ix; i < end; i++) ((Node)Items[i].Tag).Item = null;
@@ -470,6 +471,12 @@ public partial class TreeListView : ListView
 					break;
 			}
 			if (e.Handled) Invalidate();
+		}
+		else if (e.Control && !e.Alt && (e.KeyCode == Keys.Add || e.KeyCode == Keys.Oemplus || e.KeyCode == Keys.Subtract || e.KeyCode == Keys.OemMinus))
+		{
+			if (e.KeyCode == Keys.Add || e.KeyCode == Keys.Oemplus) ExpandAll();
+			else CollapseAll();
+			e.Handled = e.SuppressKeyPress = true;
 		}
 		else if (e.Control && e.KeyCode == Keys.A && SelectAllEnabled)
 		{
