@@ -438,6 +438,20 @@ public partial class TreeListView : ListView
 
 	protected override void OnKeyDown(KeyEventArgs e)
 	{
+		// Under Mono the shortcut keys of the view's closed context menu arrive here: they click its item, with the states of an opening.
+		ContextMenuStrip menu = ContextMenuStrip;
+		if (menu != null && (e.Control || e.Alt))
+		{
+			foreach (ToolStripItem item in menu.Items)
+			{
+				ToolStripMenuItem mi = item as ToolStripMenuItem;
+				if (mi == null || mi.ShortcutKeys != e.KeyData) continue;
+				typeof(ToolStripDropDown).GetMethod("OnOpened", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, new object[] { System.EventArgs.Empty });
+				if (mi.Enabled) mi.PerformClick();
+				e.Handled = e.SuppressKeyPress = true;
+				return;
+			}
+		}
 		Node n = FocusedNode;
 		if (n != null && !e.Control && !e.Alt)
 		{
