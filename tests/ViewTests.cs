@@ -366,7 +366,13 @@ namespace Tests
 				Assert.Equal(5, titles.Count);
 				string text = File.ReadAllText(ps);
 				File.Delete(ps);
-				Assert.True(text.Split(new[] { "%%Page:" }, StringSplitOptions.None).Length > 2);
+				int count = text.Split(new[] { "%%Page:" }, StringSplitOptions.None).Length - 1;
+				Assert.True(count > 1);
+				// the preview shows the same pages
+				string pages = null;
+				v.OnModal = f => { pages = ProgramFixture.Field<ToolStripLabel>(f, "label").Text; return false; };
+				v.Call(v.Form, "OnPrintPreview", v.Form, EventArgs.Empty);
+				Assert.Equal("Page 1 of " + count, pages);
 			}
 		}
 
@@ -432,7 +438,7 @@ namespace Tests
 				Assert.True(v.Mmv.OnUpdateUI("idStationProperties", ref text, ref enabled, ref check) && enabled);
 				foreach (string m in new[] { "OnStationProperties", "OnCrossReferenceList", "OnAddToWatchWindow" })
 					v.Menu(m);
-				v.Stations.Items[0].Selected = true;
+				v.Form.NetworkView.DoCommand("idSelectAll");
 				v.Stations.Items[0].Focused = true;
 				foreach (string id in new[] { "idStationProperties", "idPaste", "idDelete", "idImportRIO", "idRenumberIPAddresses" })
 					v.Form.NetworkView.DoCommand(id);
@@ -441,7 +447,7 @@ namespace Tests
 				Assert.Contains("not open in Project Manager", v.Shown[0]);
 				Assert.StartsWith("Cross-references of RIO.RIO_01.Input00", v.Shown[1]);
 				Assert.Equal("Failed to add symbols to the Watch Window", v.Shown[2]);
-				Assert.Equal(7, v.Shown.FindAll(m => m.Contains("Project Manager") || m.Contains("two or more RIOs")).Count);
+				Assert.Equal(7, v.Shown.FindAll(m => m.Contains("not open in Project Manager")).Count);
 				Assert.Equal(2, Program.Network.Stations.Count);
 			}
 		}
