@@ -511,7 +511,7 @@ public partial class TreeListView : ListView
 	protected override void OnKeyPress(KeyPressEventArgs e)
 	{
 		Node.Cell c = FocusedCell;
-		if (!e.Handled && !char.IsControl(e.KeyChar) && c != null && c.Editor != Editor.None && editor == null)
+		if (!e.Handled && !char.IsControl(e.KeyChar) && (ModifierKeys & (Keys.Control | Keys.Alt)) == 0 && c != null && c.Editor != Editor.None && editor == null)
 		{
 			e.Handled = true;
 			string error = CheckKey(c, e.KeyChar);
