@@ -75,7 +75,8 @@ public partial class TreeListView : ListView
 
 	public Node.Cell FocusedCell
 	{
-		get { Node n = FocusedNode; return n != null && selCol < n.Cells.Count ? n.Cells[selCol] : null; }
+		// A row with fewer cells (station, module) spans the rest of the row with its last cell.
+		get { Node n = FocusedNode; return n != null && n.Cells.Count > 0 ? n.Cells[System.Math.Min(selCol, n.Cells.Count - 1)] : null; }
 	}
 
 	public void SetColumnProperties(int column, bool bFixed, int minWidth, int maxWidth)
@@ -109,10 +110,11 @@ public partial class TreeListView : ListView
 	}
 
 	// Removes the rows of n's shown subtree, n's own row too when withRow.
+	// Rows are found with Items.IndexOf: Mono's ListViewItem.Index is stale between BeginUpdate and EndUpdate.
 	void Hide(Node n, bool withRow)
 	{
 		if (n.Item == null) return;
-		int ix = n.Item.Index;
+		int ix = Items.IndexOf(n.Item);
 		int end = ix + Rows(n);
 		if (!withRow) ix++;
 		for (int i = ix; i < end; i++) ((Node)Items[i].Tag).Item = null;
@@ -167,7 +169,9 @@ public partial class TreeListView : ListView
 	public void EnsureNodeVisible(Node node)
 	{
 		Reveal(node);
-		if (node.Item != null) node.Item.EnsureVisible();
+		// Mono's ListView throws here while its scroll bars are not laid out yet (e.g. during the form's Load).
+		try { if (node.Item != null) node.Item.EnsureVisible(); }
+		catch (System.ArgumentOutOfRangeException) { }
 	}
 
 	public void EnsureCellVisible(Node.Cell cell)
@@ -434,6 +438,20 @@ public partial class TreeListView : ListView
 
 	protected override void OnKeyDown(KeyEventArgs e)
 	{
+		// Under Mono the shortcut keys of the view's closed context menu arrive here: they click its item, with the states of an opening.
+		ContextMenuStrip menu = ContextMenuStrip;
+		if (menu != null && (e.Control || e.Alt))
+		{
+			foreach (ToolStripItem item in menu.Items)
+			{
+				ToolStripMenuItem mi = item as ToolStripMenuItem;
+				if (mi == null || mi.ShortcutKeys != e.KeyData) continue;
+				typeof(ToolStripDropDown).GetMethod("OnOpened", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, new object[] { System.EventArgs.Empty });
+				if (mi.Enabled) mi.PerformClick();
+				e.Handled = e.SuppressKeyPress = true;
+				return;
+			}
+		}
 		Node n = FocusedNode;
 		if (n != null && !e.Control && !e.Alt)
 		{
@@ -468,6 +486,12 @@ public partial class TreeListView : ListView
 			}
 			if (e.Handled) Invalidate();
 		}
+		else if (e.Control && !e.Alt && (e.KeyCode == Keys.Add || e.KeyCode == Keys.Oemplus || e.KeyCode == Keys.Subtract || e.KeyCode == Keys.OemMinus))
+		{
+			if (e.KeyCode == Keys.Add || e.KeyCode == Keys.Oemplus) ExpandAll();
+			else CollapseAll();
+			e.Handled = e.SuppressKeyPress = true;
+		}
 		else if (e.Control && e.KeyCode == Keys.A && SelectAllEnabled)
 		{
 			foreach (ListViewItem it in Items) it.Selected = true;
@@ -487,7 +511,7 @@ public partial class TreeListView : ListView
 	protected override void OnKeyPress(KeyPressEventArgs e)
 	{
 		Node.Cell c = FocusedCell;
-		if (!e.Handled && !char.IsControl(e.KeyChar) && c != null && c.Editor != Editor.None && editor == null)
+		if (!e.Handled && !char.IsControl(e.KeyChar) && (ModifierKeys & (Keys.Control | Keys.Alt)) == 0 && c != null && c.Editor != Editor.None && editor == null)
 		{
 			e.Handled = true;
 			string error = CheckKey(c, e.KeyChar);
