@@ -1893,7 +1893,7 @@ namespace ElveRo.PG5.SRIO
                if(!bDesktopDockingSubscribed)
                {
                   //Only needed first time!
-                  LanverexLib.SaveWindowPlacement(this, this.Title, this.Name);
+                  LanverexLib.SaveWindowPlacement(this, SPECIFIC_PRINT_SETTINGS_FILE, this.Name);
                   bDesktopDockingSubscribed = DesktopDockingClient.Subscribe(this, Title);
                }
             }
