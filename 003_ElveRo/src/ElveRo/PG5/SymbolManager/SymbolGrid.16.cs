@@ -441,7 +441,7 @@ namespace ElveRo.PG5.SymbolManager
       m_ReplaceForm.FindText = m_sFind;
       m_ReplaceForm.ReplaceText = m_sReplace;
       m_ReplaceForm.UpdateTexts();
-      m_ReplaceForm.Show(window);
+      m_ReplaceForm.Show(window.Handle == IntPtr.Zero ? null : window);
     }
 
     private void m_ReplaceForm_KeyDown(object sender, KeyEventArgs e)

@@ -33,6 +33,10 @@ namespace ElveRo.PG5.SymbolManager
 			m_Symbols = p_db == null ? null : p_db.GetDataSet();
 			if (m_Symbols == null)
 				return;
+			if (languageManager == null)
+				SetLanguage();
+			if (m_fileWatcher == null)
+				InitOptions();
 			if (m_Filter == null) {
 				ViewFilter f = GetModuleFilter();
 				f.DB = p_db;

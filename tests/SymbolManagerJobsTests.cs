@@ -1,0 +1,93 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ElveRo.PG5.SymbolDB;
+using ElveRo.PG5.SymbolManager;
+using Xunit;
+
+namespace Tests
+{
+	// The jobs of SymbolGrid's menus and dialogs, on a symbol file opened as the host opens it.
+	public class SymbolManagerJobsTests : IDisposable
+	{
+		const BindingFlags BF = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+		Form f = new Form { Width = 900, Height = 600 };
+		SymbolDataBase db = new SymbolDataBase();
+		SymbolGrid sg = new SymbolGrid { Dock = DockStyle.Fill };
+		DataBoundSortGrid grid;
+
+		public SymbolManagerJobsTests()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs.sy5");
+			db.Init(true);
+			db.AddSymbol("Plant.Motor", "F", "100", "", "motor on", (int)Symbols.Scopes.GlobalDeclaration, -1, false);
+			db.AddSymbol("Plant.Temp", "R", "", "", "temp", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.AddSymbol("Speed", "R", "5", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.SaveChangeList(file, false);
+			db.Init(true);
+			db.OpenModule(file);
+			db.SetInitialized();
+			f.Controls.Add(sg);
+			f.Show();
+			sg.SetDataSet(db);
+			sg.AddHandler(db);
+			grid = (DataBoundSortGrid)Get("gdbSyms");
+			Application.DoEvents();
+		}
+
+		public void Dispose()
+		{
+			f.Close();
+		}
+
+		object Get(string field) => typeof(SymbolGrid).GetField(field, BF).GetValue(sg);
+
+		DataRow Sym(string fullName) => db.GetDataSet().SymbolTable.Select(string.Format("FullName = '{0}' AND Deleted = 0", fullName)).FirstOrDefault();
+
+		int Row(string name) => Enumerable.Range(1, grid.Model.RowCount).First(i => grid.GetDataRow(i) != null && (grid.GetDataRow(i)["Name"] as string) == name);
+
+		void Select(string name, string col = "Name")
+		{
+			grid.CurrentCell.MoveTo(Row(name), grid.Model.NameToColIndex(col));
+		}
+
+		// Clicks the menu or tool bar item as the user does (the menu opened first); drive answers the
+		// dialogs it opens (by default they are cancelled).
+		void Click(string item, Action<Form> drive = null)
+		{
+			ToolStripItem it = (ToolStripItem)Get(item);
+			using (Timer t = new Timer { Interval = 200 }) {
+				t.Tick += delegate {
+					Form o = Application.OpenForms.Cast<Form>().LastOrDefault(x => x != f && x.Visible && x.Modal);
+					if (o == null)
+						return;
+					if (drive != null)
+						drive(o);
+					else
+						o.DialogResult = DialogResult.Cancel;
+				};
+				t.Start();
+				typeof(SymbolGrid).GetMethod("mnuSymbols_Opening", BF).Invoke(sg, new object[] { Get("mnuSymbols"), new System.ComponentModel.CancelEventArgs() });
+				it.PerformClick();
+				Application.DoEvents();
+			}
+		}
+
+		[Theory]
+		[InlineData("mnumakeLocal", "Plant.Motor", "ScopeID", "3")]
+		[InlineData("mnumakeExternal", "Plant.Motor", "ScopeID", "2")]
+		[InlineData("mnumakePublic", "Plant.Temp", "ScopeID", "1")]
+		[InlineData("createReferenceToolStripMenuItem", "Plant.Motor0", "Expression", "Plant.Motor+1")]
+		[InlineData("insertPregroupToolStripMenuItem", "Group0.Plant.Motor", "Expression", "100")]
+		[InlineData("indexingToolStripMenuItem", "Plant.Motor#", "Expression", "100")]
+		public void MenuCommandChangesTheSelectedSymbol(string item, string symbol, string column, string value)
+		{
+			Select(symbol == "Plant.Temp" ? "Temp" : "Motor");
+			Click(item);
+			Assert.Equal(value, Sym(symbol)[column].ToString());
+		}
+	}
+}
