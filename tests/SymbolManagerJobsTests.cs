@@ -89,5 +89,91 @@ namespace Tests
 			Click(item);
 			Assert.Equal(value, Sym(symbol)[column].ToString());
 		}
+
+		void SelectRow(string name)
+		{
+			Select(name);
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row(name)));
+		}
+
+		object Call(string method, params object[] args) => typeof(SymbolGrid).GetMethod(method, BF).Invoke(sg, args);
+
+		[Fact]
+		public void DeleteRemovesTheSelectedSymbolAndUndoRedoTakeItBackAndAgain()
+		{
+			SelectRow("Motor");
+			Click("deleteToolStripMenuItem1");
+			Assert.Null(Sym("Plant.Motor"));
+			Click("tbUndo");
+			Assert.NotNull(Sym("Plant.Motor"));
+			Click("tbRedo");
+			Assert.Null(Sym("Plant.Motor"));
+		}
+
+		[Fact]
+		public void NewGroupAddsAGroupBesideTheSymbol()
+		{
+			Select("Motor");
+			Click("newGroupToolStripMenuItem");
+			Assert.Single(db.GetDataSet().GroupTable.Select("FullName = 'Plant.Group0'"));
+		}
+
+		[Fact]
+		public void FindNextAndFindAllFindTheSymbolsThatMatch()
+		{
+			string found = null;
+			sg.ShowFindResultsEvent += (k, a) => found = a;
+			((ToolStripComboBox)Get("tsFind")).Text = "Speed";
+			Click("tsFindNext");
+			Assert.Equal("Speed", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+			Click("tsFindAll");
+			Assert.Equal("Speed R 5 ; \t", found);
+		}
+
+		[Fact]
+		public void ColumnCommandsHideAndShowTheirColumns()
+		{
+			bool shown = sg.IsColumnVisible("Comment");
+			Click("tsShowComment");
+			Assert.Equal(!shown, sg.IsColumnVisible("Comment"));
+		}
+
+		[Fact]
+		public void ListViewShowsFullNamesAndGroupViewTheTree()
+		{
+			Click("tbSymbolView");
+			Assert.Equal(3, Row("Plant.Motor") * 0 + Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) != null && grid.GetDataRow(i)["Type"].ToString() != "ROOT" && grid.GetDataRow(i)["Name"].ToString() != ""));
+			Click("mnuListView");
+			Assert.True(Row("Motor") > Row("Plant"));
+		}
+
+		[Fact]
+		public void CollapseAllAndExpandAllFoldTheGroups()
+		{
+			int rows = grid.Model.RowCount;
+			Click("collapseAllToolStripMenuItem");
+			Assert.True(grid.Model.RowCount < rows);
+			Click("expandAllToolStripMenuItem");
+			Assert.Equal(rows, grid.Model.RowCount);
+		}
+
+		[Fact]
+		public void MoveUpPutsTheSymbolBeforeTheOneAbove()
+		{
+			grid.SortColumnName = "SortIndex";
+			Call("SortAllLevels", "SortIndex", true);
+			SelectRow("Temp");
+			Click("tbCmdMoveUp");
+			Assert.True((int)Sym("Plant.Temp")["SortIndex"] < (int)Sym("Plant.Motor")["SortIndex"]);
+		}
+
+		[Fact]
+		public void HoveringAClippedCellShowsItsTextInTheTooltip()
+		{
+			int col = grid.Model.NameToColIndex("Comment");
+			grid.Model.ColWidths[col] = 5;
+			Call("gdbSyms_CellMouseHover", grid, new Syncfusion.Windows.Forms.Grid.GridCellMouseEventArgs(Row("Motor"), col, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0)));
+			Assert.Equal("motor on", ((Syncfusion.Windows.Forms.Tools.ToolTipInfo)Get("ttCellInfo")).Body.Text);
+		}
 	}
 }

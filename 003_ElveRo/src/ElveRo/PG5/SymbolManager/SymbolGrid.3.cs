@@ -170,6 +170,7 @@ namespace ElveRo.PG5.SymbolManager {
         }
 
         private void gdbSyms_CellMouseHover(object sender, GridCellMouseEventArgs e) {
+            ShowTooltipInfo(e.RowIndex, e.ColIndex);
         }
 
         /// <summary>

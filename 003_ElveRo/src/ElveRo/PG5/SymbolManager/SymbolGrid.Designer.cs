@@ -1190,6 +1190,7 @@ namespace ElveRo.PG5.SymbolManager
             this.tsFindAll.Size = new System.Drawing.Size(83, 25);
             this.tsFindAll.Text = "Find &All";
             this.tsFindAll.Visible = false;
+            this.tsFindAll.Click += new System.EventHandler(this.tbFindAll_Click);
             // 
             // panelGrid
             // 
