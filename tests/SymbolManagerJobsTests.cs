@@ -175,5 +175,35 @@ namespace Tests
 			Call("gdbSyms_CellMouseHover", grid, new Syncfusion.Windows.Forms.Grid.GridCellMouseEventArgs(Row("Motor"), col, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0)));
 			Assert.Equal("motor on", ((Syncfusion.Windows.Forms.Tools.ToolTipInfo)Get("ttCellInfo")).Body.Text);
 		}
+
+		// Types text into a cell and leaves it, as the user does.
+		void Edit(string name, string col, string text)
+		{
+			Select(name, col);
+			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
+			grid.CurrentCell.Renderer.Control.Text = text;
+			grid.CurrentCell.EndEdit();
+			Application.DoEvents();
+		}
+
+		[Theory]
+		[InlineData("Name", "Pump", "Plant.Pump", "Expression", "100")]
+		[InlineData("Type", "R", "Plant.Motor", "Type", "R")]
+		[InlineData("Expression", "200", "Plant.Motor", "Expression", "200")]
+		[InlineData("Comment", "pump", "Plant.Motor", "Comment", "pump")]
+		public void EditingACellChangesTheSymbolOrIsRefused(string col, string text, string symbol, string column, string value)
+		{
+			Edit("Motor", col, text);
+			Assert.Equal(value, Sym(symbol)[column].ToString());
+		}
+
+		[Fact]
+		public void AnInvalidNameIsReportedWithItsMessage()
+		{
+			string msg = null;
+			db.ShowErrorMsgEvent += (k, m) => msg = m;
+			Edit("Motor", "Name", "1bad");
+			Assert.Contains("Invalid symbol name '1bad'", msg);
+		}
 	}
 }
