@@ -26,6 +26,7 @@ namespace Tests
 			db.AddSymbol("Plant.Motor", "F", "100", "", "motor on", (int)Symbols.Scopes.GlobalDeclaration, -1, false);
 			db.AddSymbol("Plant.Temp", "R", "", "", "temp", (int)Symbols.Scopes.LocalDeclaration, -1, false);
 			db.AddSymbol("Speed", "R", "5", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.AddSymbol("Plant.Tab", "DB", "1000 [2]", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
 			db.SaveChangeList(file, false);
 			db.Init(true);
 			db.OpenModule(file);
@@ -54,11 +55,18 @@ namespace Tests
 			grid.CurrentCell.MoveTo(Row(name), grid.Model.NameToColIndex(col));
 		}
 
-		// Clicks the menu or tool bar item as the user does (the menu opened first); drive answers the
-		// dialogs it opens (by default they are cancelled).
+		// Clicks the menu or tool bar item as the user does (the menu opened first).
 		void Click(string item, Action<Form> drive = null)
 		{
-			ToolStripItem it = (ToolStripItem)Get(item);
+			Drive(() => {
+				Call("mnuSymbols_Opening", Get("mnuSymbols"), new System.ComponentModel.CancelEventArgs());
+				((ToolStripItem)Get(item)).PerformClick();
+			}, drive);
+		}
+
+		// Runs the action while drive answers the dialogs it opens (by default they are cancelled).
+		void Drive(Action act, Action<Form> drive = null)
+		{
 			using (Timer t = new Timer { Interval = 200 }) {
 				t.Tick += delegate {
 					Form o = Application.OpenForms.Cast<Form>().LastOrDefault(x => x != f && x.Visible && x.Modal);
@@ -70,8 +78,7 @@ namespace Tests
 						o.DialogResult = DialogResult.Cancel;
 				};
 				t.Start();
-				typeof(SymbolGrid).GetMethod("mnuSymbols_Opening", BF).Invoke(sg, new object[] { Get("mnuSymbols"), new System.ComponentModel.CancelEventArgs() });
-				it.PerformClick();
+				act();
 				Application.DoEvents();
 			}
 		}
@@ -142,7 +149,7 @@ namespace Tests
 		public void ListViewShowsFullNamesAndGroupViewTheTree()
 		{
 			Click("tbSymbolView");
-			Assert.Equal(3, Row("Plant.Motor") * 0 + Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) != null && grid.GetDataRow(i)["Type"].ToString() != "ROOT" && grid.GetDataRow(i)["Name"].ToString() != ""));
+			Assert.Equal(4, Row("Plant.Motor") * 0 + Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) != null && grid.GetDataRow(i)["Type"].ToString() != "ROOT" && grid.GetDataRow(i)["Name"].ToString() != ""));
 			Click("mnuListView");
 			Assert.True(Row("Motor") > Row("Plant"));
 		}
@@ -204,6 +211,35 @@ namespace Tests
 			db.ShowErrorMsgEvent += (k, m) => msg = m;
 			Edit("Motor", "Name", "1bad");
 			Assert.Contains("Invalid symbol name '1bad'", msg);
+		}
+
+		// Answers the open or save file dialog with a path.
+		static void AnswerFile(Form o, string path)
+		{
+			foreach (ComboBox c in All(o).OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown))
+				c.Text = path;
+			All(o).OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+		static void Run(Form o, string method) => o.BeginInvoke((MethodInvoker)(() => o.GetType().GetMethod(method, BF).Invoke(o, new object[] { null, EventArgs.Empty })));
+
+		[Fact]
+		public void DataBlockDialogImportsAndExportsItsElements()
+		{
+			string inFile = Path.Combine(Path.GetTempPath(), "jobs-in.saiadbe"), outFile = Path.Combine(Path.GetTempPath(), "jobs-out.saiadbe");
+			File.WriteAllText(inFile, "INDEX;VALUE;COMMENT\r\n0;5;first\r\n1;7;second\r\n");
+			File.Delete(outFile);
+			int step = 0;
+			Drive(() => Call("ActivateButton", Row("Tab"), grid.Model.NameToColIndex("Expression")), o => {
+				if (o is DBEditDlg && step == 0) { step++; Run(o, "importToolStripMenuItem_Click"); }
+				else if (o is DBEditDlg && step == 2) { step++; Run(o, "exportToolStripMenuItem_Click"); }
+				else if (o is DBEditDlg && step == 4) { step++; All(o).First(c => c.Name == "txSize").Text = "2"; Run(o, "btOK_Click"); }
+				else if (!(o is DBEditDlg) && step % 2 == 1) { AnswerFile(o, step == 1 ? inFile : outFile); step++; }
+			});
+			Assert.Equal("5|first;7|second", string.Join(";", db.GetDataSet().DBElementTable.Select("SymbolID = " + Sym("Plant.Tab")["ID"], "Index").Select(r => r["InitValue"] + "|" + r["Comment"])));
+			Assert.Equal(File.ReadAllText(inFile).Trim(), File.ReadAllText(outFile).Trim());
 		}
 	}
 }
