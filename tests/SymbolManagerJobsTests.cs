@@ -241,5 +241,17 @@ namespace Tests
 			Assert.Equal("5|first;7|second", string.Join(";", db.GetDataSet().DBElementTable.Select("SymbolID = " + Sym("Plant.Tab")["ID"], "Index").Select(r => r["InitValue"] + "|" + r["Comment"])));
 			Assert.Equal(File.ReadAllText(inFile).Trim(), File.ReadAllText(outFile).Trim());
 		}
+
+		[Fact]
+		public void ReplaceAllReplacesTheTextInTheSymbols()
+		{
+			Click("replacePrefixToolStripMenuItem");
+			ReplaceForm rf = (ReplaceForm)Get("m_ReplaceForm");
+			All(rf).First(c => c.Name == "cbFind").Text = "Motor";
+			All(rf).First(c => c.Name == "cbReplace").Text = "Pump";
+			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			rf.Close();
+			Assert.Equal("100", Sym("Plant.Pump")["Expression"]);
+		}
 	}
 }
