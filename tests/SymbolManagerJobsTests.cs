@@ -253,5 +253,39 @@ namespace Tests
 			rf.Close();
 			Assert.Equal("100", Sym("Plant.Pump")["Expression"]);
 		}
+
+		static Action<Form> Press(string button) => o => Run(o, button);
+
+		[Fact]
+		public void SortSymbolsGivesTheSymbolsTheOrderOfTheSortDialog()
+		{
+			Click("mnusortSymbols", Press("btOK_Click"));
+			Assert.Equal("Motor,Speed,Temp,Tab", string.Join(",", db.GetDataSet().SymbolTable.Select("", "SortIndex").Select(r => r["Name"])));
+		}
+
+		[Fact]
+		public void DeleteUnusedSymbolsDeletesTheCheckedOnes()
+		{
+			db.UpdateReference("FullName = 'Plant.Motor'", "");
+			Click("deleteUnusedSymbolsToolStripMenuItem", o => { All(o).OfType<Button>().First(b => b.Name == "btSelectAll").PerformClick(); Run(o, "btOK_Click"); });
+			Assert.Equal("Plant.Motor", db.GetDataSet().SymbolTable.Select("Deleted = 0").Single()["FullName"]);
+		}
+
+		[Fact]
+		public void OptionsAreSavedToTheOptionsFile()
+		{
+			File.Delete(SEOptions.SEOptionFile);
+			Click("optionsToolStripMenuItem", o => { db.Options.InsertAfter = true; Run(o, "btOK_Click"); });
+			Assert.Contains("<InsertAfter>true</InsertAfter>", File.ReadAllText(SEOptions.SEOptionFile));
+		}
+
+		[Fact]
+		public void StatisticCountsTheUsedAddresses()
+		{
+			Form shown = null;
+			Click("mnustatistic", o => { shown = o; o.DialogResult = DialogResult.Cancel; });
+			Assert.IsType<StatisticForm>(shown);
+			Assert.Equal(1, db.StatisticDB.TableStatistic.Select("Type = 'Flags'")[0]["Used"]);
+		}
 	}
 }
