@@ -287,5 +287,30 @@ namespace Tests
 			Assert.IsType<StatisticForm>(shown);
 			Assert.Equal(1, db.StatisticDB.TableStatistic.Select("Type = 'Flags'")[0]["Used"]);
 		}
+
+		[Fact]
+		public void AssignTagsTagsTheSelectedSymbols()
+		{
+			SelectRow("Motor");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Temp")));
+			Click("mnuchangeTags", o => {
+				((DataTable)o.GetType().GetField("m_tagTable", BF).GetValue(o)).Rows.Add(null, "Drives");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("Drives|Drives", Sym("Plant.Motor")["Tags"] + "|" + Sym("Plant.Temp")["Tags"]);
+		}
+
+		[Fact]
+		public void ExportWritesTheSelectedSymbolsAndImportBringsThemBack()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs-export.sy5");
+			File.Delete(file);
+			SelectRow("Motor");
+			Click("exportToolStripMenuItem1", o => AnswerFile(o, file));
+			Click("deleteToolStripMenuItem1");
+			Assert.Null(Sym("Plant.Motor"));
+			Click("importToolStripMenuItem", o => { if (o.GetType().Name == "DialogForm") AnswerFile(o, file); else o.DialogResult = DialogResult.OK; });
+			Assert.Equal("100|motor on", Sym("Plant.Motor")["Expression"] + "|" + Sym("Plant.Motor")["Comment"]);
+		}
 	}
 }
