@@ -312,5 +312,12 @@ namespace Tests
 			Click("importToolStripMenuItem", o => { if (o.GetType().Name == "DialogForm") AnswerFile(o, file); else o.DialogResult = DialogResult.OK; });
 			Assert.Equal("100|motor on", Sym("Plant.Motor")["Expression"] + "|" + Sym("Plant.Motor")["Comment"]);
 		}
+
+		[Fact]
+		public void FilterShowsOnlyTheSymbolsThatMatch()
+		{
+			Click("filterToolStripMenuItem", o => { sg.Filter.NameFilter = "Sp*"; o.DialogResult = DialogResult.OK; });
+			Assert.Equal("Speed", string.Join(",", Enumerable.Range(1, grid.Model.RowCount).Select(i => grid.GetDataRow(i)).Where(r => r != null && (int)r["Group"] == 0 && r["Name"].ToString() != "").Select(r => r["Name"])));
+		}
 	}
 }
