@@ -319,5 +319,42 @@ namespace Tests
 			Click("filterToolStripMenuItem", o => { sg.Filter.NameFilter = "Sp*"; o.DialogResult = DialogResult.OK; });
 			Assert.Equal("Speed", string.Join(",", Enumerable.Range(1, grid.Model.RowCount).Select(i => grid.GetDataRow(i)).Where(r => r != null && (int)r["Group"] == 0 && r["Name"].ToString() != "").Select(r => r["Name"])));
 		}
+
+		[Fact]
+		public void AMacroSetsTheColumnOfTheSymbolsItsFilterTakes()
+		{
+			Click("macrosToolStripMenuItem", o => {
+				if (!(o is MacroForm))
+					return;
+				o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				DataRow r = ((DataTable)o.GetType().GetField("m_Table", BF).GetValue(o)).Rows[0];
+				r["Use"] = true; r["Action"] = MacroClass.Actions.Set; r["Field"] = MacroClass.Columns.Comment; r["Param"] = "checked";
+				((ViewFilter)r["Filter"]).NameFilter = "T*";
+				o.GetType().GetMethod("btRun_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("motor on|checked|checked", Sym("Plant.Motor")["Comment"] + "|" + Sym("Plant.Temp")["Comment"] + "|" + Sym("Plant.Tab")["Comment"]);
+		}
+
+		[Fact]
+		public void AUserFunctionIsCompiledAndRunForTheMacrosOfItsSet()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs-userfunction.txt");
+			File.Delete(file);
+			FunctionClass fc = new FunctionClass { Name = "Mark", DisplayName = "Mark", CodeString = "System.IO.File.WriteAllText(@\"" + file + "\", (iStart + 1).ToString()); ret = 0;" };
+			fc.Params.Add(new ParamClass("iStart", "int", "", ""));
+			fc.SetChanged(true);
+			Click("macrosToolStripMenuItem", o => {
+				if (!(o is MacroForm))
+					return;
+				((CodeClass)o.GetType().GetField("m_UserCodes", BF).GetValue(o)).AddFunction(fc);
+				o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				((DataTable)o.GetType().GetField("m_Table", BF).GetValue(o)).Rows[0]["Set"] = "G";
+				o.GetType().GetMethod("SaveChanges", BF).Invoke(o, null);
+				o.GetType().GetMethod("dlg_ApplyValues", BF).Invoke(o, new object[] { fc, new System.Collections.Generic.List<string> { "G" } });
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("1", File.ReadAllText(file));
+		}
 	}
 }

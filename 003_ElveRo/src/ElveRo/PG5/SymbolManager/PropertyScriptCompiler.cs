@@ -30,10 +30,9 @@ namespace ElveRo.PG5.SymbolManager
         public PropertyScriptCompiler()
         {
             this.sName = String.Empty;
-            // Index 4 must stay the local library. It is resolved against the application folder
-            // so compilation does not depend on the current directory. The array belongs to this
-            // instance, so the prefix is applied once.
-            references[4] = System.Windows.Forms.Application.StartupPath + "\\" + references[4];
+            // Index 4 must stay the local library: the assembly that holds LanverexLib, by its full
+            // path, so compilation does not depend on the current directory.
+            references[4] = typeof(LanverexLib).Assembly.Location;
         }
 
         /// <summary>
