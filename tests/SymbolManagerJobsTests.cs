@@ -356,5 +356,37 @@ namespace Tests
 			});
 			Assert.Equal("1", File.ReadAllText(file));
 		}
+
+		[Fact]
+		public void ClearAndAssignAddressGiveTheSymbolAFreeAddressOfItsRange()
+		{
+			sg.SetAddressMode(true);
+			Select("Plant.Motor");
+			Click("mnuclearAddress");
+			Assert.Equal("", Sym("Plant.Motor")["Expression"]);
+			Click("mnuassignAddress");
+			for (int i = 0; i < 50 && (bool)Get("UpdateProcess"); i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
+			DataRow range = db.AddressDB.Address.Select("Type = 'Flags' AND Name = 'Plant'")[0];
+			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
+		}
+
+		[Fact]
+		public void AddressRangeDialogAssignsTheMarkedRangesAndSavesThem()
+		{
+			string file = db.GetDataSet().FOwner + ".saiaadr";
+			File.Delete(file);
+			sg.SetAddressMode(true);
+			DataRow range = db.AddressDB.Address.Select("Type = 'Flags' AND Name = 'Plant'")[0];
+			bool done = false;
+			Click("mnuAddressRange", o => {
+				if (!(o is AddressForm) || done) { o.DialogResult = DialogResult.Cancel; return; }
+				foreach (string t in new[] { "Flags", "Registers" })
+					db.AddressDB.CalculateRanges(t);
+				range["Clear"] = range["Assign"] = done = true;
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
+			Assert.True(File.Exists(file));
+		}
 	}
 }
