@@ -388,5 +388,18 @@ namespace Tests
 			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
 			Assert.True(File.Exists(file));
 		}
+
+		[Fact]
+		public void AlignAddressesNumbersTheSelectedSymbolsFromTheStart()
+		{
+			SelectRow("Temp");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Speed")));
+			Click("alignResourceToolStripMenuItem", o => {
+				object tv = ((System.Collections.Hashtable)o.GetType().GetField("m_types", BF).GetValue(o))["R"];
+				tv.GetType().GetField("sValue").SetValue(tv, "200");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("200|201", Sym("Plant.Temp")["Expression"] + "|" + Sym("Speed")["Expression"]);
+		}
 	}
 }
