@@ -202,6 +202,7 @@ namespace Tests
 		{
 			Edit("Motor", col, text);
 			Assert.Equal(value, Sym(symbol)[column].ToString());
+			Assert.Equal(value, grid.GetDataRow(Row(symbol.Substring(6)))[column].ToString());
 		}
 
 		[Fact]
@@ -400,6 +401,37 @@ namespace Tests
 				Run(o, "btOK_Click");
 			});
 			Assert.Equal("200|201", Sym("Plant.Temp")["Expression"] + "|" + Sym("Speed")["Expression"]);
+		}
+
+		[Fact]
+		public void RenumberGivesTheFollowingSymbolsWithoutAddressTheNextAddresses()
+		{
+			Edit("Temp", "Expression", "10");
+			Edit("Speed", "Expression", "");
+			SelectRow("Temp");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Speed")));
+			Click("renumberToolStripMenuItem");
+			Assert.Equal("11", Sym("Speed")["Expression"]);
+		}
+
+		[Fact]
+		public void PublicSymbolsMoveToTheGlobalSymbolFile()
+		{
+			string global = Path.Combine(Path.GetTempPath(), "Global.sy5");
+			File.Delete(global);
+			SelectRow("Motor");
+			Click("SymbolsToGlobalsy5mnu", o => o.DialogResult = DialogResult.Yes);
+			SymbolDataBase g = new SymbolDataBase();
+			g.Init(false);
+			g.OpenModule(global);
+			Assert.Equal("100", g.GetDataSet().SymbolTable.Select("FullName = 'Plant.Motor'")[0]["Expression"]);
+		}
+
+		[Fact]
+		public void LockSymbolNameFreezesTheNameColumn()
+		{
+			Click("lockSymbolNameToolStripMenuItem");
+			Assert.Equal(2, grid.Model.Cols.GetType().GetProperty("FrozenCount", BF).GetValue(grid.Model.Cols));
 		}
 	}
 }

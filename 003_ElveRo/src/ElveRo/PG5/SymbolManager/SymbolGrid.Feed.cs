@@ -29,8 +29,12 @@ namespace ElveRo.PG5.SymbolManager
 		// Shows the symbols of the data base, expanded; without a filter, the whole file.
 		public void SetDataSet(SymbolDataBase p_db)
 		{
+			if (m_Symbols != null)
+				m_Symbols.SymbolTable.RowChanged -= OnSymbolRowChanged;
 			m_DB = p_db;
 			m_Symbols = p_db == null ? null : p_db.GetDataSet();
+			if (m_Symbols != null)
+				m_Symbols.SymbolTable.RowChanged += OnSymbolRowChanged;
 			if (m_Symbols == null)
 				return;
 			if (languageManager == null)
@@ -45,6 +49,20 @@ namespace ElveRo.PG5.SymbolManager
 			else
 				CreateViewTables();
 			ExpandAll();
+		}
+
+		// A changed symbol shows its new fields in its view rows; a deleted one leaves the view.
+		void OnSymbolRowChanged(object sender, DataRowChangeEventArgs e)
+		{
+			if (e.Action != DataRowAction.Change)
+				return;
+			bool changed;
+			foreach (DataTable t in m_Tables)
+				foreach (DataRow v in t.Select(string.Format("Group = 0 AND ID = {0}", e.Row["ID"])))
+					if ((int)e.Row["Deleted"] == 1)
+						t.Rows.Remove(v);
+					else
+						SetSymbolFields(v, e.Row, gdbSyms.m_bListView, false, out changed);
 		}
 
 		public void AddHandler(object p_db)
