@@ -184,7 +184,7 @@ namespace Tests
 		}
 
 		// Types text into a cell and leaves it, as the user does.
-		void Edit(string name, string col, string text)
+		protected void Edit(string name, string col, string text)
 		{
 			Select(name, col);
 			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
@@ -432,6 +432,25 @@ namespace Tests
 		{
 			Click("lockSymbolNameToolStripMenuItem");
 			Assert.Equal(2, grid.Model.Cols.GetType().GetProperty("FrozenCount", BF).GetValue(grid.Model.Cols));
+		}
+
+		[Fact]
+		public void TextDialogFromTheCellStoresTheTextOfATextSymbol()
+		{
+			Edit("Speed", "Type", "TEXT");
+			Drive(() => Call("ActivateButton", Row("Speed"), grid.Model.NameToColIndex("Expression")), o => { All(o).OfType<TextBox>().First().Text = "Hello"; o.DialogResult = DialogResult.OK; });
+			Assert.Equal("Hello", Sym("Speed")["InitValue"]);
+		}
+
+		[Fact]
+		public void TagDialogFromTheCellTagsTheSymbol()
+		{
+			Select("Motor", "Tags");
+			Drive(() => Call("ActivateButton", Row("Motor"), grid.Model.NameToColIndex("Tags")), o => {
+				((DataTable)o.GetType().GetField("m_tagTable", BF).GetValue(o)).Rows.Add(null, "Drives");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("Drives", Sym("Plant.Motor")["Tags"]);
 		}
 	}
 }
