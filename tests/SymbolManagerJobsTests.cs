@@ -95,6 +95,7 @@ namespace Tests
 			Select(symbol == "Plant.Temp" ? "Temp" : "Motor");
 			Click(item);
 			Assert.Equal(value, Sym(symbol)[column].ToString());
+			Assert.InRange(Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) is DataRow r && (int)r["Group"] == 0 && Equals(r["ID"], Sym(symbol)["ID"])), symbol.StartsWith("Group0") ? 0 : 1, 1);
 		}
 
 		void SelectRow(string name)
@@ -184,9 +185,10 @@ namespace Tests
 		}
 
 		// Types text into a cell and leaves it, as the user does.
-		protected void Edit(string name, string col, string text)
+		void Edit(string name, string col, string text)
 		{
-			Select(name, col);
+			if (name != null)
+				Select(name, col);
 			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
 			grid.CurrentCell.Renderer.Control.Text = text;
 			grid.CurrentCell.EndEdit();
@@ -451,6 +453,29 @@ namespace Tests
 				Run(o, "btOK_Click");
 			});
 			Assert.Equal("Drives", Sym("Plant.Motor")["Tags"]);
+		}
+
+		[Fact]
+		public void CopyAndPasteAddsACopyOfTheSymbol()
+		{
+			SelectRow("Motor");
+			Click("copyToolStripMenuItem");
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Assert.Equal(2, db.GetDataSet().SymbolTable.Select("Deleted = 0 AND Expression = '100'").Length);
+			Assert.Equal(2, Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) is DataRow r && (int)r["Group"] == 0 && r["Expression"].ToString() == "100"));
+		}
+
+		[Fact]
+		public void InsertGivesANewRowThatTypingMakesASymbol()
+		{
+			Select("Motor");
+			Click("newToolStripMenuItem");
+			DataRow n = db.GetDataSet().SymbolTable.Select("Name = ''")[0];
+			Application.DoEvents();
+			grid.CurrentCell.MoveTo(grid.GetRowIndex(false, (int)n["ID"]), grid.Model.NameToColIndex("Name"));
+			Edit(null, "Name", "Valve");
+			Assert.Equal("Plant.Valve", n["FullName"]);
 		}
 	}
 }

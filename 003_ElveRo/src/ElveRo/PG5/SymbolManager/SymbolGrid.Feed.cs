@@ -51,9 +51,16 @@ namespace ElveRo.PG5.SymbolManager
 			ExpandAll();
 		}
 
-		// A changed symbol shows its new fields in its view rows; a deleted one leaves the view.
+		// A new symbol joins the rows of its group, a changed one shows its new fields in its view rows,
+		// a deleted one leaves the view.
 		void OnSymbolRowChanged(object sender, DataRowChangeEventArgs e)
 		{
+			if (e.Action == DataRowAction.Add) {
+				DataTable g = gdbSyms.m_bListView ? (DataTable)m_Tables[0] : GetGroupTable((int)e.Row["GroupID"]);
+				int i = g == null ? -1 : m_Tables.IndexOf(g);
+				if (i >= 0 && i + 1 < m_Tables.Count && (int)e.Row["Deleted"] == 0 && !m_bInitSection)
+					AddSymbol((DataTable)m_Tables[i + 1], e.Row, gdbSyms.m_bListView);
+			}
 			if (e.Action != DataRowAction.Change)
 				return;
 			bool changed;
