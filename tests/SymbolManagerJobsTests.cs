@@ -477,5 +477,14 @@ namespace Tests
 			Edit(null, "Name", "Valve");
 			Assert.Equal("Plant.Valve", n["FullName"]);
 		}
+
+		[Fact]
+		public void UseLocalDeclarationMarksThePublicSymbolOfAGlobalFile()
+		{
+			sg.Filter.Name = "Global.sy5";
+			Select("Motor");
+			Click("useLocalDeclarationmnu");
+			Assert.Equal(1, Sym("Plant.Motor")["UseLocalDecl"]);
+		}
 	}
 }
