@@ -486,5 +486,19 @@ namespace Tests
 			Click("useLocalDeclarationmnu");
 			Assert.Equal(1, Sym("Plant.Motor")["UseLocalDecl"]);
 		}
+
+		[Fact]
+		public void SymbolReferencesAndTheNavigatorAreAskedOfTheHost()
+		{
+			int id = 0;
+			bool? tree = null;
+			db.SymbolReferenceEvent += (i, t) => id = i;
+			sg.ShowTreeEvent += b => tree = b;
+			Select("Motor");
+			Click("mnusymbolReferences");
+			Click("tbTree");
+			Assert.Equal(Sym("Plant.Motor")["ID"], id);
+			Assert.True(tree);
+		}
 	}
 }
