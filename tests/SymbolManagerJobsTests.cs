@@ -488,15 +488,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SymbolReferencesAndTheNavigatorAreAskedOfTheHost()
+		public void ReferencesDefinitionAndTheNavigatorAreAskedOfTheHost()
 		{
-			int id = 0;
+			int id = 0, def = 0;
 			bool? tree = null;
+			sg.SymbolSelectedEvent += (i, x) => def = i;
 			db.SymbolReferenceEvent += (i, t) => id = i;
 			sg.ShowTreeEvent += b => tree = b;
 			Select("Motor");
 			Click("mnusymbolReferences");
 			Click("tbTree");
+			sg.GotoDefinition();
+			Assert.Equal(Sym("Plant.Motor")["ID"], def);
 			Assert.Equal(Sym("Plant.Motor")["ID"], id);
 			Assert.True(tree);
 		}
