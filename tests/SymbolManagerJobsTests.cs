@@ -503,5 +503,24 @@ namespace Tests
 			Assert.Equal(Sym("Plant.Motor")["ID"], id);
 			Assert.True(tree);
 		}
+
+		[Fact]
+		public void CutAndPasteMoveTheSymbol()
+		{
+			SelectRow("Motor");
+			Click("cutToolStripMenuItem");
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Assert.Null(Sym("Plant.Motor"));
+			Assert.Equal("100", Sym("Motor")["Expression"]);
+		}
+
+		[Fact]
+		public void SelectAllSelectsAllRows()
+		{
+			Click("selectAllToolStripMenuItem");
+			var sel = grid.Selections.Ranges.ActiveRange;
+			Assert.Equal(2 + "-" + grid.Model.RowCount, sel.Top + "-" + sel.Bottom);
+		}
 	}
 }
