@@ -200,6 +200,8 @@ namespace Tests
 		[InlineData("Type", "R", "Plant.Motor", "Type", "R")]
 		[InlineData("Expression", "200", "Plant.Motor", "Expression", "200")]
 		[InlineData("Comment", "pump", "Plant.Motor", "Comment", "pump")]
+		[InlineData("ScopeID", "Local", "Plant.Motor", "ScopeID", "3")]
+		[InlineData("Tags", "Drives", "Plant.Motor", "Tags", "Drives")]
 		public void EditingACellChangesTheSymbolOrIsRefused(string col, string text, string symbol, string column, string value)
 		{
 			Edit("Motor", col, text);
