@@ -1,0 +1,528 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ElveRo.PG5.SymbolDB;
+using ElveRo.PG5.SymbolManager;
+using Xunit;
+
+namespace Tests
+{
+	// The jobs of SymbolGrid's menus and dialogs, on a symbol file opened as the host opens it.
+	public class SymbolManagerJobsTests : IDisposable
+	{
+		const BindingFlags BF = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+		Form f = new Form { Width = 900, Height = 600 };
+		SymbolDataBase db = new SymbolDataBase();
+		SymbolGrid sg = new SymbolGrid { Dock = DockStyle.Fill };
+		DataBoundSortGrid grid;
+
+		public SymbolManagerJobsTests()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs.sy5");
+			db.Init(true);
+			db.AddSymbol("Plant.Motor", "F", "100", "", "motor on", (int)Symbols.Scopes.GlobalDeclaration, -1, false);
+			db.AddSymbol("Plant.Temp", "R", "", "", "temp", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.AddSymbol("Speed", "R", "5", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.AddSymbol("Plant.Tab", "DB", "1000 [2]", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			db.SaveChangeList(file, false);
+			db.Init(true);
+			db.OpenModule(file);
+			db.SetInitialized();
+			f.Controls.Add(sg);
+			f.Show();
+			sg.SetDataSet(db);
+			sg.AddHandler(db);
+			grid = (DataBoundSortGrid)Get("gdbSyms");
+			Application.DoEvents();
+		}
+
+		public void Dispose()
+		{
+			f.Close();
+		}
+
+		object Get(string field) => typeof(SymbolGrid).GetField(field, BF).GetValue(sg);
+
+		DataRow Sym(string fullName) => db.GetDataSet().SymbolTable.Select(string.Format("FullName = '{0}' AND Deleted = 0", fullName)).FirstOrDefault();
+
+		int Row(string name) => Enumerable.Range(1, grid.Model.RowCount).First(i => grid.GetDataRow(i) != null && (grid.GetDataRow(i)["Name"] as string) == name);
+
+		void Select(string name, string col = "Name")
+		{
+			grid.CurrentCell.MoveTo(Row(name), grid.Model.NameToColIndex(col));
+		}
+
+		// Clicks the menu or tool bar item as the user does (the menu opened first).
+		void Click(string item, Action<Form> drive = null)
+		{
+			Drive(() => {
+				Call("mnuSymbols_Opening", Get("mnuSymbols"), new System.ComponentModel.CancelEventArgs());
+				((ToolStripItem)Get(item)).PerformClick();
+			}, drive);
+		}
+
+		// Runs the action while drive answers the dialogs it opens (by default they are cancelled).
+		void Drive(Action act, Action<Form> drive = null)
+		{
+			using (Timer t = new Timer { Interval = 200 }) {
+				t.Tick += delegate {
+					Form o = Application.OpenForms.Cast<Form>().LastOrDefault(x => x != f && x.Visible && x.Modal);
+					if (o == null)
+						return;
+					if (drive != null)
+						drive(o);
+					else
+						o.DialogResult = DialogResult.Cancel;
+				};
+				t.Start();
+				act();
+				Application.DoEvents();
+			}
+		}
+
+		[Theory]
+		[InlineData("mnumakeLocal", "Plant.Motor", "ScopeID", "3")]
+		[InlineData("mnumakeExternal", "Plant.Motor", "ScopeID", "2")]
+		[InlineData("mnumakePublic", "Plant.Temp", "ScopeID", "1")]
+		[InlineData("createReferenceToolStripMenuItem", "Plant.Motor0", "Expression", "Plant.Motor+1")]
+		[InlineData("insertPregroupToolStripMenuItem", "Group0.Plant.Motor", "Expression", "100")]
+		[InlineData("indexingToolStripMenuItem", "Plant.Motor#", "Expression", "100")]
+		public void MenuCommandChangesTheSelectedSymbol(string item, string symbol, string column, string value)
+		{
+			Select(symbol == "Plant.Temp" ? "Temp" : "Motor");
+			Click(item);
+			Assert.Equal(value, Sym(symbol)[column].ToString());
+			Assert.InRange(Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) is DataRow r && (int)r["Group"] == 0 && Equals(r["ID"], Sym(symbol)["ID"])), symbol.StartsWith("Group0") ? 0 : 1, 1);
+		}
+
+		void SelectRow(string name)
+		{
+			Select(name);
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row(name)));
+		}
+
+		object Call(string method, params object[] args) => typeof(SymbolGrid).GetMethod(method, BF).Invoke(sg, args);
+
+		[Fact]
+		public void DeleteRemovesTheSelectedSymbolAndUndoRedoTakeItBackAndAgain()
+		{
+			SelectRow("Motor");
+			Click("deleteToolStripMenuItem1");
+			Assert.Null(Sym("Plant.Motor"));
+			Click("tbUndo");
+			Assert.NotNull(Sym("Plant.Motor"));
+			Click("tbRedo");
+			Assert.Null(Sym("Plant.Motor"));
+		}
+
+		[Fact]
+		public void NewGroupAddsAGroupBesideTheSymbol()
+		{
+			Select("Motor");
+			Click("newGroupToolStripMenuItem");
+			Assert.Single(db.GetDataSet().GroupTable.Select("FullName = 'Plant.Group0'"));
+		}
+
+		[Fact]
+		public void FindNextAndFindAllFindTheSymbolsThatMatch()
+		{
+			string found = null;
+			sg.ShowFindResultsEvent += (k, a) => found = a;
+			((ToolStripComboBox)Get("tsFind")).Text = "Speed";
+			Click("tsFindNext");
+			Assert.Equal("Speed", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+			Click("tsFindAll");
+			Assert.Equal("Speed R 5 ; \t", found);
+		}
+
+		[Fact]
+		public void ColumnCommandsHideAndShowTheirColumns()
+		{
+			bool shown = sg.IsColumnVisible("Comment");
+			Click("tsShowComment");
+			Assert.Equal(!shown, sg.IsColumnVisible("Comment"));
+		}
+
+		[Fact]
+		public void ListViewShowsFullNamesAndGroupViewTheTree()
+		{
+			Click("tbSymbolView");
+			Assert.Equal(4, Row("Plant.Motor") * 0 + Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) != null && grid.GetDataRow(i)["Type"].ToString() != "ROOT" && grid.GetDataRow(i)["Name"].ToString() != ""));
+			Click("mnuListView");
+			Assert.True(Row("Motor") > Row("Plant"));
+		}
+
+		[Fact]
+		public void CollapseAllAndExpandAllFoldTheGroups()
+		{
+			int rows = grid.Model.RowCount;
+			Click("collapseAllToolStripMenuItem");
+			Assert.True(grid.Model.RowCount < rows);
+			Click("expandAllToolStripMenuItem");
+			Assert.Equal(rows, grid.Model.RowCount);
+		}
+
+		[Fact]
+		public void MoveUpPutsTheSymbolBeforeTheOneAbove()
+		{
+			grid.SortColumnName = "SortIndex";
+			Call("SortAllLevels", "SortIndex", true);
+			SelectRow("Temp");
+			Click("tbCmdMoveUp");
+			Assert.True((int)Sym("Plant.Temp")["SortIndex"] < (int)Sym("Plant.Motor")["SortIndex"]);
+		}
+
+		[Fact]
+		public void HoveringAClippedCellShowsItsTextInTheTooltip()
+		{
+			int col = grid.Model.NameToColIndex("Comment");
+			grid.Model.ColWidths[col] = 5;
+			Call("gdbSyms_CellMouseHover", grid, new Syncfusion.Windows.Forms.Grid.GridCellMouseEventArgs(Row("Motor"), col, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0)));
+			Assert.Equal("motor on", ((Syncfusion.Windows.Forms.Tools.ToolTipInfo)Get("ttCellInfo")).Body.Text);
+		}
+
+		// Types text into a cell and leaves it, as the user does.
+		void Edit(string name, string col, string text)
+		{
+			if (name != null)
+				Select(name, col);
+			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
+			grid.CurrentCell.Renderer.Control.Text = text;
+			grid.CurrentCell.EndEdit();
+			Application.DoEvents();
+		}
+
+		[Theory]
+		[InlineData("Name", "Pump", "Plant.Pump", "Expression", "100")]
+		[InlineData("Type", "R", "Plant.Motor", "Type", "R")]
+		[InlineData("Expression", "200", "Plant.Motor", "Expression", "200")]
+		[InlineData("Comment", "pump", "Plant.Motor", "Comment", "pump")]
+		[InlineData("ScopeID", "Local", "Plant.Motor", "ScopeID", "3")]
+		[InlineData("Tags", "Drives", "Plant.Motor", "Tags", "Drives")]
+		public void EditingACellChangesTheSymbolOrIsRefused(string col, string text, string symbol, string column, string value)
+		{
+			Edit("Motor", col, text);
+			Assert.Equal(value, Sym(symbol)[column].ToString());
+			Assert.Equal(value, grid.GetDataRow(Row(symbol.Substring(6)))[column].ToString());
+		}
+
+		[Fact]
+		public void AnInvalidNameIsReportedWithItsMessage()
+		{
+			string msg = null;
+			db.ShowErrorMsgEvent += (k, m) => msg = m;
+			Edit("Motor", "Name", "1bad");
+			Assert.Contains("Invalid symbol name '1bad'", msg);
+		}
+
+		// Answers the open or save file dialog with a path.
+		static void AnswerFile(Form o, string path)
+		{
+			foreach (ComboBox c in All(o).OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown))
+				c.Text = path;
+			All(o).OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+		static void Run(Form o, string method) => o.BeginInvoke((MethodInvoker)(() => o.GetType().GetMethod(method, BF).Invoke(o, new object[] { null, EventArgs.Empty })));
+
+		[Fact]
+		public void DataBlockDialogImportsAndExportsItsElements()
+		{
+			string inFile = Path.Combine(Path.GetTempPath(), "jobs-in.saiadbe"), outFile = Path.Combine(Path.GetTempPath(), "jobs-out.saiadbe");
+			File.WriteAllText(inFile, "INDEX;VALUE;COMMENT\r\n0;5;first\r\n1;7;second\r\n");
+			File.Delete(outFile);
+			int step = 0;
+			Drive(() => Call("ActivateButton", Row("Tab"), grid.Model.NameToColIndex("Expression")), o => {
+				if (o is DBEditDlg && step == 0) { step++; Run(o, "importToolStripMenuItem_Click"); }
+				else if (o is DBEditDlg && step == 2) { step++; Run(o, "exportToolStripMenuItem_Click"); }
+				else if (o is DBEditDlg && step == 4) { step++; All(o).First(c => c.Name == "txSize").Text = "2"; Run(o, "btOK_Click"); }
+				else if (!(o is DBEditDlg) && step % 2 == 1) { AnswerFile(o, step == 1 ? inFile : outFile); step++; }
+			});
+			Assert.Equal("5|first;7|second", string.Join(";", db.GetDataSet().DBElementTable.Select("SymbolID = " + Sym("Plant.Tab")["ID"], "Index").Select(r => r["InitValue"] + "|" + r["Comment"])));
+			Assert.Equal(File.ReadAllText(inFile).Trim(), File.ReadAllText(outFile).Trim());
+		}
+
+		[Fact]
+		public void ReplaceAllReplacesTheTextInTheSymbols()
+		{
+			Click("replacePrefixToolStripMenuItem");
+			ReplaceForm rf = (ReplaceForm)Get("m_ReplaceForm");
+			All(rf).First(c => c.Name == "cbFind").Text = "Motor";
+			All(rf).First(c => c.Name == "cbReplace").Text = "Pump";
+			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			rf.Close();
+			Assert.Equal("100", Sym("Plant.Pump")["Expression"]);
+		}
+
+		static Action<Form> Press(string button) => o => Run(o, button);
+
+		[Fact]
+		public void SortSymbolsGivesTheSymbolsTheOrderOfTheSortDialog()
+		{
+			Click("mnusortSymbols", Press("btOK_Click"));
+			Assert.Equal("Motor,Speed,Temp,Tab", string.Join(",", db.GetDataSet().SymbolTable.Select("", "SortIndex").Select(r => r["Name"])));
+		}
+
+		[Fact]
+		public void DeleteUnusedSymbolsDeletesTheCheckedOnes()
+		{
+			db.UpdateReference("FullName = 'Plant.Motor'", "");
+			Click("deleteUnusedSymbolsToolStripMenuItem", o => { All(o).OfType<Button>().First(b => b.Name == "btSelectAll").PerformClick(); Run(o, "btOK_Click"); });
+			Assert.Equal("Plant.Motor", db.GetDataSet().SymbolTable.Select("Deleted = 0").Single()["FullName"]);
+		}
+
+		[Fact]
+		public void OptionsAreSavedToTheOptionsFile()
+		{
+			File.Delete(SEOptions.SEOptionFile);
+			Click("optionsToolStripMenuItem", o => { db.Options.InsertAfter = true; Run(o, "btOK_Click"); });
+			Assert.Contains("<InsertAfter>true</InsertAfter>", File.ReadAllText(SEOptions.SEOptionFile));
+		}
+
+		[Fact]
+		public void StatisticCountsTheUsedAddresses()
+		{
+			Form shown = null;
+			Click("mnustatistic", o => { shown = o; o.DialogResult = DialogResult.Cancel; });
+			Assert.IsType<StatisticForm>(shown);
+			Assert.Equal(1, db.StatisticDB.TableStatistic.Select("Type = 'Flags'")[0]["Used"]);
+		}
+
+		[Fact]
+		public void AssignTagsTagsTheSelectedSymbols()
+		{
+			SelectRow("Motor");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Temp")));
+			Click("mnuchangeTags", o => {
+				((DataTable)o.GetType().GetField("m_tagTable", BF).GetValue(o)).Rows.Add(null, "Drives");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("Drives|Drives", Sym("Plant.Motor")["Tags"] + "|" + Sym("Plant.Temp")["Tags"]);
+		}
+
+		[Fact]
+		public void ExportWritesTheSelectedSymbolsAndImportBringsThemBack()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs-export.sy5");
+			File.Delete(file);
+			SelectRow("Motor");
+			Click("exportToolStripMenuItem1", o => AnswerFile(o, file));
+			Click("deleteToolStripMenuItem1");
+			Assert.Null(Sym("Plant.Motor"));
+			Click("importToolStripMenuItem", o => { if (o.GetType().Name == "DialogForm") AnswerFile(o, file); else o.DialogResult = DialogResult.OK; });
+			Assert.Equal("100|motor on", Sym("Plant.Motor")["Expression"] + "|" + Sym("Plant.Motor")["Comment"]);
+		}
+
+		[Fact]
+		public void FilterShowsOnlyTheSymbolsThatMatch()
+		{
+			Click("filterToolStripMenuItem", o => { sg.Filter.NameFilter = "Sp*"; o.DialogResult = DialogResult.OK; });
+			Assert.Equal("Speed", string.Join(",", Enumerable.Range(1, grid.Model.RowCount).Select(i => grid.GetDataRow(i)).Where(r => r != null && (int)r["Group"] == 0 && r["Name"].ToString() != "").Select(r => r["Name"])));
+		}
+
+		[Fact]
+		public void AMacroSetsTheColumnOfTheSymbolsItsFilterTakes()
+		{
+			Click("macrosToolStripMenuItem", o => {
+				if (!(o is MacroForm))
+					return;
+				o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				DataRow r = ((DataTable)o.GetType().GetField("m_Table", BF).GetValue(o)).Rows[0];
+				r["Use"] = true; r["Action"] = MacroClass.Actions.Set; r["Field"] = MacroClass.Columns.Comment; r["Param"] = "checked";
+				((ViewFilter)r["Filter"]).NameFilter = "T*";
+				o.GetType().GetMethod("btRun_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("motor on|checked|checked", Sym("Plant.Motor")["Comment"] + "|" + Sym("Plant.Temp")["Comment"] + "|" + Sym("Plant.Tab")["Comment"]);
+		}
+
+		[Fact]
+		public void AUserFunctionIsCompiledAndRunForTheMacrosOfItsSet()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "jobs-userfunction.txt");
+			File.Delete(file);
+			FunctionClass fc = new FunctionClass { Name = "Mark", DisplayName = "Mark", CodeString = "System.IO.File.WriteAllText(@\"" + file + "\", (iStart + 1).ToString()); ret = 0;" };
+			fc.Params.Add(new ParamClass("iStart", "int", "", ""));
+			fc.SetChanged(true);
+			Click("macrosToolStripMenuItem", o => {
+				if (!(o is MacroForm))
+					return;
+				((CodeClass)o.GetType().GetField("m_UserCodes", BF).GetValue(o)).AddFunction(fc);
+				o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				((DataTable)o.GetType().GetField("m_Table", BF).GetValue(o)).Rows[0]["Set"] = "G";
+				o.GetType().GetMethod("SaveChanges", BF).Invoke(o, null);
+				o.GetType().GetMethod("dlg_ApplyValues", BF).Invoke(o, new object[] { fc, new System.Collections.Generic.List<string> { "G" } });
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("1", File.ReadAllText(file));
+		}
+
+		[Fact]
+		public void ClearAndAssignAddressGiveTheSymbolAFreeAddressOfItsRange()
+		{
+			sg.SetAddressMode(true);
+			Select("Plant.Motor");
+			Click("mnuclearAddress");
+			Assert.Equal("", Sym("Plant.Motor")["Expression"]);
+			Click("mnuassignAddress");
+			for (int i = 0; i < 50 && (bool)Get("UpdateProcess"); i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
+			DataRow range = db.AddressDB.Address.Select("Type = 'Flags' AND Name = 'Plant'")[0];
+			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
+		}
+
+		[Fact]
+		public void AddressRangeDialogAssignsTheMarkedRangesAndSavesThem()
+		{
+			string file = db.GetDataSet().FOwner + ".saiaadr";
+			File.Delete(file);
+			sg.SetAddressMode(true);
+			DataRow range = db.AddressDB.Address.Select("Type = 'Flags' AND Name = 'Plant'")[0];
+			bool done = false;
+			Click("mnuAddressRange", o => {
+				if (!(o is AddressForm) || done) { o.DialogResult = DialogResult.Cancel; return; }
+				foreach (string t in new[] { "Flags", "Registers" })
+					db.AddressDB.CalculateRanges(t);
+				range["Clear"] = range["Assign"] = done = true;
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
+			Assert.True(File.Exists(file));
+		}
+
+		[Fact]
+		public void AlignAddressesNumbersTheSelectedSymbolsFromTheStart()
+		{
+			SelectRow("Temp");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Speed")));
+			Click("alignResourceToolStripMenuItem", o => {
+				object tv = ((System.Collections.Hashtable)o.GetType().GetField("m_types", BF).GetValue(o))["R"];
+				tv.GetType().GetField("sValue").SetValue(tv, "200");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("200|201", Sym("Plant.Temp")["Expression"] + "|" + Sym("Speed")["Expression"]);
+		}
+
+		[Fact]
+		public void RenumberGivesTheFollowingSymbolsWithoutAddressTheNextAddresses()
+		{
+			Edit("Temp", "Expression", "10");
+			Edit("Speed", "Expression", "");
+			SelectRow("Temp");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Speed")));
+			Click("renumberToolStripMenuItem");
+			Assert.Equal("11", Sym("Speed")["Expression"]);
+		}
+
+		[Fact]
+		public void PublicSymbolsMoveToTheGlobalSymbolFile()
+		{
+			string global = Path.Combine(Path.GetTempPath(), "Global.sy5");
+			File.Delete(global);
+			SelectRow("Motor");
+			Click("SymbolsToGlobalsy5mnu", o => o.DialogResult = DialogResult.Yes);
+			SymbolDataBase g = new SymbolDataBase();
+			g.Init(false);
+			g.OpenModule(global);
+			Assert.Equal("100", g.GetDataSet().SymbolTable.Select("FullName = 'Plant.Motor'")[0]["Expression"]);
+		}
+
+		[Fact]
+		public void LockSymbolNameFreezesTheNameColumn()
+		{
+			Click("lockSymbolNameToolStripMenuItem");
+			Assert.Equal(2, grid.Model.Cols.GetType().GetProperty("FrozenCount", BF).GetValue(grid.Model.Cols));
+		}
+
+		[Fact]
+		public void TextDialogFromTheCellStoresTheTextOfATextSymbol()
+		{
+			Edit("Speed", "Type", "TEXT");
+			Drive(() => Call("ActivateButton", Row("Speed"), grid.Model.NameToColIndex("Expression")), o => { All(o).OfType<TextBox>().First().Text = "Hello"; o.DialogResult = DialogResult.OK; });
+			Assert.Equal("Hello", Sym("Speed")["InitValue"]);
+		}
+
+		[Fact]
+		public void TagDialogFromTheCellTagsTheSymbol()
+		{
+			Select("Motor", "Tags");
+			Drive(() => Call("ActivateButton", Row("Motor"), grid.Model.NameToColIndex("Tags")), o => {
+				((DataTable)o.GetType().GetField("m_tagTable", BF).GetValue(o)).Rows.Add(null, "Drives");
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("Drives", Sym("Plant.Motor")["Tags"]);
+		}
+
+		[Fact]
+		public void CopyAndPasteAddsACopyOfTheSymbol()
+		{
+			SelectRow("Motor");
+			Click("copyToolStripMenuItem");
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Assert.Equal(2, db.GetDataSet().SymbolTable.Select("Deleted = 0 AND Expression = '100'").Length);
+			Assert.Equal(2, Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) is DataRow r && (int)r["Group"] == 0 && r["Expression"].ToString() == "100"));
+		}
+
+		[Fact]
+		public void InsertGivesANewRowThatTypingMakesASymbol()
+		{
+			Select("Motor");
+			Click("newToolStripMenuItem");
+			DataRow n = db.GetDataSet().SymbolTable.Select("Name = ''")[0];
+			Application.DoEvents();
+			grid.CurrentCell.MoveTo(grid.GetRowIndex(false, (int)n["ID"]), grid.Model.NameToColIndex("Name"));
+			Edit(null, "Name", "Valve");
+			Assert.Equal("Plant.Valve", n["FullName"]);
+		}
+
+		[Fact]
+		public void UseLocalDeclarationMarksThePublicSymbolOfAGlobalFile()
+		{
+			sg.Filter.Name = "Global.sy5";
+			Select("Motor");
+			Click("useLocalDeclarationmnu");
+			Assert.Equal(1, Sym("Plant.Motor")["UseLocalDecl"]);
+		}
+
+		[Fact]
+		public void ReferencesDefinitionAndTheNavigatorAreAskedOfTheHost()
+		{
+			int id = 0, def = 0;
+			bool? tree = null;
+			sg.SymbolSelectedEvent += (i, x) => def = i;
+			db.SymbolReferenceEvent += (i, t) => id = i;
+			sg.ShowTreeEvent += b => tree = b;
+			Select("Motor");
+			Click("mnusymbolReferences");
+			Click("tbTree");
+			sg.GotoDefinition();
+			Assert.Equal(Sym("Plant.Motor")["ID"], def);
+			Assert.Equal(Sym("Plant.Motor")["ID"], id);
+			Assert.True(tree);
+		}
+
+		[Fact]
+		public void CutAndPasteMoveTheSymbol()
+		{
+			SelectRow("Motor");
+			Click("cutToolStripMenuItem");
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Assert.Null(Sym("Plant.Motor"));
+			Assert.Equal("100", Sym("Motor")["Expression"]);
+		}
+
+		[Fact]
+		public void SelectAllSelectsAllRows()
+		{
+			Click("selectAllToolStripMenuItem");
+			var sel = grid.Selections.Ranges.ActiveRange;
+			Assert.Equal(2 + "-" + grid.Model.RowCount, sel.Top + "-" + sel.Bottom);
+		}
+	}
+}
