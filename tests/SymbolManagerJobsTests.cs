@@ -139,6 +139,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FindPreviousFindsTheMatchAboveTheCurrentCell()
+		{
+			Select("Speed");
+			((ToolStripComboBox)Get("tsFind")).Text = "Motor";
+			Click("tsFindPrev");
+			Assert.Equal("Motor", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+		}
+
+		[Fact]
+		public void ShowInternalsShowsTheSymbolsWhoseNameStartsWithAnUnderscore()
+		{
+			db.AddSymbol("_Hid", "F", "", "", "", (int)Symbols.Scopes.LocalDeclaration, -1, false);
+			sg.Filter.Name = "Dev.pcd";
+			Call("CreateViewTables");
+			Assert.Throws<InvalidOperationException>(() => Row("_Hid"));
+			Click("showInternalsToolStripMenuItem");
+			Row("_Hid");
+		}
+
+		[Fact]
 		public void ColumnCommandsHideAndShowTheirColumns()
 		{
 			bool shown = sg.IsColumnVisible("Comment");
@@ -162,6 +182,16 @@ namespace Tests
 			Click("collapseAllToolStripMenuItem");
 			Assert.True(grid.Model.RowCount < rows);
 			Click("expandAllToolStripMenuItem");
+			Assert.Equal(rows, grid.Model.RowCount);
+		}
+
+		[Fact]
+		public void TheExpandButtonTogglesCollapseAllAndExpandAll()
+		{
+			int rows = grid.Model.RowCount;
+			Click("tsExpand");
+			Assert.True(grid.Model.RowCount < rows);
+			Click("tsExpand");
 			Assert.Equal(rows, grid.Model.RowCount);
 		}
 
@@ -282,6 +312,19 @@ namespace Tests
 			File.Delete(SEOptions.SEOptionFile);
 			Click("optionsToolStripMenuItem", o => { db.Options.InsertAfter = true; Run(o, "btOK_Click"); });
 			Assert.Contains("<InsertAfter>true</InsertAfter>", File.ReadAllText(SEOptions.SEOptionFile));
+		}
+
+		[Fact]
+		public void ChangingTheOptionsFileReloadsTheOptions()
+		{
+			db.Options.InsertAfter = false;
+			db.SaveOptions();
+			typeof(SymbolGrid).GetField("m_fileWatcher", BF).SetValue(sg, null);
+			sg.SetDataSet(db);
+			System.Threading.Thread.Sleep(200);
+			File.WriteAllText(SEOptions.SEOptionFile, File.ReadAllText(SEOptions.SEOptionFile).Replace("<InsertAfter>false", "<InsertAfter>true"));
+			for (int i = 0; i < 40 && !db.Options.InsertAfter; i++) { System.Threading.Thread.Sleep(100); Application.DoEvents(); }
+			Assert.True(db.Options.InsertAfter);
 		}
 
 		[Fact]

@@ -48,7 +48,7 @@ namespace ElveRo.PG5.SymbolManager
 			}
 			else
 				CreateViewTables();
-			ExpandAll();
+			ExpandAllHandler();
 		}
 
 		// A new symbol joins the rows of its group, a changed one shows its new fields in its view rows,
