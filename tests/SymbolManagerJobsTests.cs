@@ -475,6 +475,12 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheColumnsTakeTheWidthsOfTheLayout()
+		{
+			Assert.Equal(200, grid.Model.ColWidths["Name"]);
+		}
+
+		[Fact]
 		public void LockSymbolNameFreezesTheNameColumn()
 		{
 			Click("lockSymbolNameToolStripMenuItem");

@@ -117,6 +117,7 @@ namespace ElveRo.PG5.SymbolManager
 			for (int i = 1; i < m_Tables.Count; i++)
 				AddRelations((DataTable)m_Tables[i - 1], (DataTable)m_Tables[i], i);
 			ConnectToGridEvents();
+			RestoreLayout(false);
 		}
 
 		// the level table holding the row of a group
