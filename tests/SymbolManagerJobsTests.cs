@@ -209,9 +209,11 @@ namespace Tests
 		public void HoveringAClippedCellShowsItsTextInTheTooltip()
 		{
 			int col = grid.Model.NameToColIndex("Comment");
+			int width = grid.Model.ColWidths[col];
 			grid.Model.ColWidths[col] = 5;
 			Call("gdbSyms_CellMouseHover", grid, new Syncfusion.Windows.Forms.Grid.GridCellMouseEventArgs(Row("Motor"), col, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0)));
 			Assert.Equal("motor on", ((Syncfusion.Windows.Forms.Tools.ToolTipInfo)Get("ttCellInfo")).Body.Text);
+			grid.Model.ColWidths[col] = width; // the layout is saved per user
 		}
 
 		// Types text into a cell and leaves it, as the user does.
