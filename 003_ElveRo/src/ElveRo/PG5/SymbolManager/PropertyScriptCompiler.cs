@@ -68,9 +68,8 @@ namespace ElveRo.PG5.SymbolManager
 
                 if (result != null)
                 {
-                    // Errors also holds warnings, so at WarningLevel 4 any warning makes this
-                    // return null.
-                    if (0 == result.Errors.Count)
+                    // Errors also holds warnings: only real errors make this return null.
+                    if (!result.Errors.HasErrors)
                     {
                         return result.CompiledAssembly;
                     }
