@@ -575,5 +575,20 @@ namespace Tests
 			var sel = grid.Selections.Ranges.ActiveRange;
 			Assert.Equal(2 + "-" + grid.Model.RowCount, sel.Top + "-" + sel.Bottom);
 		}
+
+		// The assembler's list and the Watch Window are host programs: the code's own path when none runs.
+		[Fact]
+		public void CrossReferenceAndWatchWindowTakeTheirOwnPathWithoutTheirHosts()
+		{
+			db.GetDataSet().m_sDevice = Path.Combine(Path.GetTempPath(), "Dev.lanverex5pc");
+			Select("Motor");
+			string caption = null;
+			Click("showReferencesToolStripMenuItem", o => { caption = o.Text; o.Close(); });
+			Assert.Equal("Cross-References", caption);
+			string watch = Path.ChangeExtension(db.GetDataSet().m_sDevice, ".5ww");
+			File.Delete(watch);
+			Click("addToWatchWindowToolStripMenuItem");
+			Assert.True(File.Exists(watch));
+		}
 	}
 }
