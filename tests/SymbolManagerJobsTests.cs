@@ -265,7 +265,9 @@ namespace Tests
 		[Fact]
 		public void DataBlockDialogImportsAndExportsItsElements()
 		{
-			string inFile = Path.Combine(Path.GetTempPath(), "jobs-in.saiadbe"), outFile = Path.Combine(Path.GetTempPath(), "jobs-out.saiadbe");
+			// a folder of its own: the file dialog lists it
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jobs-dbe")).FullName;
+			string inFile = Path.Combine(dir, "jobs-in.saiadbe"), outFile = Path.Combine(dir, "jobs-out.saiadbe");
 			File.WriteAllText(inFile, "INDEX;VALUE;COMMENT\r\n0;5;first\r\n1;7;second\r\n");
 			File.Delete(outFile);
 			int step = 0;
