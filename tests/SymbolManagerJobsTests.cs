@@ -592,5 +592,28 @@ namespace Tests
 			Click("addToWatchWindowToolStripMenuItem");
 			Assert.True(File.Exists(watch));
 		}
+
+		// Edit Data is offered on a connected set only, and opens the controller's data at the symbol's address.
+		[Fact]
+		public void EditDataOpensTheControllersDataOfTheSymbolWhenOnline()
+		{
+			Select("Speed");
+			Call("mnuSymbols_Opening", Get("mnuSymbols"), new System.ComponentModel.CancelEventArgs());
+			Assert.False(((ToolStripItem)Get("editDataToolStripMenuItem")).Enabled);
+			db.SetOnline(true, 1);
+			Click("editDataToolStripMenuItem");
+			Form data = Application.OpenForms.Cast<Form>().Single(x => x.Text.StartsWith("Edit Data"));
+			data.Close();
+			Assert.Equal("Edit Data: R 5", data.Text);
+		}
+
+		// The help viewer is a host program: without it Help opens nothing and fails nowhere.
+		[Fact]
+		public void HelpOpensNothingWithoutTheHelpViewer()
+		{
+			int forms = Application.OpenForms.Count;
+			Click("helpToolStripMenuItem");
+			Assert.Equal(forms, Application.OpenForms.Count);
+		}
 	}
 }

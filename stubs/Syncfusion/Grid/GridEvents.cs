@@ -84,7 +84,6 @@ namespace Syncfusion.Windows.Forms.Grid
 		}
 
 		public string DisplayText { get; set; }
-		public Rectangle TextRectangle => Bounds;
 	}
 
 	public class GridQueryCoveredRangeEventArgs : GridCellEventArgs

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace ElveRo.PG5.Build
 {
@@ -12,15 +11,14 @@ namespace ElveRo.PG5.Build
 	public enum DataUnits { bit, dword }
 
 	// Evaluates "operand {+|- operand}"; an operand is a number, one typed address ("R 100")
-	// or a symbol. Symbols not found in the table (or all of them when it is null) count as 0
-	// and clear bResolved.
+	// or a symbol. A symbol's value is not known here: it counts as 0 and clears bResolved.
 	public class ExpressionEvaluator
 	{
 		// wholeLine: the expression must end the text; rightSide: it ends at the first token
 		// that can't continue it, which is left in the scanner for the caller
 		public enum ControlFlag { wholeLine, rightSide }
 
-		public BuildError Evaluate(Scanner scanner, IDictionary<string, int> symbols, ControlFlag flag,
+		public BuildError Evaluate(Scanner scanner, object symbols, ControlFlag flag,
 			out int value, out DataType type, out DataUnits units, out bool bResolved)
 		{
 			value = 0;
@@ -61,8 +59,7 @@ namespace ElveRo.PG5.Build
 					string name = scanner.sLine.Substring(scanner.StartIndex, scanner.TokenLength);
 					if (Sasm52.PcdIsSymbolValid(name, true) != 0)
 						return BuildError.invalidSymbol;
-					if (symbols == null || !symbols.TryGetValue(name, out v))
-						bResolved = false;
+					bResolved = false;
 				}
 				else
 					return BuildError.syntaxError;
