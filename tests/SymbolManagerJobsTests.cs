@@ -241,6 +241,15 @@ namespace Tests
 			Assert.Equal(value, grid.GetDataRow(Row(symbol.Substring(6)))[column].ToString());
 		}
 
+		// The value of a data block typed after ":=" in its address cell becomes its elements.
+		[Fact]
+		public void ValuesTypedInTheAddressCellBecomeTheDataBlocksElements()
+		{
+			Edit("Tab", "Expression", "1000 := 5,6,7");
+			DataRow tab = Sym("Plant.Tab");
+			Assert.Equal("5,6,7|3", string.Join(",", db.GetDataSet().DBElementTable.Select("SymbolID = " + tab["ID"], "Index").Select(r => r["InitValue"])) + "|" + tab["Size"]);
+		}
+
 		[Fact]
 		public void AnInvalidNameIsReportedWithItsMessage()
 		{

@@ -139,7 +139,9 @@ static unsafe class Program
 		Glue.AddConstraint(s_adjMgr, fbox, 0, 100, W(""));
 		Glue.AddConstraint(s_adjMgr, fbox, 1, 0, W("K 5"));
 		Glue.SetReadOnly(s_adjMgr, 0);
-		Glue.SetOnline(s_adjMgr, 1);
+		// Going online (connection 1): the adjust values and the symbol manager (Edit Data).
+		void Online(int on) { Glue.SetOnline(s_adjMgr, on); Module1.CSymMan_SetOnline(s_symMan, on, 1); }
+		Online(1);
 
 		// The editor's menus: edit commands go to the adjust list when it has the focus, else to the symbol manager.
 		ToolStripMenuItem edit = new ToolStripMenuItem("Edit"), messages = new ToolStripMenuItem("Messages"), online = new ToolStripMenuItem("Online");
@@ -160,7 +162,7 @@ static unsafe class Program
 		Add("Replace...", () => Module1.ShowReplaceDlg(s_symMgr), null);
 		messages.DropDownItems.Add("Select All", null, (s, e) => Glue.SelectAllMessages(s_msgMgr, s_msgPane));
 		messages.DropDownItems.Add("Clear", null, (s, e) => Glue.ClearMessages(s_msgMgr, s_msgPane, null));
-		online.DropDownItems.Add(new ToolStripMenuItem("Online", null, (s, e) => Glue.SetOnline(s_adjMgr, ((ToolStripMenuItem)s).Checked ? 1 : 0)) { CheckOnClick = true, Checked = true });
+		online.DropDownItems.Add(new ToolStripMenuItem("Online", null, (s, e) => Online(((ToolStripMenuItem)s).Checked ? 1 : 0)) { CheckOnClick = true, Checked = true });
 		online.DropDownItems.Add(new ToolStripMenuItem("Read Only", null, (s, e) => Glue.SetReadOnly(s_adjMgr, ((ToolStripMenuItem)s).Checked ? 1 : 0)) { CheckOnClick = true });
 		menu.Items.AddRange(new ToolStripItem[] { edit, messages, online, findBox, new ToolStripMenuItem("Find", null, (s, e) => { Find(findBox.Text); tabs.SelectedTab = findPage; }) });
 		form.FormClosed += (s, e) => Module1.CSymMan_RemoveViewHandler(s_symMan, (CView*)symView);
