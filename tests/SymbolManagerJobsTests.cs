@@ -139,6 +139,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FindSearchesOnlyTheColumnsChosenUnderAdvanced()
+		{
+			Assert.True(sg.FindItem("on"));
+			Assert.False(sg.FindItem("100"));
+			Click("mnuFindInComment");
+			Click("mnuFindInExpression");
+			Assert.False(sg.FindItem("on"));
+			Assert.True(sg.FindItem("100"));
+		}
+
+		[Fact]
 		public void FindPreviousFindsTheMatchAboveTheCurrentCell()
 		{
 			Select("Speed");
@@ -164,6 +175,8 @@ namespace Tests
 			bool shown = sg.IsColumnVisible("Comment");
 			Click("tsShowComment");
 			Assert.Equal(!shown, sg.IsColumnVisible("Comment"));
+			Click("tsShowComment"); // the layout is saved per user
+			Assert.Equal(shown, sg.IsColumnVisible("Comment"));
 		}
 
 		[Fact]

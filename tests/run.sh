@@ -17,8 +17,7 @@ fi
 passed=0; failed=0; rc=0
 : > tests/out.log
 for a in "${args[@]}"; do
-  MONO_IOMAP=all timeout 600 xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none $a > tests/run1.log 2>&1
-  r=$?
+  MONO_IOMAP=all timeout 600 xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none $a > tests/run1.log 2>&1 && r=0 || r=$?
   cat tests/run1.log >> tests/out.log
   grep -E '\[FAIL\]' -A6 tests/run1.log || true
   line=$(grep -E 'Total: [0-9]+' tests/run1.log | tail -1)
