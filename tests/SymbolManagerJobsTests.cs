@@ -219,6 +219,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CtrlDownMovesTheSymbolAfterTheOneBelow()
+		{
+			grid.SortColumnName = "SortIndex";
+			Call("SortAllLevels", "SortIndex", true);
+			SelectRow("Motor");
+			typeof(Control).GetMethod("ProcessCmdKey", BF).Invoke(grid, new object[] { Message.Create(grid.Handle, 0x100, (IntPtr)Keys.Down, IntPtr.Zero), Keys.Control | Keys.Down });
+			Assert.True((int)Sym("Plant.Motor")["SortIndex"] > (int)Sym("Plant.Temp")["SortIndex"]);
+		}
+
+		[Fact]
 		public void HoveringAClippedCellShowsItsTextInTheTooltip()
 		{
 			int col = grid.Model.NameToColIndex("Comment");

@@ -271,6 +271,7 @@ namespace ElveRo.PG5.SymbolManager
             this.moveUpToolStripMenuItem.Size = new System.Drawing.Size(239, 24);
             this.moveUpToolStripMenuItem.Text = "Move Up";
             this.moveUpToolStripMenuItem.Visible = false;
+            this.moveUpToolStripMenuItem.Click += new System.EventHandler(this.mOveUpToolStripMenuItem_Click);
             // 
             // moveDownToolStripMenuItem
             // 
@@ -280,6 +281,7 @@ namespace ElveRo.PG5.SymbolManager
             this.moveDownToolStripMenuItem.Size = new System.Drawing.Size(239, 24);
             this.moveDownToolStripMenuItem.Text = "Move Down";
             this.moveDownToolStripMenuItem.Visible = false;
+            this.moveDownToolStripMenuItem.Click += new System.EventHandler(this.moveDownToolStripMenuItem_Click);
             // 
             // renumberToolStripMenuItem
             // 
