@@ -325,6 +325,20 @@ namespace Tests
 			Assert.Equal("100", Sym("Plant.Pump")["Expression"]);
 		}
 
+		[Fact]
+		public void ReplaceFormFindsTheMatchAndReplacesIt()
+		{
+			Click("replacePrefixToolStripMenuItem");
+			ReplaceForm rf = (ReplaceForm)Get("m_ReplaceForm");
+			All(rf).First(c => c.Name == "cbFind").Text = "Speed";
+			rf.GetType().GetMethod("btFind_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			Assert.Equal("Speed", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+			All(rf).First(c => c.Name == "cbReplace").Text = "Rate";
+			rf.GetType().GetMethod("btReplace_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			rf.Close();
+			Assert.Equal("5", Sym("Rate")["Expression"]);
+		}
+
 		static Action<Form> Press(string button) => o => Run(o, button);
 
 		[Fact]
