@@ -63,6 +63,7 @@ namespace ElveRo.PG5.DevConfAuto
 			return document.DocumentElement["Object"];
 		}
 
+		// The document is read whole when it is opened: no file stays open.
 		public void Close()
 		{
 		}

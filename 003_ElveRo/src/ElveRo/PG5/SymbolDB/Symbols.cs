@@ -637,6 +637,7 @@ namespace ElveRo.PG5.SymbolDB
 			return rows.Length > 0 ? (int)rows[0]["ID"] : parent;
 		}
 
+		// Group names are looked up in GroupTable each time: no list of them is kept to clear.
 		public void ClearGroupNameList()
 		{
 		}
