@@ -15,6 +15,8 @@ else
   args=("$(echo "$@")")
 fi
 passed=0; failed=0; rc=0
+# the per-user settings the programs write (layouts, macros, options) go to a folder of this run
+export XDG_DATA_HOME="$(mktemp -d)"
 : > tests/out.log
 for a in "${args[@]}"; do
   MONO_IOMAP=all timeout 600 xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none $a > tests/run1.log 2>&1 && r=0 || r=$?
@@ -28,5 +30,6 @@ for a in "${args[@]}"; do
   [ $r -ne 0 ] && rc=1
 done
 rm -f tests/run1.log
+rm -rf "$XDG_DATA_HOME"
 echo "$passed passed, $failed failed"
 exit $rc
