@@ -274,6 +274,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheCellEditorsMenuCopiesItsSelectedText()
+		{
+			Select("Motor", "Comment");
+			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
+			TextBox box = (TextBox)grid.CurrentCell.Renderer.Control;
+			box.Text = "pump on";
+			box.Focus();
+			Application.DoEvents();
+			box.SelectAll();
+			box.ContextMenu.MenuItems.Cast<MenuItem>().First(m => m.Name == "emnuCopy").PerformClick();
+			Assert.Equal("pump on", Clipboard.GetText());
+		}
+
+		[Fact]
 		public void AnInvalidNameIsReportedWithItsMessage()
 		{
 			string msg = null;
