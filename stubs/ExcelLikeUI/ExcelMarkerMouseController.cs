@@ -60,8 +60,6 @@ namespace ExcelLikeUI
 			return (e.Button == MouseButtons.None || e.Button == MouseButtons.Left) && m.Contains(e.Location) ? 1 : 0;
 		}
 
-		public void MouseHover(MouseEventArgs e) { }
-
 		public void MouseDown(MouseEventArgs e)
 		{
 			source = target = Source();
@@ -99,14 +97,6 @@ namespace ExcelLikeUI
 				grid.Selections.Add(t);
 			}
 			UpdateEvent?.Invoke(true);
-			grid.Invalidate();
-		}
-
-		public void CancelMode()
-		{
-			if (target != null)
-				UpdateEvent?.Invoke(true);
-			target = null;
 			grid.Invalidate();
 		}
 
@@ -238,8 +228,6 @@ namespace ExcelLikeUI
 			return r > grid.Model.Rows.HeaderCount && c > grid.Model.Cols.HeaderCount && !(r == grid.CurrentCell.RowIndex && c == grid.CurrentCell.ColIndex) ? 1 : 0;
 		}
 
-		public void MouseHover(MouseEventArgs e) { }
-
 		public void MouseDown(MouseEventArgs e)
 		{
 			box = Editor();
@@ -264,8 +252,6 @@ namespace ExcelLikeUI
 			box?.Focus();
 			box = null;
 		}
-
-		public void CancelMode() => box = null;
 
 		string Name(int r, int c)
 		{

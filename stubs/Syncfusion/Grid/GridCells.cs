@@ -69,7 +69,6 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		public void AddButton(GridCellButton button)
 		{
-			button.Index = buttons.Count;
 			buttons.Add(button);
 		}
 
@@ -226,7 +225,6 @@ namespace Syncfusion.Windows.Forms.Grid
 		}
 
 		internal GridCellRendererBase Renderer { get; }
-		internal int Index { get; set; }
 		public Rectangle Bounds { get; set; }
 		public string Text { get; set; } = "";
 
@@ -249,7 +247,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		public virtual void MouseDown(MouseEventArgs e, GridCellHitTestInfo ht) => Renderer.Grid.PressButton(this, ht.RowIndex, ht.ColIndex);
 
-		protected virtual void OnClicked(GridCellEventArgs e) => Renderer.Grid.OnCellButtonClicked(new GridCellButtonClickedEventArgs(e.RowIndex, e.ColIndex, Index, this));
+		protected virtual void OnClicked(GridCellEventArgs e) => Renderer.Grid.OnCellButtonClicked(new GridCellButtonClickedEventArgs(e.RowIndex, e.ColIndex));
 
 		internal void Click(int r, int c) => OnClicked(new GridCellEventArgs(r, c));
 	}

@@ -61,17 +61,14 @@ namespace Syncfusion.Windows.Forms.Grid
 namespace Syncfusion.Windows.Forms
 {
 	// A mouse controller claims the grid's mouse input when HitTest returns more than 0 for a button press
-	// (then it gets MouseDown, every MouseMove and the MouseUp) or for a move without buttons (its Cursor is shown
-	// and MouseHover called).
+	// (then it gets MouseDown, every MouseMove and the MouseUp) or for a move without buttons (its Cursor is shown).
 	public interface IMouseController
 	{
 		int HitTest(MouseEventArgs e);
 		Cursor Cursor { get; }
-		void MouseHover(MouseEventArgs e);
 		void MouseDown(MouseEventArgs e);
 		void MouseMove(MouseEventArgs e);
 		void MouseUp(MouseEventArgs e);
-		void CancelMode();
 	}
 
 	public class MouseControllerDispatcher

@@ -22,14 +22,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
 	public class GridCellButtonClickedEventArgs : GridCellEventArgs
 	{
-		public GridCellButtonClickedEventArgs(int rowIndex, int colIndex, int buttonIndex, GridCellButton button) : base(rowIndex, colIndex)
-		{
-			ButtonIndex = buttonIndex;
-			Button = button;
-		}
-
-		public int ButtonIndex { get; }
-		public GridCellButton Button { get; }
+		public GridCellButtonClickedEventArgs(int rowIndex, int colIndex) : base(rowIndex, colIndex) { }
 	}
 
 	public class GridCellClickEventArgs : GridCellEventArgs
