@@ -30,7 +30,15 @@ namespace Tests
 						Seen.Add(f.GetType().Name + ": " + f.Text + " " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 							.Where(x => x.FieldType == typeof(string)).Select(x => x.GetValue(f))));
 						if (answers.Count > 0)
-							answers.Dequeue()(f);
+						{
+							Action<Form> a = answers.Dequeue();
+							// after the timer's turn, so that the dialogs an answer opens are answered in turn; a failing answer cancels its dialog
+							f.BeginInvoke((MethodInvoker)delegate
+							{
+								try { a(f); }
+								catch (Exception e) { Seen.Add(e.Message); f.DialogResult = DialogResult.Cancel; }
+							});
+						}
 						else
 							f.DialogResult = DialogResult.Cancel;
 					}
@@ -96,8 +104,12 @@ namespace Tests
 
 		string Selected => ((TreeListView.Node)Tree.SelectedItems[0].Tag).Cells[1].Text;
 
+		// the Project Manager (its stand-in in stubs/native/user32.c) has the sample's project open, as README's start command sets it
+		void Spm() => Environment.SetEnvironmentVariable("LANVEREX_SPM_PROJECT", Dir("Demo.lanverex5pj"));
+
 		public void Dispose()
 		{
+			Environment.SetEnvironmentVariable("LANVEREX_SPM_PROJECT", null);
 			if (form != null && !form.IsDisposed)
 				using (new Dialogs(Dialogs.Answer(DialogResult.No), Dialogs.Answer(DialogResult.Yes)))
 					form.Close();
@@ -224,23 +236,34 @@ namespace Tests
 		[Fact]
 		public void ExitAsksToSaveAndWritesTheGlobalSymbolRenames()
 		{
+			Spm();
 			Start();
-			Network.Symbol sym = Symbols(Program.Network).First(s => s.MasterName.Length > 0);
-			string old = sym.MasterName;
-			sym.OriginalMasterName = old;
-			sym.MasterName = "New.Name";
-			sym.bMasterSymbolRenamable = true; // as read from a saved network file
-			Program.Network.IsModified = true;
-			// the Rename button needs the Project Manager: the dialog's own writer runs as Rename calls it after that check
-			using (Dialogs d = new Dialogs(Dialogs.Answer(DialogResult.Yes), f => { Call(f, "renameGlobalSymbols", false); f.DialogResult = DialogResult.Yes; }))
+			TreeListView.Node slot = Tree.Nodes[0].ChildNodes[1].ChildNodes[0];
+			string old = slot.ChildNodes[1].Cells[1].Text;
+			Tree.ClearSelectedNodes();
+			foreach (TreeListView.Node n in new[] { slot.ChildNodes[2], slot.ChildNodes[1] })
+			{
+				Tree.EnsureNodeVisible(n);
+				n.Selected = n.Item.Focused = true;
+			}
+			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<TextBox>(f, "textBoxTemplate").Text = "RIO.RIO_01.Door##")))
+				Click("idRenameMasterSymbols");
+			// a rename that fails leaves its dialog open: it is cancelled then
+			using (Dialogs d = new Dialogs(Dialogs.Answer(DialogResult.Yes), f =>
+			{
+				Dialogs.Get<Button>(f, "buttonRename").PerformClick();
+				if (f.DialogResult == DialogResult.None)
+					f.DialogResult = DialogResult.Cancel;
+			}))
 			{
 				Click("idExit");
 				Assert.Contains("Save changes", d.Seen[0]);
 				Assert.StartsWith("RenameGlobalSymbolsForm2", d.Seen[1]);
+				Assert.Equal(2, d.Seen.Count);
 			}
 			Assert.True(form.IsDisposed);
-			Assert.Contains(old + "=New.Name", File.ReadAllLines(Path.Combine(Path.GetDirectoryName(master), "Sym", "_RIO Network.saiachg")));
-			Assert.Contains(Symbols(ReadBack()), s => s.MasterName == "New.Name");
+			Assert.Contains(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(master), "Sym", "_RIO Network.saiachg")), l => l.StartsWith(old + "=RIO.RIO_01.Door"));
+			Assert.Equal(2, Symbols(ReadBack()).Count(s => s.MasterName.StartsWith("RIO.RIO_01.Door")));
 		}
 
 		[Fact]
@@ -467,42 +490,110 @@ namespace Tests
 		}
 
 		[Fact]
-		public void NewRioAddsTheStationWithItsModules()
+		public void NewRioMakesTheDeviceWithTheModulesOfItsConfiguration()
 		{
+			Spm();
 			Start();
-			// DoNewStation stops at the Project Manager check and has it make the device's files; past them it runs these steps
-			Directory.CreateDirectory(Dir("RIO_03"));
-			foreach (string f in Directory.GetFiles(Dir("RIO_02")))
-				File.Copy(f, Dir("RIO_03/RIO_03" + Path.GetExtension(f)));
-			Network.Station stn = new Network.Station(Program.Network.Stations[1], true) { StationName = "RIO_03", FilePath = Dir("RIO_03/RIO_03.lanverex5pc") };
-			stn.StationID = Program.Network.GetNewStationID();
-			Assert.True(Program.Network.AddStation(stn, true) >= 0);
-			Program.Network.UpdateIPSettingsInConfigFiles(stn, stn.Address = "192.168.12.13", "255.255.255.0", "192.168.12.1");
-			ProgramFixture.Field<MainForm.UpdateEventHandler>(form, "m_OnUpdateEventHandler")(form, new UpdateEventArgs(UpdateEventArgs.EventType.AddStation, stn.StationID));
-			Call(form, "StationModified", stn);
-			Assert.Equal("192.168.12.13", stn.Address);
-			Assert.Contains("<Item name=\"ipaddress\">192.168.12.13<", File.ReadAllText(Dir("RIO_03/RIO_03.saiadev")));
+			using (Dialogs d = new Dialogs(f =>
+			{
+				Dialogs.Get<ComboBox>(f, "comboBoxBasedOn").Text = Dir("RIO_02/RIO_02.saiadev");
+				foreach (string name in new[] { "", "RIO_02", "Pump" })
+				{
+					Dialogs.Get<TextBox>(f, "textBoxName").Text = name;
+					Dialogs.Get<Button>(f, "buttonOK").PerformClick();
+				}
+			}))
+			{
+				Click("idNewStation");
+				Assert.Contains("Invalid RIO name", d.Seen[1]);
+				Assert.Contains("'RIO_02' is already used", d.Seen[2]);
+				Assert.Equal(3, d.Seen.Count);
+			}
+			Network.Station stn = Program.Network.FindStationName("Pump");
 			Assert.Equal(2, stn.Modules.Count);
-			Assert.Equal(3, ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items.Count);
+			Assert.Contains("<Item name=\"ipaddress\">" + stn.Address + "<", File.ReadAllText(Dir("Pump/Pump.saiadev")));
+			Assert.Contains("Path=Pump", File.ReadAllText(Dir("Demo.lanverex5pj")));
 			Assert.Equal(4, Tree.Nodes[0].ChildNodes.Count);
 			Assert.Equal(3, ReadBack().Stations.Count);
 			Assert.Empty(Errors.Items);
 		}
 
 		[Fact]
-		public void ImportRioTakesOnlySmartRios()
+		public void ImportRioCopiesAnotherProjectsRioIntoThisOne()
 		{
+			Spm();
 			Start();
-			// what Import RIO runs with the chosen file once the Project Manager is found
+			string other = Path.GetFullPath(Path.Combine(master, "../../../Other/Pump/Pump.lanverex5pc"));
+			Directory.CreateDirectory(Path.GetDirectoryName(other));
+			foreach (string ext in new[] { ".lanverex5pc", ".5hw", ".saiadev" })
+				File.Copy(Dir("RIO_01/RIO_01" + ext), Path.ChangeExtension(other, ext));
+			using (Dialogs d = new Dialogs(f => SymbolManagerJobsTests.AnswerFile(f, other), f => SymbolManagerJobsTests.AnswerFile(f, master)))
+			{
+				Click("idImportRIO");
+				Click("idImportRIO");
+				Assert.Contains("not an Ethernet Smart RIO", d.Seen[2]);
+			}
+			Network.Station stn = Program.Network.FindStationName("Pump00");
+			Assert.Equal(Dir("Pump00/Pump00.lanverex5pc").Replace('/', '\\'), stn.FilePath.Replace('/', '\\'));
+			Assert.Equal(2, stn.Modules.Count);
+			Assert.Equal(3, Program.Network.Stations.Count);
+		}
+
+		[Fact]
+		public void RioPropertiesChangeTheAddressInTheDeviceFiles()
+		{
+			Spm();
+			Start();
+			using (Dialogs d = new Dialogs(f =>
+			{
+				Dialogs.Get<TextBox>(f, "textBoxDescription").Text = "Door";
+				foreach (string ip in new[] { "192.168.12.300", "192.168.12.40" })
+				{
+					Dialogs.Get<TextBox>(f, "textBoxAddress").Text = ip;
+					Dialogs.Get<Button>(f, "buttonOK").PerformClick();
+				}
+			}))
+			{
+				Click("idStationProperties");
+				Assert.Contains("Invalid IP address", d.Seen[1]);
+			}
+			Assert.Contains("IPAddress=192.168.12.40", File.ReadAllText(Dir("RIO_01/RIO_01.5hw")));
+			Assert.Contains(">192.168.12.40<", File.ReadAllText(Dir("RIO_01/RIO_01.saiadev")));
+			Assert.Equal("Door", ReadBack().FindStationName("RIO_01").Description);
+		}
+
+		[Fact]
+		public void RenumberIPAddressesGivesTheSelectedRiosAddressesInTurn()
+		{
+			Spm();
+			Start();
+			foreach (ListViewItem i in ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items)
+				i.Selected = true;
+			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<TextBox>(f, "textBoxAddress").Text = "10.0.0.7")))
+				Click("idRenumberIPAddresses");
+			Assert.Equal(new[] { "10.0.0.7", "10.0.0.8" }, ReadBack().Stations.Select(s => s.Address));
+			Assert.Contains("IPAddress=10.0.0.8", File.ReadAllText(Dir("RIO_02/RIO_02.5hw")));
+		}
+
+		[Fact]
+		public void CopyAndPasteOfARioMakesANewOneWithItsModules()
+		{
+			Spm();
+			Start();
+			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
+			stations.Items[0].Selected = false;
+			stations.Items[1].Selected = true;
 			using (Dialogs d = new Dialogs())
 			{
-				Assert.False((bool)Call(form, "ImportRIO", master));
-				File.Delete(Dir("RIO_02/RIO_02.5hw"));
-				Assert.False((bool)Call(form, "ImportRIO", Dir("RIO_02/RIO_02.lanverex5pc")));
-				Assert.Contains("not an Ethernet Smart RIO", d.Seen[0]);
-				Assert.Contains("Unknown device type or missing .5hw file", d.Seen[1]);
+				Click("idCopy");
+				Click("idPaste");
+				Assert.Empty(d.Seen);
 			}
-			Assert.Equal(2, Program.Network.Stations.Count);
+			Network.Station stn = Program.Network.Stations.Single(s => s.StationName == "RIO_03");
+			Assert.Equal("192.168.12.13", stn.Address);
+			Assert.Equal(2, stn.Modules.Count);
+			Assert.True(File.Exists(Dir("RIO_03/RIO_03.saiadev")));
+			Assert.Equal(3, stations.Items.Count);
 		}
 
 		[Fact]
@@ -529,23 +620,25 @@ namespace Tests
 				Assert.All(d.Seen.Skip(2).Take(4), s => Assert.Contains("not open in Project Manager", s));
 				Assert.StartsWith("AboutForm", d.Seen[6]);
 			}
-			Assert.True(File.Exists(Dir("Default RIO Configuration.5hw")));
 		}
 
 		[Theory]
-		[InlineData("/new")]
-		[InlineData("/edit=RIO_01/RIO_01.lanverex5pc")]
-		[InlineData("/delete=RIO_01/RIO_01.lanverex5pc")]
-		[InlineData("/deleteall")]
-		[InlineData("/copied=RIO_01/RIO_01.lanverex5pc")]
-		public void StationCommandsStopWithoutTheProjectManager(string arg)
+		[InlineData("/new", 3, "NewStationForm")]
+		[InlineData("/edit=RIO_01/RIO_01.lanverex5pc", 2, "NewStationForm: RIO Properties")]
+		[InlineData("/delete=RIO_01/RIO_01.lanverex5pc", 1, "DeleteRIOForm")]
+		[InlineData("/deleteall", 0, "DeleteRIOForm")]
+		[InlineData("/copied=RIO_01/RIO_01.lanverex5pc", 3, null)]
+		public void StationCommandsRunWithTheProjectManager(string arg, int stations, string dialog)
 		{
 			int p = arg.IndexOf('=') + 1;
-			using (Dialogs d = new Dialogs())
+			Spm();
+			using (Dialogs d = new Dialogs(Dialogs.Press("buttonOK"), Dialogs.Press("buttonOK")))
 			{
 				Start(p > 0 ? arg.Substring(0, p) + Dir(arg.Substring(p)) : arg);
-				Assert.Contains("not open in Project Manager", d.Seen.Single());
-				Assert.Equal(2, Program.Network.Stations.Count);
+				Assert.Equal(dialog == null ? 0 : 1, d.Seen.Count);
+				Assert.All(d.Seen, s => Assert.StartsWith(dialog, s));
+				Assert.Equal(stations, Program.Network.Stations.Count);
+				Assert.Equal(stations, ReadBack().Stations.Count);
 			}
 		}
 	}

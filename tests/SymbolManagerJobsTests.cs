@@ -297,7 +297,7 @@ namespace Tests
 		}
 
 		// Answers the open or save file dialog with a path.
-		static void AnswerFile(Form o, string path)
+		internal static void AnswerFile(Form o, string path)
 		{
 			foreach (ComboBox c in All(o).OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown))
 				c.Text = path;
