@@ -133,6 +133,19 @@ namespace Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("7")]
+		[InlineData("fast")]
+		public void RateCellTakesOnlyTheListsRates(string text)
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				Assert.Null(v.Edit(v.Row(1, 0, 0), 5, text));
+				Assert.Equal("100ms", v.Row(1, 0, 0).Cells[5].Text);
+				Assert.Equal(100, v.Sym(1, 0, 0).TransferRate);
+			}
+		}
+
 		[Fact]
 		public void ValidatorsRefuseBadKeysNamesAndAddresses()
 		{

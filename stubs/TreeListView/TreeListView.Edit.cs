@@ -49,8 +49,10 @@ public partial class TreeListView
 		FocusCell(c);
 		if (c.Editor == Editor.ComboBox)
 		{
-			ComboBox cb = new ComboBox();
+			// A drop-down list: only the list's items, a typed text that is none of them keeps the cell's item.
+			ComboBox cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
 			if (c.ComboBoxText != null) cb.Items.AddRange(c.ComboBoxText.Split(';'));
+			cb.Text = c.Text;
 			cb.SelectionChangeCommitted += delegate { BeginInvoke((MethodInvoker)delegate { EndEditing(true); }); };
 			editor = cb;
 		}
