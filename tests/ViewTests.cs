@@ -507,7 +507,8 @@ namespace Tests
 				Assert.Same(v.Row(0, 0, 1), v.Tree.Items[4].Tag);
 				Assert.Same(v.Row(2, 1, 8), v.Tree.Items[v.Tree.Items.Count - 1].Tag);
 				v.Menu("OnCollapseAll");
-				Assert.Null(v.Root.ChildNodes[1].Item);
+				Assert.NotNull(v.Root.ChildNodes[1].Item);
+				Assert.Null(v.Row(1, 0, 0).Item);
 				v.Menu("OnShowModules");
 				Assert.NotNull(v.Root.ChildNodes[2].ChildNodes[1].Item);
 				Assert.Null(v.Row(2, 1, 0).Item);

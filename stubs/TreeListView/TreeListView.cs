@@ -199,10 +199,11 @@ public partial class TreeListView : ListView
 		EndUpdate();
 	}
 
+	// The top-level rows stay open: their children are shown, collapsed.
 	public void CollapseAll()
 	{
 		BeginUpdate();
-		foreach (Node n in Nodes.list) SetExpanded(n, false);
+		foreach (Node n in Nodes.list) { SetExpanded(n, false); n.Expanded = true; }
 		EndUpdate();
 	}
 
