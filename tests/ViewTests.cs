@@ -316,6 +316,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RenameTakesTheTypedStartIndex()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Select(v.Row(1, 0, 1), v.Row(1, 0, 2));
+				v.OnModal = f => Click(f, typeof(RenameSymbolsForm), () => ProgramFixture.Field<NumericUpDown>(f, "numericIndex").Text = "5");
+				v.Mmv.DoCommand("idRenameMasterSymbols");
+				Assert.Equal(new[] { "RIO.RIO_01.Input05", "RIO.RIO_01.Input06" }, new[] { v.Sym(1, 0, 1).MasterName, v.Sym(1, 0, 2).MasterName });
+			}
+		}
+
+		[Fact]
 		public void RioSymbolsAreRenamedAndRenumbered()
 		{
 			using (ViewFixture v = new ViewFixture(true))

@@ -44,6 +44,9 @@ namespace ElveRo.PG5.SRIO
 				Text = string.IsNullOrEmpty(s) ? "Rename RIO Symbols" : s;
 			}
 			textBoxTemplate.Text = SymbolTemplate;
+			// Mono's NumericUpDown takes the first text change after it shows its first 0 for one of its own, so an
+			// index typed over that 0 would not reach Value; a real change of the shown text first ends that.
+			numericIndex.Value = 1;
 			numericIndex.Value = Math.Max(0, StartIndex);
 		}
 
