@@ -133,6 +133,19 @@ namespace Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("7")]
+		[InlineData("fast")]
+		public void RateCellTakesOnlyTheListsRates(string text)
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				Assert.Null(v.Edit(v.Row(1, 0, 0), 5, text));
+				Assert.Equal("100ms", v.Row(1, 0, 0).Cells[5].Text);
+				Assert.Equal(100, v.Sym(1, 0, 0).TransferRate);
+			}
+		}
+
 		[Fact]
 		public void ValidatorsRefuseBadKeysNamesAndAddresses()
 		{
@@ -299,6 +312,18 @@ namespace Tests
 				v.OnModal = f => Click(f, typeof(ColumnsForm), () => ProgramFixture.Field<CheckedListBox>(f, "checkedListBox1").SetItemChecked(3, false));
 				v.Menu("OnColumns");
 				Assert.Equal(0, v.Tree.Columns[4].Width);
+			}
+		}
+
+		[Fact]
+		public void RenameTakesTheTypedStartIndex()
+		{
+			using (ViewFixture v = new ViewFixture())
+			{
+				v.Select(v.Row(1, 0, 1), v.Row(1, 0, 2));
+				v.OnModal = f => Click(f, typeof(RenameSymbolsForm), () => ProgramFixture.Field<NumericUpDown>(f, "numericIndex").Text = "5");
+				v.Mmv.DoCommand("idRenameMasterSymbols");
+				Assert.Equal(new[] { "RIO.RIO_01.Input05", "RIO.RIO_01.Input06" }, new[] { v.Sym(1, 0, 1).MasterName, v.Sym(1, 0, 2).MasterName });
 			}
 		}
 
@@ -494,7 +519,8 @@ namespace Tests
 				Assert.Same(v.Row(0, 0, 1), v.Tree.Items[4].Tag);
 				Assert.Same(v.Row(2, 1, 8), v.Tree.Items[v.Tree.Items.Count - 1].Tag);
 				v.Menu("OnCollapseAll");
-				Assert.Null(v.Root.ChildNodes[1].Item);
+				Assert.NotNull(v.Root.ChildNodes[1].Item);
+				Assert.Null(v.Row(1, 0, 0).Item);
 				v.Menu("OnShowModules");
 				Assert.NotNull(v.Root.ChildNodes[2].ChildNodes[1].Item);
 				Assert.Null(v.Row(2, 1, 0).Item);
