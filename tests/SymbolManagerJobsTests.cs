@@ -211,21 +211,104 @@ namespace Tests
 		[Fact]
 		public void MoveUpPutsTheSymbolBeforeTheOneAbove()
 		{
-			grid.SortColumnName = "SortIndex";
-			Call("SortAllLevels", "SortIndex", true);
 			SelectRow("Temp");
 			Click("tbCmdMoveUp");
 			Assert.True((int)Sym("Plant.Temp")["SortIndex"] < (int)Sym("Plant.Motor")["SortIndex"]);
+			Assert.True(Row("Temp") < Row("Motor"));
+		}
+
+		// Presses a key in the grid as Windows Forms passes it on: as a command key first, else to the grid.
+		void Key(Keys keys)
+		{
+			if (!(bool)typeof(Control).GetMethod("ProcessCmdKey", BF).Invoke(grid, new object[] { Message.Create(grid.Handle, 0x100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero), keys }))
+				typeof(Control).GetMethod("OnKeyDown", BF).Invoke(grid, new object[] { new KeyEventArgs(keys) });
+			Application.DoEvents();
 		}
 
 		[Fact]
 		public void CtrlDownMovesTheSymbolAfterTheOneBelow()
 		{
-			grid.SortColumnName = "SortIndex";
-			Call("SortAllLevels", "SortIndex", true);
 			SelectRow("Motor");
-			typeof(Control).GetMethod("ProcessCmdKey", BF).Invoke(grid, new object[] { Message.Create(grid.Handle, 0x100, (IntPtr)Keys.Down, IntPtr.Zero), Keys.Control | Keys.Down });
+			Key(Keys.Control | Keys.Down);
 			Assert.True((int)Sym("Plant.Motor")["SortIndex"] > (int)Sym("Plant.Temp")["SortIndex"]);
+		}
+
+		[Fact]
+		public void CtrlXCutsTheSymbolThatPasteThenMoves()
+		{
+			SelectRow("Motor");
+			Key(Keys.Control | Keys.X);
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Assert.Null(Sym("Plant.Motor"));
+			Assert.Equal("100", Sym("Motor")["Expression"]);
+		}
+
+		[Fact]
+		public void NewGroupShowsTheGroupBesideTheSymbolAndInTheGroup()
+		{
+			Select("Motor");
+			Click("newGroupToolStripMenuItem");
+			Select("Plant");
+			Click("newGroupToolStripMenuItem");
+			Assert.Equal("Group1", grid.GetDataRow(grid.CurrentCell.RowIndex)["Name"]);
+			Assert.True(Row("Group0") > Row("Plant"));
+		}
+
+		int Shown(string name) => Enumerable.Range(1, grid.Model.RowCount).Count(i => grid.GetDataRow(i) is DataRow r && (int)r["Group"] == 0 && (r["Name"] as string) == name);
+
+		[Fact]
+		public void UndoAndRedoShowTheRowsOfThePasteAndOfTheDelete()
+		{
+			SelectRow("Motor");
+			Click("copyToolStripMenuItem");
+			SelectRow("Speed");
+			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
+			Click("tbUndo");
+			Assert.Equal(1, Shown("Motor"));
+			Click("tbRedo");
+			Assert.Equal(2, Shown("Motor"));
+			SelectRow("Temp");
+			Click("deleteToolStripMenuItem1");
+			Click("tbUndo");
+			Assert.Equal(1, Shown("Temp"));
+		}
+
+		[Fact]
+		public void ReplaceAllInTheGroupPartOfTheNamesRenamesTheGroupRow()
+		{
+			Click("replacePrefixToolStripMenuItem");
+			ReplaceForm rf = (ReplaceForm)Get("m_ReplaceForm");
+			All(rf).First(c => c.Name == "cbFind").Text = "Plant";
+			All(rf).First(c => c.Name == "cbReplace").Text = "Works";
+			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			rf.Close();
+			Assert.NotNull(Sym("Works.Motor"));
+			Row("Works");
+		}
+
+		[Fact]
+		public void ANewTagTypedInTheTagDialogTagsTheSymbol()
+		{
+			Select("Motor", "Tags");
+			Drive(() => Call("ActivateButton", Row("Motor"), grid.Model.NameToColIndex("Tags")), o => {
+				var tags = All(o).OfType<Syncfusion.Windows.Forms.Grid.GridDataBoundGrid>().First();
+				tags.CurrentCell.MoveTo(tags.Model.RowCount, tags.Model.NameToColIndex("Name"));
+				typeof(Control).GetMethod("OnKeyPress", BF).Invoke(tags, new object[] { new KeyPressEventArgs('x') });
+				tags.CurrentCell.Renderer.Control.Text = "Drives";
+				tags.CurrentCell.EndEdit();
+				Run(o, "btOK_Click");
+			});
+			Assert.Equal("Drives", Sym("Plant.Motor")["Tags"]);
+		}
+
+		[Fact]
+		public void DoubleClickInAnEmptyCellEditsIt()
+		{
+			Select("Temp", "Expression");
+			var rc = grid.RangeInfoToRectangle(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cell(Row("Temp"), grid.Model.NameToColIndex("Expression")));
+			typeof(Control).GetMethod("OnMouseDoubleClick", BF).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 2, rc.X + 20, rc.Y + 5, 0) });
+			Assert.True(grid.CurrentCell.IsEditing);
 		}
 
 		[Fact]

@@ -556,8 +556,7 @@ namespace Syncfusion.Windows.Forms.Grid
 			if (pd == null)
 				return;
 			style.S("CellValueType", pd.PropertyType);
-			if (item != null)
-				style.S("CellValue", pd.GetValue(item));
+			style.S("CellValue", item != null ? pd.GetValue(item) : DBNull.Value);
 			if (pd.IsReadOnly)
 				style.ReadOnly = true;
 		}

@@ -14,7 +14,7 @@ namespace ElveRo.PG5.SymbolManager
 		public bool m_bListView, m_bIgnoreSelChange, m_bCellClickMoved, m_bCellClicked, m_bDragStarted, m_bEditingClosed;
 		// the cell the current cell moves to (where to go on after an edit closed by the move)
 		public Point m_tcc { get; set; }
-		public string SortColumnName = "Name";
+		public string SortColumnName = "SortIndex";
 		public bool SortAsc = true;
 		public bool InRowMove;
 		public int DragSourceRow = -1;

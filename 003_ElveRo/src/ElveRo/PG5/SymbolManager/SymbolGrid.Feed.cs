@@ -29,12 +29,22 @@ namespace ElveRo.PG5.SymbolManager
 		// Shows the symbols of the data base, expanded; without a filter, the whole file.
 		public void SetDataSet(SymbolDataBase p_db)
 		{
-			if (m_Symbols != null)
+			if (m_Symbols != null) {
 				m_Symbols.SymbolTable.RowChanged -= OnSymbolRowChanged;
+				m_Symbols.SymbolTable.RowDeleting -= OnSymbolRowChanged;
+				m_Symbols.SymbolTable.ColumnChanged -= OnSymbolColumnChanged;
+				m_Symbols.GroupTable.RowChanged -= OnGroupRowChanged;
+				m_Symbols.GroupTable.RowDeleting -= OnGroupRowChanged;
+			}
 			m_DB = p_db;
 			m_Symbols = p_db == null ? null : p_db.GetDataSet();
-			if (m_Symbols != null)
+			if (m_Symbols != null) {
 				m_Symbols.SymbolTable.RowChanged += OnSymbolRowChanged;
+				m_Symbols.SymbolTable.RowDeleting += OnSymbolRowChanged;
+				m_Symbols.SymbolTable.ColumnChanged += OnSymbolColumnChanged;
+				m_Symbols.GroupTable.RowChanged += OnGroupRowChanged;
+				m_Symbols.GroupTable.RowDeleting += OnGroupRowChanged;
+			}
 			if (m_Symbols == null)
 				return;
 			if (languageManager == null)
@@ -52,24 +62,57 @@ namespace ElveRo.PG5.SymbolManager
 		}
 
 		// A new symbol joins the rows of its group, a changed one shows its new fields in its view rows,
-		// a deleted one leaves the view.
+		// a deleted or removed (Undo of its paste) one leaves the view.
 		void OnSymbolRowChanged(object sender, DataRowChangeEventArgs e)
 		{
 			if (e.Action == DataRowAction.Add) {
 				DataTable g = gdbSyms.m_bListView ? (DataTable)m_Tables[0] : GetGroupTable((int)e.Row["GroupID"]);
 				int i = g == null ? -1 : m_Tables.IndexOf(g);
-				if (i >= 0 && i + 1 < m_Tables.Count && (int)e.Row["Deleted"] == 0 && !m_bInitSection)
+				if (i >= 0 && i + 1 < m_Tables.Count && (int)e.Row["Deleted"] == 0 && !m_bInitSection && ((DataTable)m_Tables[i + 1]).Select(string.Format("Group = 0 AND ID = {0}", e.Row["ID"])).Length == 0)
 					AddSymbol((DataTable)m_Tables[i + 1], e.Row, gdbSyms.m_bListView);
 			}
-			if (e.Action != DataRowAction.Change)
+			if (e.Action != DataRowAction.Change && e.Action != DataRowAction.Delete)
 				return;
 			bool changed;
 			foreach (DataTable t in m_Tables)
 				foreach (DataRow v in t.Select(string.Format("Group = 0 AND ID = {0}", e.Row["ID"])))
-					if ((int)e.Row["Deleted"] == 1)
+					if (e.Action == DataRowAction.Delete || (int)e.Row["Deleted"] == 1)
 						t.Rows.Remove(v);
 					else
 						SetSymbolFields(v, e.Row, gdbSyms.m_bListView, false, out changed);
+		}
+
+		// A symbol brought back (Deleted 1 -> 0: Undo of its delete, a paste after its cut) joins its group again;
+		// a SortID set (Move Up/Down) is the place of its view rows, which other changes leave where the sort put them.
+		void OnSymbolColumnChanged(object sender, DataColumnChangeEventArgs e)
+		{
+			if (e.Column.ColumnName == "Deleted" && e.Row.RowState != DataRowState.Detached)
+				OnSymbolRowChanged(sender, new DataRowChangeEventArgs(e.Row, DataRowAction.Add));
+			else if (e.Column.ColumnName == "SortID")
+				foreach (DataTable t in m_Tables)
+					foreach (DataRow v in t.Select(string.Format("Group = 0 AND ID = {0}", e.Row["ID"])))
+						v["SortID"] = e.Row["SortID"];
+		}
+
+		// A new group joins the level below its parent, with a level for its own rows (New Group then opens the
+		// groups again and the new one); a changed group shows its new name, a removed one (Undo) leaves the view.
+		void OnGroupRowChanged(object sender, DataRowChangeEventArgs e)
+		{
+			if (m_bInitSection || gdbSyms.m_bListView || (e.Action & (DataRowAction.Add | DataRowAction.Change | DataRowAction.Delete)) == 0)
+				return;
+			DataTable t = GetGroupTable((int)e.Row[e.Action == DataRowAction.Add ? "GroupID" : "ID"]);
+			if (t == null)
+				return;
+			if (e.Action == DataRowAction.Add) {
+				t = GetNextLevel(t, false);
+				GetNextLevel(t, false);
+				AddGroup(t, e.Row, true);
+				m_bNewLevel = true;
+			}
+			else if (e.Action == DataRowAction.Delete)
+				t.Rows.Remove(t.Select(string.Format("Group = 1 AND GrID = {0}", e.Row["ID"]))[0]);
+			else
+				SetGroupFields(t.Select(string.Format("Group = 1 AND GrID = {0}", e.Row["ID"]))[0], e.Row);
 		}
 
 		public void AddHandler(object p_db)
@@ -135,7 +178,7 @@ namespace ElveRo.PG5.SymbolManager
 		{
 			p_bChanged = false;
 			foreach (DataColumn c in p_sym.Table.Columns) {
-				if (!p_dr.Table.Columns.Contains(c.ColumnName) || c.ColumnName == "GrID" || (!p_bAll && c.ColumnName == "ID"))
+				if (!p_dr.Table.Columns.Contains(c.ColumnName) || c.ColumnName == "GrID" || (!p_bAll && (c.ColumnName == "ID" || c.ColumnName == "SortID")))
 					continue;
 				object v = p_bListView && c.ColumnName == "Name" ? p_sym["FullName"] : p_bListView && c.ColumnName == "GroupID" ? -1 : p_sym[c];
 				if (!Equals(p_dr[c.ColumnName], v)) {

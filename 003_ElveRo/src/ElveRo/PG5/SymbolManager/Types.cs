@@ -75,7 +75,7 @@ namespace ElveRo.PG5.SymbolManager
 			TextBoxBase t = p_ctrl as TextBoxBase;
 			if (t == null) return;
 			t.Focus();
-			t.SelectionStart = t.GetCharIndexFromPosition(p_pt);
+			t.SelectionStart = Math.Max(0, t.GetCharIndexFromPosition(p_pt));
 			t.SelectionLength = 0;
 		}
 	}
