@@ -501,6 +501,17 @@ namespace Tests
 			Assert.True(File.Exists(file));
 		}
 
+		// Out of address mode Ctrl+I still opens the address range definition, on the ranges of the symbols' types.
+		[Fact]
+		public void CtrlIOutOfAddressModeOpensTheAddressRanges()
+		{
+			Form shown = null;
+			Select("Speed");
+			Drive(() => typeof(Control).GetMethod("ProcessCmdKey", BF).Invoke(grid, new object[] { Message.Create(grid.Handle, 0x100, (IntPtr)Keys.I, IntPtr.Zero), Keys.Control | Keys.I }),
+				o => { shown = o; o.DialogResult = DialogResult.Cancel; });
+			Assert.IsType<AddressForm>(shown);
+		}
+
 		[Fact]
 		public void AlignAddressesNumbersTheSelectedSymbolsFromTheStart()
 		{
@@ -653,6 +664,21 @@ namespace Tests
 			Assert.True(File.Exists(watch));
 		}
 
+		// A module in a device's folder belongs to that device: the cross-reference is asked of the device's program.
+		[Fact]
+		public void CrossReferenceOfAModuleOfADeviceReachesTheAssembler()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jobs-project", "Dev")).FullName, file = Path.Combine(dir, "jobs.sy5");
+			File.WriteAllText(Path.Combine(dir, "Dev.lanverex5pc"), "[Device]\nNumberOfFiles=0\n");
+			db.SaveChangeList(file, false);
+			db.OpenModule(file);
+			sg.SetDataSet(db);
+			Select("Motor");
+			string caption = null;
+			Click("showReferencesToolStripMenuItem", o => { caption = o.Text; o.Close(); });
+			Assert.Equal("Cross-References", caption);
+		}
+
 		// Edit Data is offered on a connected set only, and opens the controller's data at the symbol's address.
 		[Fact]
 		public void EditDataOpensTheControllersDataOfTheSymbolWhenOnline()
@@ -665,6 +691,28 @@ namespace Tests
 			Form data = Application.OpenForms.Cast<Form>().Single(x => x.Text.StartsWith("Edit Data"));
 			data.Close();
 			Assert.Equal("Edit Data: R 5", data.Text);
+		}
+
+		// Online, the controller holds the data block at the size its symbol gives it: Download writes the values, Upload
+		// (of the whole block) reads them back.
+		[Fact]
+		public void DataBlockDownloadAndUploadGoToTheController()
+		{
+			Edit("Tab", "Expression", "1000 := 5,6,7");
+			db.SetOnline(true, 1);
+			string done = null;
+			Drive(() => Call("ActivateButton", Row("Tab"), grid.Model.NameToColIndex("Expression")), o => {
+				if (!(o is DBEditDlg) || done != null)
+					return;
+				Control c(string name) => All(o).First(x => x.Name == name);
+				o.GetType().GetMethod("downloadToolStripMenuItem_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				done = c("lError").Text;
+				((CheckBox)c("cbDefinition")).Checked = false;
+				o.GetType().GetMethod("uploadToolStripMenuItem_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				done += "|" + c("txSize").Text + "|" + string.Join(",", ((DataTable)((Syncfusion.Windows.Forms.Grid.GridDataBoundGrid)c("gridDB")).DataSource).Rows.Cast<DataRow>().Select(r => r["Value"]));
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("The values have been written to the controller.|3|5,6,7", done);
 		}
 
 		// The help viewer is a host program: without it Help opens nothing and fails nowhere.

@@ -79,9 +79,6 @@ namespace ElveRo.PG5.SymbolDB
 			bool found = AddressFile != null && File.Exists(AddressFile);
 			if (found)
 				AddressDB.ReadXml(AddressFile, XmlReadMode.IgnoreSchema);
-			for (int c = 0; c < s_Categories.Length; c++)
-				if (Root(c) == null)
-					AddressDB.Address.Rows.Add(c * 10000 + 1, s_Categories[c][0], "", "All", 0, 1, s_Limits[c] - 1, 0, 0, 0, 0, 1, s_Limits[c], false, false);
 			UpdateAddressUsageFields();
 			return found;
 		}
@@ -92,15 +89,13 @@ namespace ElveRo.PG5.SymbolDB
 				AddressDB.WriteXml(AddressFile, XmlWriteMode.IgnoreSchema);
 		}
 
-		// Used, Dynamic, FirstUsed, LastUsed and Free of all ranges from the symbols; a top group without
-		// a sub-range gets one.
+		// Used, Dynamic, FirstUsed, LastUsed and Free of all ranges from the symbols; a type without its
+		// root range and a top group without a sub-range get one.
 		public void UpdateAddressUsageFields()
 		{
 			for (int c = 0; c < s_Categories.Length; c++)
 			{
-				DataRow root = Root(c);
-				if (root == null)
-					continue;
+				DataRow root = Root(c) ?? AddressDB.Address.Rows.Add(c * 10000 + 1, s_Categories[c][0], "", "All", 0, 1, s_Limits[c] - 1, 0, 0, 0, 0, 1, s_Limits[c], false, false);
 				List<DataRow> syms = SymbolsOf(c).ToList();
 				foreach (string g in syms.Select(TopGroup).Distinct())
 				{

@@ -159,6 +159,8 @@ namespace ElveRo.PG5.SymbolDB
 		{
 			m_DataSet.Online = online;
 			cPCDCONN = connection;
+			if (online)
+				EditData.Download(m_DataSet);
 		}
 
 		public void SetInitialized()
@@ -684,6 +686,12 @@ namespace ElveRo.PG5.SymbolDB
 					m_DataSet.ReadXml(file, XmlReadMode.IgnoreSchema);
 				m_DataSet.AcceptChanges();
 				m_DataSet.FOwner = file;
+				// The device the module belongs to (<folder>\<folder name>.lanverex5pc, as the project names its
+				// devices) and the device's program (<device>.pcd): the cross-reference, Go To Definition, the
+				// Watch Window and the controller link are given them.
+				string dir = Path.GetDirectoryName(Path.GetFullPath(file)), device = Path.Combine(dir, Path.GetFileName(dir) + ".lanverex5pc");
+				m_DataSet.m_sDevice = File.Exists(device) ? device : "";
+				m_DataSet.m_sProject = File.Exists(device) ? Path.ChangeExtension(device, ".pcd") : "";
 			}
 			catch (Exception e)
 			{

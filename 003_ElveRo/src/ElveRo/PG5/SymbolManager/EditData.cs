@@ -1,10 +1,13 @@
 // Stand-in for the controller link (a device): online access to the data of the controller the
 // project is connected to (data blocks and media). No controller is connected here: the values live
-// in this process's memory image of the controller, per project and address.
+// in this process's memory image of the controller, per project and address; a data block is there at
+// the size its symbol gives it once the program is downloaded (the symbols go online).
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
+using ElveRo.PG5.SymbolDB;
 
 namespace ElveRo.PG5.SymbolManager
 {
@@ -20,6 +23,22 @@ namespace ElveRo.PG5.SymbolManager
 			if (!s_Image.TryGetValue(key, out l))
 				s_Image[key] = l = new List<uint>();
 			return l;
+		}
+
+		// The program of the symbols is downloaded: each data block with an address gets the size of its symbol
+		// (its values are kept while the size stays).
+		public static void Download(Symbols p_program)
+		{
+			foreach (DataRow r in p_program.SymbolTable.Select("Deleted = 0 AND Type LIKE 'DB*' AND Address IS NOT NULL"))
+			{
+				int n;
+				List<uint> l = Block(p_program.m_sProject, "DB", (int)r["Address"]);
+				if (int.TryParse(r["Size"].ToString(), out n) && n >= 0 && n != l.Count)
+				{
+					l.Clear();
+					l.AddRange(new uint[n]);
+				}
+			}
 		}
 
 		public void Init(object p_conn)
