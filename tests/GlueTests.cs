@@ -91,6 +91,26 @@ namespace Tests
 			}
 		}
 
+		// Symbol References of the grid is a request to the host (the editor lists the symbol's uses).
+		[Fact]
+		public void SymbolReferencesOfTheGridReachTheHost()
+		{
+			CSymMan* s = SymMan("Pump.Flow");
+			using (Form f = new Form())
+			{
+				SymbolGrid sg = new SymbolGrid();
+				CWnd* pane;
+				ShowSymbols(f, s, sg, &pane);
+				DataBoundSortGrid g = (DataBoundSortGrid)typeof(SymbolGrid).GetField("gdbSyms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sg);
+				int row = GridNames(sg).IndexOf("Flow") + 1, shown = 0;
+				g.CurrentCell.MoveTo(row, g.Model.NameToColIndex("Name"));
+				CSymbolDB.ReferenceShown = (id, text) => shown = id;
+				((ToolStripItem)typeof(SymbolGrid).GetField("mnusymbolReferences", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sg)).PerformClick();
+				CSymbolDB.ReferenceShown = null;
+				Assert.Equal(g.GetDataRow(row)["ID"], shown);
+			}
+		}
+
 		[Fact]
 		public void UnusedSymbolsOfTheGroupJoinTheListOnce()
 		{

@@ -6,6 +6,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ElveRo.PG5.MessageWindow;
 using ElveRo.PG5.OnlineWindow;
@@ -73,7 +74,8 @@ static unsafe class Program
 		// The main frame and its views: symbol grid, message list, find list, adjust list.
 		CWnd* frame = Module1.MainWnd = Module1.CWnd_Create((CWnd*)Module1.OperatorNew(9732), null, 0, null);
 		CObject* symView = Module1.SymbolView_CreateObject();
-		CWnd* symPane = View(frame, symPanel, symView, new SymbolGrid());
+		SymbolGrid grid = new SymbolGrid();
+		CWnd* symPane = View(frame, symPanel, symView, grid);
 		Module1.OnInitialUpdate((CSymbolView*)symView);
 		s_msgPane = View(frame, msgPage, Glue.CreateMessageView(), new MsgWnd());
 		s_findPane = View(frame, findPage, Glue.CreateFindView(), new MsgWnd());
@@ -120,6 +122,18 @@ static unsafe class Program
 		int added = Module1.CSymMan_Update(s_symMan, W("FullName = '" + name + "'"), W("FullName='" + name + "', Type='R', Expression='" + value + "', Comment='" + comment + "'"));
 		Message(s_msgPane, 2, string.Format("Document: version 0x42002 -> size code {0}; FUPLA Timer used {1}, Counter {2}; {3} added: {4}",
 			((int*)doc)[13], Module1.GetFUPLAIndex(doc, W("Timer")), Module1.GetFUPLAIndex(doc, W("Counter")), name, added), 0, "doc");
+		// The symbols its blocks use, each use reported to the symbol manager as a reference (so it knows the unused ones);
+		// Symbol References lists a symbol's uses in the find list.
+		string[][] uses = { new[] { "Block 1", "Conveyor.MotorOn" }, new[] { "Block 1", "Conveyor.Speed" }, new[] { "Block 2", "Pump.Flow" }, new[] { "Block 2", "Conveyor.MotorOn" }, new[] { "Block 3", "Delay" } };
+		foreach (string[] u in uses)
+			Module1.CSymMan_UpdateReference(s_symMan, W("FullName = '" + u[1] + "'"), W(""));
+		CSymbolDB.ReferenceShown = (id, text) =>
+		{
+			Glue.ClearMessages(s_msgMgr, s_findPane, null);
+			foreach (string[] u in uses.Where(u => text.StartsWith(u[1] + " ")))
+				Message(s_findPane, 2, u[0] + ": " + text, id, u[0]);
+			tabs.SelectedTab = findPage;
+		};
 
 		// The document's symbols shown in the symbol view, and checked.
 		Module1.CSymMan_SetViewDataSet(s_symMan, (CView*)symView);
@@ -143,8 +157,23 @@ static unsafe class Program
 		void Online(int on) { Glue.SetOnline(s_adjMgr, on); Module1.CSymMan_SetOnline(s_symMan, on, 1); }
 		Online(1);
 
+		// Saving as the editor does: the symbols checked, then written to the module's file (File > Save, or when closing after asking).
+		void Save()
+		{
+			int errors = Module1.CSymMan_CheckSymbols(s_symMan);
+			Module1.CSymMan_SaveChangeList(s_symMan, W(Path.GetFullPath(args[0])));
+			Message(s_msgPane, 2, string.Format("Saved: {0} symbols, errors: {1}", Module1.CSymMan_GetSymbolCount(s_symMan), errors), 0, "save");
+		}
+		form.FormClosing += (s, e) =>
+		{
+			DialogResult r = Module1.CSymMan_IsModified(s_symMan) == 0 ? DialogResult.No : MessageBox.Show(form, "Save the changes of " + s_module + "?", form.Text, MessageBoxButtons.YesNoCancel);
+			if (r == DialogResult.Yes)
+				Save();
+			e.Cancel = r == DialogResult.Cancel;
+		};
+
 		// The editor's menus: edit commands go to the adjust list when it has the focus, else to the symbol manager.
-		ToolStripMenuItem edit = new ToolStripMenuItem("Edit"), messages = new ToolStripMenuItem("Messages"), online = new ToolStripMenuItem("Online");
+		ToolStripMenuItem file = new ToolStripMenuItem("File"), edit = new ToolStripMenuItem("Edit"), messages = new ToolStripMenuItem("Messages"), online = new ToolStripMenuItem("Online");
 		void Add(string text, Action sym, Func<int> canSym, Action adj = null, Func<int> canAdj = null)
 		{
 			ToolStripMenuItem item = new ToolStripMenuItem(text, null, (s, e) => { if (adj != null && Glue.HasAdjustFocus(s_adjMgr) != 0) adj(); else sym(); });
@@ -160,11 +189,23 @@ static unsafe class Program
 		Add("Select All", () => Module1.SelectAll(s_symMgr), () => Module1.CanSelectAll(s_symMgr));
 		Add("Goto Definition", () => Module1.GotoDefinition(s_symMgr), () => Module1.CanGotoDef(s_symMgr));
 		Add("Replace...", () => Module1.ShowReplaceDlg(s_symMgr), null);
+		// Address mode (its address range definition, clear and assign address); leaving it, the grid is made editable again.
+		void AddressMode(bool on)
+		{
+			grid.SetAddressMode(on);
+			if (!on)
+			{
+				grid.ReadOnly = false;
+				grid.Filter.Editable = true;
+			}
+		}
+		edit.DropDownItems.Add(new ToolStripMenuItem("Address Mode", null, (s, e) => AddressMode(((ToolStripMenuItem)s).Checked)) { CheckOnClick = true });
+		file.DropDownItems.Add(new ToolStripMenuItem("Save", null, (s, e) => Save(), Keys.Control | Keys.S));
 		messages.DropDownItems.Add("Select All", null, (s, e) => Glue.SelectAllMessages(s_msgMgr, s_msgPane));
 		messages.DropDownItems.Add("Clear", null, (s, e) => Glue.ClearMessages(s_msgMgr, s_msgPane, null));
 		online.DropDownItems.Add(new ToolStripMenuItem("Online", null, (s, e) => Online(((ToolStripMenuItem)s).Checked ? 1 : 0)) { CheckOnClick = true, Checked = true });
 		online.DropDownItems.Add(new ToolStripMenuItem("Read Only", null, (s, e) => Glue.SetReadOnly(s_adjMgr, ((ToolStripMenuItem)s).Checked ? 1 : 0)) { CheckOnClick = true });
-		menu.Items.AddRange(new ToolStripItem[] { edit, messages, online, findBox, new ToolStripMenuItem("Find", null, (s, e) => { Find(findBox.Text); tabs.SelectedTab = findPage; }) });
+		menu.Items.AddRange(new ToolStripItem[] { file, edit, messages, online, findBox, new ToolStripMenuItem("Find", null, (s, e) => { Find(findBox.Text); tabs.SelectedTab = findPage; }) });
 		form.FormClosed += (s, e) => Module1.CSymMan_RemoveViewHandler(s_symMan, (CView*)symView);
 		Application.Run(form);
 	}

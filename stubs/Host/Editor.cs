@@ -13,16 +13,17 @@ public struct CSymMan
 [StructLayout(LayoutKind.Sequential, Size = 24)]
 public unsafe struct CSymbolDB
 {
-	// The native CSymbolDB hands the data base's errors to the editor (the host sets these).
+	// The native CSymbolDB hands the data base's errors and its requests for a symbol's references to the editor (the host sets these).
 	internal static System.Action<string, string> ErrorReceived;
 	internal static System.Action<string> ErrorDeleted;
+	internal static System.Action<int, string> ReferenceShown;
 
 	public class delegate_proxy_type
 	{
 		public CSymbolDB* m_p;
 		public delegate_proxy_type(CSymbolDB* p) { m_p = p; }
 		public void OnSymbolChanged(int id, string text) { }
-		public void OnShowReference(int id, string text) { }
+		public void OnShowReference(int id, string text) { ReferenceShown?.Invoke(id, text); }
 		public void OnErrorReceived(string key, string message) { ErrorReceived?.Invoke(key, message); }
 		public void OnStatusMsgReceived(string message, bool error) { }
 		public void OnErrorDeleted(string key) { ErrorDeleted?.Invoke(key); }
