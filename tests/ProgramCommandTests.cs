@@ -294,6 +294,17 @@ namespace Tests
 			Assert.Equal(before, Symbols(Program.Network).Select(s => s.MasterAddress));
 		}
 
+		// A digit typed over the 0 that the dialog shows reaches the addresses (first 0 typed over the sample's 1000).
+		[Fact]
+		public void RenumberMasterAddressesTakesADigitTypedOverAShownZero()
+		{
+			Start();
+			foreach (string typed in new[] { "0", "5" })
+				using (new Dialogs(Dialogs.Press("buttonOK", f => { Dialogs.Get<RadioButton>(f, "radioButtonAbsolute").Checked = true; Dialogs.Get<NumericUpDown>(f, "numericRegister").Text = Dialogs.Get<NumericUpDown>(f, "numericFlag").Text = typed; })))
+					Click("idRenumberMasterAddresses");
+			Assert.Equal("5|5", Program.Network.MasterBaseRegisterAdds + "|" + Program.Network.MasterBaseFlagAdds);
+		}
+
 		[Fact]
 		public void TransferRateOverviewChangesTheRates()
 		{

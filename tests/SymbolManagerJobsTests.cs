@@ -370,6 +370,38 @@ namespace Tests
 			Assert.Equal("pump on", Clipboard.GetText());
 		}
 
+		// Presses a key in the cell's edit control as Windows Forms passes it on: as a command key first (its own menu,
+		// then the grid's), else to the control.
+		void KeyIn(Control c, Keys keys)
+		{
+			object[] a = { Message.Create(c.Handle, 0x100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero), keys };
+			if (!(bool)typeof(Control).GetMethod("ProcessCmdKey", BF).Invoke(c, a))
+				typeof(Control).GetMethod("WndProc", BF).Invoke(c, new object[] { a[0] });
+			Application.DoEvents();
+		}
+
+		// The edited cell's keys are its own: Delete removes the character after the caret or the selection (its menu
+		// sends the key to the text box), Insert adds no symbol.
+		[Fact]
+		public void DeleteInAnEditedCellRemovesTheCharacterOrTheSelection()
+		{
+			Select("Motor", "Comment");
+			typeof(Control).GetMethod("OnKeyPress", BF).Invoke(grid, new object[] { new KeyPressEventArgs('x') });
+			TextBox box = (TextBox)grid.CurrentCell.Renderer.Control;
+			box.Text = "pump on";
+			box.Focus();
+			Application.DoEvents();
+			box.Select(0, 0);
+			KeyIn(box, Keys.Delete);
+			Assert.Equal("ump on", box.Text);
+			box.Select(3, 2);
+			KeyIn(box, Keys.Delete);
+			Assert.Equal("umpn", box.Text);
+			int count = db.GetDataSet().SymbolTable.Rows.Count;
+			KeyIn(box, Keys.Insert);
+			Assert.Equal(count, db.GetDataSet().SymbolTable.Rows.Count);
+		}
+
 		[Fact]
 		public void AnInvalidNameIsReportedWithItsMessage()
 		{
@@ -449,8 +481,10 @@ namespace Tests
 		public void DeleteUnusedSymbolsDeletesTheCheckedOnes()
 		{
 			db.UpdateReference("FullName = 'Plant.Motor'", "");
-			Click("deleteUnusedSymbolsToolStripMenuItem", o => { All(o).OfType<Button>().First(b => b.Name == "btSelectAll").PerformClick(); Run(o, "btOK_Click"); });
+			string title = null;
+			Click("deleteUnusedSymbolsToolStripMenuItem", o => { title = o.Text; All(o).OfType<Button>().First(b => b.Name == "btSelectAll").PerformClick(); Run(o, "btOK_Click"); });
 			Assert.Equal("Plant.Motor", db.GetDataSet().SymbolTable.Select("Deleted = 0").Single()["FullName"]);
+			Assert.Equal("Delete Unused Symbols", title);
 		}
 
 		[Fact]
@@ -552,9 +586,12 @@ namespace Tests
 			Assert.Equal("1", File.ReadAllText(file));
 		}
 
+		// What Clear and Assign Address wrote stays when the address mode ends; the columns' headers are as before.
 		[Fact]
-		public void ClearAndAssignAddressGiveTheSymbolAFreeAddressOfItsRange()
+		public void ClearAndAssignAddressGiveAFreeAddressOfTheRangeThatStaysAfterAddressMode()
 		{
+			Func<string> headers = () => string.Join(",", grid.Binder.InternalColumns.Cast<Syncfusion.Windows.Forms.Grid.GridBoundColumn>().Select(c => c.HeaderText));
+			string before = headers();
 			sg.SetAddressMode(true);
 			Select("Plant.Motor");
 			Click("mnuclearAddress");
@@ -563,6 +600,11 @@ namespace Tests
 			for (int i = 0; i < 50 && (bool)Get("UpdateProcess"); i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
 			DataRow range = db.AddressDB.Address.Select("Type = 'Flags' AND Name = 'Plant'")[0];
 			Assert.Equal(range["First"].ToString(), Sym("Plant.Motor")["Expression"]);
+			Select("Speed");
+			Click("mnuclearAddress");
+			sg.SetAddressMode(false);
+			Assert.Equal(range["First"] + "|", Sym("Plant.Motor")["Expression"] + "|" + Sym("Speed")["Expression"]);
+			Assert.Equal(before, headers());
 		}
 
 		[Fact]

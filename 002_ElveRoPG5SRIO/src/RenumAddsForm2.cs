@@ -51,6 +51,9 @@ namespace ElveRo.PG5.SRIO
 				Text = string.Format("{0} - {1}", getString("M001", "Renumber RIO Data Transfer Addresses"), StationName);
 			numericRegister.Maximum = Network.MaxReg;
 			numericFlag.Maximum = Network.MaxFlag;
+			// Mono's NumericUpDown takes the first text change after it shows its first 0 for one of its own, so an
+			// address typed over that 0 would not reach Value; a real change of the shown text first ends that.
+			numericRegister.Value = numericFlag.Value = 1;
 			numericRegister.Value = Math.Max(0, Math.Min(FirstRegisterAddress, Network.MaxReg));
 			numericFlag.Value = Math.Max(0, Math.Min(FirstFlagAddress, Network.MaxFlag));
 			labelRegisterCount.Text = string.Format(getString("M002", "{0} registers"), NumberOfRegisters);

@@ -1,5 +1,6 @@
 /* Stand-in for the Windows user32 window and message calls, written from their callers in Utils.cs and PG5MESSAGING.cs.
    No other program's window exists here: lookups find none and calls to such windows fail as Windows answers them.
+   A message sent to one of this program's own windows reaches its control (SetOwnWindowProc).
    One exception, the Project Manager (a host program): where the setting LANVEREX_SPM_PROJECT names the .lanverex5pj
    it has open, its window is found and its messages are answered here (it says on standard output what it did); the
    atoms and INI files are those of the kernel32 stand-in, which this library is linked to. */
@@ -204,9 +205,20 @@ int GetWindowText(void *h, char *buf, int n)
 	return tab_copy("", buf, n);
 }
 
+/* The program's own windows: their controls get the messages sent to them through the caller that the program's side
+   of this stand-in (stubs/OwnWindows.cs) hands in. */
+static intptr_t (*own_window)(void *h, unsigned m, intptr_t w, intptr_t l);
+
+void SetOwnWindowProc(intptr_t (*fn)(void *, unsigned, intptr_t, intptr_t))
+{
+	own_window = fn;
+}
+
 intptr_t SendMessage(void *h, unsigned m, intptr_t w, intptr_t l)
 {
-	return h == SPM && spm_project() ? spm_message(m, w, l) : 0;
+	if (h == SPM && spm_project())
+		return spm_message(m, w, l);
+	return h && own_window ? own_window(h, m, w, l) : 0;
 }
 
 intptr_t PostMessage(void *h, unsigned m, intptr_t w, intptr_t l)

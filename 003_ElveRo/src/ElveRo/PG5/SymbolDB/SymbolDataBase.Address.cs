@@ -173,8 +173,14 @@ namespace ElveRo.PG5.SymbolDB
 			return root == null ? 0 : (int)root["First"];
 		}
 
-		// The expression without its address: "100 [4] RAM" gives "[4] RAM".
+		// The expression without its address: "100 [4] RAM" gives "[4] RAM". Clear Address writes it into the
+		// symbol, so it stays when the address mode ends.
 		public string RemoveAddressDefinition(DataRow r)
+		{
+			return m_Saved[(int)r["ID"]] = WithoutAddress(r);
+		}
+
+		string WithoutAddress(DataRow r)
 		{
 			int a = 0;
 			string size = null, dyn = null, mem = null;
@@ -183,7 +189,7 @@ namespace ElveRo.PG5.SymbolDB
 		}
 
 		// The first free address of the symbol's sub-range (else of its type's root range) that its size
-		// fits in, and the expression with it.
+		// fits in, and the expression with it, which Assign Address writes and which stays when the address mode ends.
 		public bool CreateAddressDefinition(DataRow r, ref int address, ref string expression)
 		{
 			int c = Category(r["Type"].ToString());
@@ -200,9 +206,9 @@ namespace ElveRo.PG5.SymbolDB
 			{
 				if (Enumerable.Range(a, size).Any(i => used[i]))
 					continue;
-				string rest = RemoveAddressDefinition(r);
+				string rest = WithoutAddress(r);
 				address = a;
-				expression = (a + " " + rest).Trim();
+				m_Saved[(int)r["ID"]] = expression = (a + " " + rest).Trim();
 				return true;
 			}
 			return false;
