@@ -17,13 +17,9 @@ namespace Stubs
 		[DllImport("user32.dll")]
 		static extern void SetOwnWindowProc(WindowProc fn);
 
-		static OwnWindows()
-		{
-			SetOwnWindowProc(proc);
-		}
-
 		internal static void Register()
 		{
+			SetOwnWindowProc(proc);
 		}
 
 		static IntPtr Send(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)

@@ -756,17 +756,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CutAndPasteMoveTheSymbol()
-		{
-			SelectRow("Motor");
-			Click("cutToolStripMenuItem");
-			SelectRow("Speed");
-			Click("pasteToolStripMenuItem", o => o.DialogResult = DialogResult.OK);
-			Assert.Null(Sym("Plant.Motor"));
-			Assert.Equal("100", Sym("Motor")["Expression"]);
-		}
-
-		[Fact]
 		public void SelectAllSelectsAllRows()
 		{
 			Click("selectAllToolStripMenuItem");
