@@ -390,11 +390,14 @@ namespace ElveRo.PG5.SRIO
 				return;
 
 			// Remember item...
-			ListViewItem lvi = this.treeListView1.SelectedItems[0];
-			TreeListView.Node node = lvi.Tag as TreeListView.Node;
+			ListViewItem lvi = (this.treeListView1.SelectedItems.Count > 0) ? this.treeListView1.SelectedItems[0] : null;
+			TreeListView.Node node = (lvi != null) ? lvi.Tag as TreeListView.Node : null;
 
 			// Delete marked items...
 			DoDelete(true);
+
+			if (node == null)
+				return;
 
 			// Select node...
 			TagData td = node.Tag as TagData;
@@ -1121,8 +1124,28 @@ namespace ElveRo.PG5.SRIO
 				extraCount++;
 			}
 
-			// The source rows are reselected after restoring. On a move, their cleared comments
-			// are not restored here.
+			// On a move, the source comments cleared by the paste are put back from the pasted
+			// text, skipping the same rows the paste left untouched.
+			bool bClearLine = (bool)action.Param5;
+			if (bClearLine)
+			{
+				string s = action.Param3 as string;
+				string[] commands = s.Split(new char[] {'\n'});
+				bool bCopyMaster = (m.Column != 10);
+				TagData td0 = m.TagList[0];
+				bool bSameBlock = (t.StationID == td0.StationID && t.sModuleID == td0.sModuleID && t.BaseIndex == td0.BaseIndex);
+				for (int i = 0; i < m.TagList.Count && i < commands.Length; i++)
+				{
+					TagData tdSent = m.TagList[i];
+					if (bSameBlock && tdSent.SymbolOffset >= t.SymbolOffset
+						&& tdSent.SymbolOffset <= t.SymbolOffset + m.Count - 1)
+						continue;
+					Program.Network.UpdateSymbol(tdSent.StationID, tdSent.sModuleID, bCopyMaster, tdSent.BaseIndex, tdSent.SymbolOffset, null, commands[i], null);
+					this.ViewUpdateSymbol(tdSent);
+				}
+			}
+
+			// The source rows are reselected after restoring.
 			foreach (TagData ti in m.TagList)
 			{
 				TreeListView.Node nodeNext = ViewFindSymbol(ti);
