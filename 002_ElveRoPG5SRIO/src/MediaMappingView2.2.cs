@@ -53,11 +53,12 @@ namespace ElveRo.PG5.SRIO
                 int rate;
                 TagData tagData = (TagData)tag;
                 string value = (string)data;
-                // Drops the last two characters before parsing, because the cell text carries the
-                // "ms" unit suffix that ViewUpdateSymbol appends; "100ms" parses as 100. Text
-                // shorter than two characters throws here, and text that still fails to parse is
-                // silently ignored with no error returned.
-                value = value.Substring(0, value.Length - 2);
+                // Drops the "ms" unit suffix that ViewUpdateSymbol appends, when present, before
+                // parsing; "100ms" parses as 100 and a plain number is parsed as typed. Text that
+                // still fails to parse is silently ignored with no error returned.
+                if (value.EndsWith("ms", StringComparison.Ordinal)) {
+                    value = value.Substring(0, value.Length - 2);
+                }
                 bool bOK = int.TryParse(value, out rate);
                 if (bOK) {
                     Network.Symbol sym;
