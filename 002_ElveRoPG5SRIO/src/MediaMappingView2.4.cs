@@ -410,6 +410,8 @@ namespace ElveRo.PG5.SRIO {
 			action.Param1 = arrDisableData;
 			action.Param2 = bDisable;
 			action.Param3 = tag;
+			List<bool> arrOriginal = new List<bool>();
+			action.UndoData = arrOriginal;
 			foreach(ListViewItem item in treeListView1.SelectedItems) {
 				TreeListView.Node nx = (TreeListView.Node)item.Tag;
 				if (IsModuleNode(nx)) {
@@ -417,6 +419,8 @@ namespace ElveRo.PG5.SRIO {
 					// Copies of the tags are stored so that the undo record does not share tag
 					// objects with tree nodes that may be rebuilt.
 					arrDisableData.Add(new MediaMappingView2.TagData(txx));
+					Network.Module mx = Program.Network.FindModule(txx.StationID, txx.sModuleID);
+					arrOriginal.Add(mx != null ? mx.TransferDisabled : !bDisable);
 				} // end if
 			} // end foreach
 			if (arrDisableData.Count == 0) {
@@ -488,15 +492,37 @@ namespace ElveRo.PG5.SRIO {
 		}
 
 		/// <summary>
-		/// Undo runs the same routine with the flag inverted. The flag is then put back so a later
-		/// redo applies the original direction.
+		/// Undo runs the same routine once for the modules that were disabled before and once for
+		/// those that were enabled. The list and flag are then put back so a later redo applies the
+		/// original direction.
 		/// </summary>
 		protected bool UndoTransferDisable(object a) {
 			Action action = (Action)a;
 			bool bDisable = (bool)action.Param2;
 			treeListView1.ClearSelectedNodes();
-			action.Param2 = !bDisable;
-			DoTransferDisable(action);
+			ArrayList arrAll = (ArrayList)action.Param1;
+			List<bool> arrOriginal = action.UndoData as List<bool>;
+			ArrayList arrOn = new ArrayList();
+			ArrayList arrOff = new ArrayList();
+			for (int i = 0; i < arrAll.Count; i++) {
+				bool bWas = (arrOriginal != null && i < arrOriginal.Count) ? arrOriginal[i] : !bDisable;
+				if (bWas) {
+					arrOn.Add(arrAll[i]);
+				} else {
+					arrOff.Add(arrAll[i]);
+				} // end if
+			} // end for
+			if (arrOn.Count > 0) {
+				action.Param1 = arrOn;
+				action.Param2 = true;
+				DoTransferDisable(action);
+			} // end if
+			if (arrOff.Count > 0) {
+				action.Param1 = arrOff;
+				action.Param2 = false;
+				DoTransferDisable(action);
+			} // end if
+			action.Param1 = arrAll;
 			action.Param2 = bDisable;
 			return true;
 		}
