@@ -83,7 +83,7 @@ namespace ElveRo.PG5.SRIO
                     ixChild = stationNode.ChildNodes.Count;
                 }
 
-                Node dtaNode = AddModule(stationNode, station, dta, ixChild);
+                Node dtaNode = AddModule(stationNode, station, dtaNew, ixChild);
                 // Any failure breaks out of the loop, so the arrays before it stay restored and
                 // the ones after it are skipped. EndUpdate still runs afterwards.
                 if (dtaNode == null) { bStatus = false; break; }
