@@ -728,7 +728,7 @@ namespace ElveRo.PG5.SRIO
                 }
 
 				bool bCompatible = false;
-                int iBaseAddressPos = destTag.BaseIndex + destTag.SymbolOffset;
+                int iBaseAddressPos = destTag.BaseIndex + destTag.SymbolOffset + 1;
                 if (destTag.SymbolOffset == -1)
                 {
                     Program.Bug();
@@ -748,7 +748,7 @@ namespace ElveRo.PG5.SRIO
 				pos++;
 				for (;;)
 				{
-                    // iBaseAddressPos starts at BaseIndex + SymbolOffset and advances by one
+                    // iBaseAddressPos starts at BaseIndex + SymbolOffset + 1 and advances by one
                     // symbol per record.
                     if (iBaseAddressPos >= destModule.Symbols.Count)
                     {
