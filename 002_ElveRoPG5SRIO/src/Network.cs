@@ -957,7 +957,7 @@ namespace ElveRo.PG5.SRIO
             Stations.Sort(new StationNameComparer());
 
             // Renumbering restarts both counters at 1, so every transfer ID is reassigned as well.
-            // This is skipped when the reassignment above already ran.
+            // This runs even when the reassignment above already ran.
             if (bRenumberIDsNeeded)
             {
                 IsModified = true;
@@ -965,8 +965,7 @@ namespace ElveRo.PG5.SRIO
                 NextTransferID = 1;
                 foreach (Station stn in Stations)
                     stn.StationID = NextStationID++;
-                if ( !bSlaveFilesChanged )
-                    AssignDataTransferIDs(0);
+                AssignDataTransferIDs(1);
             }
 
             if (bFixOutOfBoundsRenumberingNeeded)
@@ -2209,7 +2208,7 @@ namespace ElveRo.PG5.SRIO
                 if (!Int32.TryParse(sDiagFlagAdds, out nAdds))
                 {
                     firstAddress = DefaultMasterBaseFlagAdds;
-                    nextAddress = numberOfMedia;
+                    nextAddress = firstAddress + numberOfMedia;
                 }
                 else
                 {
@@ -4190,9 +4189,9 @@ namespace ElveRo.PG5.SRIO
                         DeleteModule(stn, module1);
                         AddNewModule(stn, module2, ref nextRegAddress, ref nextFlagAddress);
                         bChanged = true;
-                        // Ends the loop over the .saiadev modules, so any modules after this one
-                        // are not processed in this call.
-                        break;
+                        // Moves on to the next .saiadev module, so any modules after this one
+                        // are still processed in this call.
+                        continue;
                     }
 					
 					// Special cases
@@ -4729,8 +4728,8 @@ namespace ElveRo.PG5.SRIO
                             ++ixVariable;
                         }
 
-                        // Add unnamed media until the symbol count reaches the number of media
-                        while (newModule.Symbols.Count < numMedia)
+                        // Add unnamed media until this range's media count reaches the number of media
+                        while (ixBit < numMedia)
                         {
                             baseSym = new Symbol();
                             newModule.Symbols.Add(baseSym);
@@ -4746,6 +4745,7 @@ namespace ElveRo.PG5.SRIO
                             baseSym.SlaveComment = string.Empty;
                             baseSym.SlaveTagNames = string.Empty;
                             ++ixVariable;
+                            ++ixBit;
                         }
                     } // end while (enabled sub mediamapping elements at this level)
 
