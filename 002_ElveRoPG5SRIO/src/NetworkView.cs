@@ -1115,6 +1115,12 @@ namespace ElveRo.PG5.SRIO
                     }
                     break;
             }
+            if (li != null && (e.Type == UpdateEventArgs.EventType.AddStation || e.Type == UpdateEventArgs.EventType.SelectStation))
+            {
+                li.Selected = true;
+                li.Focused = true;
+                listView1.EnsureVisible(li.Index);
+            }
             listView1.EndUpdate();
         }
 
