@@ -543,6 +543,7 @@ namespace ElveRo.PG5.SRIO
 	{
 		TagData data = node.Tag as TagData;
 		bool bSlave = (bool)ob;
+		if (data.bSlave != bSlave) return true;
 
 		// Master rows all go to one network-level file, because renameStation is set once and
 		// never compared again. Slave rows start a new file whenever the row's station differs
