@@ -365,7 +365,7 @@ namespace Converters
 					VolatileFlag = true;
 				else if (sVal=="R FLOAT")
 					RegisterFloat = true;
-				else if (sVal=="CONST")
+				else if (sVal=="CONST" || sVal=="K")
 					Constant = true;
 			}
 		}
