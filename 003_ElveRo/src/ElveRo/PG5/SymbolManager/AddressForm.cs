@@ -913,7 +913,7 @@ namespace ElveRo.PG5.SymbolManager
                     m_Errors.Add(Rows[0]["ID"], (int)Errors.FirstAddressInvalid);
                 }
                 // The root's Last must stay below LastUsed.
-                if (iLast >= (int)Rows[0]["LastUsed"])
+                else if (iLast >= (int)Rows[0]["LastUsed"])
                 {
                     m_Errors.Add(Rows[0]["ID"], (int)Errors.LastAddressInvalid);
                 }
