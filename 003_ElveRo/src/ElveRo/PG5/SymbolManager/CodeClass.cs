@@ -57,9 +57,9 @@ namespace ElveRo.PG5.SymbolManager
                         switch (node.Name)
                         {
                             case "DisplayName":
-                                fclass.DisplayName = node.InnerXml; break;
+                                fclass.DisplayName = node.InnerText; break;
                             case "Description":
-                                fclass.Description = node.InnerXml; break;
+                                fclass.Description = node.InnerText; break;
                             case "Parameters":
                                 if (node.HasChildNodes == true)
                                 {
@@ -72,13 +72,13 @@ namespace ElveRo.PG5.SymbolManager
                                             switch (cp.Name)
                                             {
                                                 case "TypeOf":
-                                                    pClass.TypeOf = cp.InnerXml;
+                                                    pClass.TypeOf = cp.InnerText;
                                                     break;
                                                 case "Description":
-                                                    pClass.Description = cp.InnerXml;
+                                                    pClass.Description = cp.InnerText;
                                                     break;
                                                 case "Value":
-                                                    pClass.Value = cp.InnerXml;
+                                                    pClass.Value = cp.InnerText;
                                                     break;
                                             }
                                         }
@@ -87,9 +87,9 @@ namespace ElveRo.PG5.SymbolManager
                                 }
                                 break;
                             case "Code":
-                                // InnerXml returns markup, mirroring the InnerXml write in
+                                // InnerText returns plain text, mirroring the InnerText write in
                                 // CreateSubNode, so the text round-trips unchanged.
-                                fclass.CodeString = node.InnerXml; break;
+                                fclass.CodeString = node.InnerText; break;
                         }
                     }
 
@@ -167,9 +167,8 @@ namespace ElveRo.PG5.SymbolManager
 
             if (p_value.Length > 0)
             {
-                // Written as markup, so a value must be a well-formed XML fragment. A bare '<' or
-                // '&' in code text throws here.
-                resultNode.InnerXml = p_value;
+                // Written as text, so characters such as '<' or '&' are escaped by the document.
+                resultNode.InnerText = p_value;
             }
 
             p_node.AppendChild(resultNode);
