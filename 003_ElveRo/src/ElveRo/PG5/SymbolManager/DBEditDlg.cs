@@ -908,14 +908,21 @@ namespace ElveRo.PG5.SymbolManager
 							return;
 						}
 					}
+					bool flag3 = array.Length != 0;
 					if (dataRow["Size"].ToString() != "-1")
 					{
 						dataRow["Size"] = "-1";
+						flag3 = true;
 					}
 					this.m_bClose = true;
 					foreach (DataRow dataRow2 in array)
 					{
 						this.m_SymDataSet.DBElementTable.Rows.Remove(dataRow2);
+					}
+					if (flag3)
+					{
+						this.m_DB.UpdateDBItems(this.m_DB.m_DataSet != this.m_SymDataSet, this.m_SymbolID);
+						this.m_SymDataSet.Modified = true;
 					}
 					if (this.CloseEvent != null)
 					{
