@@ -240,9 +240,6 @@ namespace ElveRo.PG5.SymbolManager
             this.gridTags.KeyPress += new KeyPressEventHandler(this.gridTags_KeyPress);
             this.gridTags.CellDrawn += new GridDrawCellEventHandler(this.gridTags_CellDrawn);
 
-            // This is assigned on the class, not on this dialog's manager, and it must be in place
-            // before SetLanguage reads the header texts.
-            LanguageManager.Language = "en";
             this.SetLanguage();
             // The grid gets focus so the space and Tab keys work without clicking first.
             this.gridTags.Focus();
