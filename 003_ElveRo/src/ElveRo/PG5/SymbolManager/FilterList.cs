@@ -148,6 +148,7 @@ namespace ElveRo.PG5.SymbolManager {
 					// The loaded items replace the target's list. If the file is missing, the
 					// target is left unchanged.
 					filterlist.m_Filters = list.m_Filters;
+					ret = true;
 				}
 				xmltextReader.Close();
 			}
