@@ -603,7 +603,7 @@ namespace ElveRo.PG5.SymbolManager
             // When the set was changed we have to add a new set as item
             if (e.Column.ColumnName == "Set")
             {
-                string s = (string)e.Row["Set"];
+                string s = e.Row["Set"] as string ?? string.Empty;
                 string [] sItems = s.Split(new char[] { ','});
                 foreach (string sItem in sItems)
                 {
@@ -653,25 +653,23 @@ namespace ElveRo.PG5.SymbolManager
 
             int i = sSets.IndexOf(p_sSet);
 
-            // check char before p_sSet
-            if (i > 0)
+            while (i >= 0)
             {
-                if (!(sSets[i - 1] == ' ' || sSets[i - 1] == ','))
+                // check char before p_sSet
+                bool bBefore = i == 0 || sSets[i - 1] == ' ' || sSets[i - 1] == ',';
+
+                // check char behind p_Set
+                int iEnd = i + p_sSet.Length;
+                bool bBehind = iEnd >= sSets.Length || sSets[iEnd] == ' ' || sSets[iEnd] == ',';
+
+                if (bBefore && bBehind)
                 {
-                    return false;
+                    return true;
                 }
+                i = sSets.IndexOf(p_sSet, i + 1);
             }
 
-            // check char behind p_Set
-            if (i + p_sSet.Length < sSets.Length)
-            {
-                if (!(sSets[i + p_sSet.Length] == ' ' || sSets[i + p_sSet.Length] == ','))
-                {
-                    return false;
-                }
-            }
-
-            return true;
+            return false;
         }
         private bool IsAllSelected()
         {
@@ -834,9 +832,9 @@ namespace ElveRo.PG5.SymbolManager
                 }
 
                 mac.Action = (MacroClass.Actions)dr["Action"];
-                mac.Parameters = (string)dr["Param"];
-                mac.Name = (string)dr["Name"];
-                mac.Description = (string)dr["Description"];
+                mac.Parameters = dr["Param"] as string ?? string.Empty;
+                mac.Name = dr["Name"] as string ?? string.Empty;
+                mac.Description = dr["Description"] as string ?? string.Empty;
                 // A cleared Set cell holds DBNull; it is stored as an empty string so Split and
                 // IsPartOfSet always get a string.
                 if (dr["Set"] == DBNull.Value)
@@ -1118,6 +1116,7 @@ namespace ElveRo.PG5.SymbolManager
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {
+                SaveChanges();
                 MacroClass mac;
                 TypeList<MacroClass> lMacros = new TypeList<MacroClass>();
                 foreach (DataRow dr in m_Table.Rows)
@@ -1313,18 +1312,24 @@ namespace ElveRo.PG5.SymbolManager
         }
 
         /// <summary>
-        /// Grid row n (row 0 is the header) is taken as list index n-1. Example: row 3 gives index
-        /// 2, which is reinserted at 1, and the table is rebuilt.
+        /// The macro of the current row is reinserted in the list just before the macro shown in
+        /// the row above, and the table is rebuilt.
         /// </summary>
         private void moveUpToolStripMenuItem_Click(object sender, EventArgs e)
         {
             GridCurrentCell cell = gridTags.CurrentCell;
             if (cell != null && cell.RowIndex > 1 && m_lMacros.Count > 1)
             {
-                MacroClass mac = m_lMacros.Get(cell.RowIndex - 1);
-                m_lMacros.RemoveItem(mac);
-                m_lMacros.InsertItem(cell.RowIndex - 2, mac);
-                FillUpTable(false);
+                SaveChanges();
+                DataRow dr = GetDataRow(cell.RowIndex);
+                DataRow drPrev = GetDataRow(cell.RowIndex - 1);
+                if (dr != null && drPrev != null)
+                {
+                    MacroClass mac = (MacroClass)dr["ID"];
+                    m_lMacros.RemoveItem(mac);
+                    m_lMacros.InsertItem(IndexOfMacro((MacroClass)drPrev["ID"]), mac);
+                    FillUpTable(false);
+                }
             }
         }
 
@@ -1333,13 +1338,31 @@ namespace ElveRo.PG5.SymbolManager
             GridCurrentCell cell = gridTags.CurrentCell;
             if (cell != null && cell.RowIndex > 0 && cell.RowIndex < m_lMacros.Count && m_lMacros.Count > 1)
             {
-                // Example: row 2 gives index 1. After removal the later items shift down, so
-                // inserting at 2 puts the macro one place later.
-                MacroClass mac = m_lMacros.Get(cell.RowIndex - 1);
-                m_lMacros.RemoveItem(mac);
-                m_lMacros.InsertItem(cell.RowIndex, mac);
-                FillUpTable(false);
+                SaveChanges();
+                // The macro is reinserted in the list just after the macro shown in the row
+                // below.
+                DataRow dr = GetDataRow(cell.RowIndex);
+                DataRow drNext = GetDataRow(cell.RowIndex + 1);
+                if (dr != null && drNext != null)
+                {
+                    MacroClass mac = (MacroClass)dr["ID"];
+                    m_lMacros.RemoveItem(mac);
+                    m_lMacros.InsertItem(IndexOfMacro((MacroClass)drNext["ID"]) + 1, mac);
+                    FillUpTable(false);
+                }
             }
+        }
+
+        private int IndexOfMacro(MacroClass mac)
+        {
+            for (int i = 0; i < m_lMacros.Count; i++)
+            {
+                if (object.ReferenceEquals(m_lMacros.Get(i), mac))
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         private System.ComponentModel.IContainer components = null;
