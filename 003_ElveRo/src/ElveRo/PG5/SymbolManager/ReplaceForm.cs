@@ -113,7 +113,7 @@ namespace ElveRo.PG5.SymbolManager
                 for (int i = 0; i < cbReplace.Text.Length; i++)
                 {
                     Char c = cbReplace.Text[i];
-                    if (c != '_' && !Char.IsLetterOrDigit(c) && c != '#' && c != '.' && c != '$' && cbWildcard.Checked && c != '*' && c != '?' && c != '[' && c != ']' && c != '\\' && c != '(' && c != ')' && c != '+' && c != '-')
+                    if (c != '_' && !Char.IsLetterOrDigit(c) && c != '#' && c != '.' && c != '$' && !(cbWildcard.Checked && (c == '*' || c == '?' || c == '[' || c == ']' || c == '\\' || c == '(' || c == ')' || c == '+' || c == '-')))
                     {
                         return false;
                     }
