@@ -74,7 +74,6 @@ namespace ElveRo.PG5.SymbolManager
       {
         m_languageManager = new LanguageManager(this);
       }
-      LanguageManager.Language = "en";
       m_languageManager.SetControlLanguage(this);
     }
 
