@@ -79,6 +79,8 @@ namespace ElveRo.PG5.SymbolManager
                 return "Address/Value";
             if (string.Compare(sDisplayName, "ScopeID", StringComparison.OrdinalIgnoreCase) == 0)
                 return "Scope";
+            if (string.Compare(sDisplayName, "Tags", StringComparison.OrdinalIgnoreCase) == 0)
+                return "Tag";
             return sDisplayName;
         }
 
@@ -144,7 +146,7 @@ namespace ElveRo.PG5.SymbolManager
                 {
                     if (string.Compare((string)cbSortBy1.SelectedItem, str) != 0)
                     {
-                        if (j == 1 || string.Compare((string)cbSortBy2.SelectedItem, str) != 0)
+                        if (string.Compare((string)cbSortBy2.SelectedItem, str) != 0)
                         {
                             cb.Items.Add(str);
                             if (string.Compare(sel, str) == 0)
@@ -154,6 +156,8 @@ namespace ElveRo.PG5.SymbolManager
                     }
                 }       
                 cb.Items.Add("");
+                if (string.IsNullOrEmpty(sel))
+                    sj = j;
                 // A previous choice not among the rebuilt items falls back to index 0, the first
                 // remaining column. Once handlers are hooked, setting cbSortBy2 here fires its
                 // handler, which rebuilds cbSortBy3.
