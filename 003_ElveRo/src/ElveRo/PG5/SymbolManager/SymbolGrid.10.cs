@@ -876,7 +876,7 @@ namespace ElveRo.PG5.SymbolManager
                 return;
             }
 
-            if (GUIEnabled == 1)
+            if (!p_bEnabled && GUIEnabled == 1)
             {//pause; suspend Paint event
                 this.GetGrid().FreezePaint = true;
                 SaveLayout();
@@ -968,7 +968,7 @@ namespace ElveRo.PG5.SymbolManager
                 Symbols symbols = (Symbols)(object)this.m_DB.GetDataSet();
                 if (symbols != null)
                 {
-                    row["Name"] = Filter.Name;
+                    row["Name"] = (Filter != null) ? Filter.Name : "";
                 }
             }
             row["Type"] = "ROOT";
