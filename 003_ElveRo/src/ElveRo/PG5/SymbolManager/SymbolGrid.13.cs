@@ -388,9 +388,9 @@ namespace ElveRo.PG5.SymbolManager
                     if (iStartRow < iRow || iCol > iStartCol)
                     {
                         string sCols = GetGrid().Binder.InternalColumns[iCol - 2].MappingName;
-                        // Columns that are not searched still use the last column to expand
-                        // unloaded groups and to collapse them again at their "New" row.
-                        if (m_FindInColumn.IndexOf(sCols) == -1)
+                        // The last column, searched or not, expands unloaded groups and
+                        // collapses them again at their "New" row.
+                        if (m_FindInColumn.IndexOf(sCols) == -1 || iCol == gdbSyms.Model.ColCount - 1)
                         {
                             if (iCol != gdbSyms.Model.ColCount - 1)
                                 continue;
@@ -410,6 +410,8 @@ namespace ElveRo.PG5.SymbolManager
                                 iRow = (int)alExpanded[alExpanded.Count - 1];
                                 alExpanded.RemoveAt(alExpanded.Count - 1);
                             }
+                            if (m_FindInColumn.IndexOf(sCols) == -1)
+                                continue;
                         }
                         if (gdbSyms.Model[iRow, iCol].CellValue != null)
                         {
