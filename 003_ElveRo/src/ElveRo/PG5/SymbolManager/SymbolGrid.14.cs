@@ -285,7 +285,7 @@ namespace ElveRo.PG5.SymbolManager
                     foreach (object obj in arrCells)
                     {
                         Point pt = (Point)obj;
-                        DataRow dr = gdbSyms.GetDataRow(pt.Y);
+                        DataRow dr = gdbSyms.GetDataRow(pt.X);
                         // don't touch new but unchanged lines, because this would flag them as "changed"
                         if (dr != null && ((int)dr["New"] != (int)EditStatus.New))
                         {
@@ -353,7 +353,7 @@ namespace ElveRo.PG5.SymbolManager
 
         /// <summary>
         /// Writes a value into a cell through the symbol data, not the grid. Note that
-        /// DeleteHandler passes (column, row) in that order. Any exception is swallowed, and
+        /// DeleteHandler passes (row, column) in that order. Any exception is swallowed, and
         /// SyntaxCheck is reset afterwards.
         /// </summary>
         private void SetColumnValue(int p_iRow, int p_iCol, string p_sValue)
