@@ -891,10 +891,10 @@ namespace ElveRo.PG5.SymbolManager
         return FindInStrStd(spStr, spSub, p_MatchWord, p_MatchCase);
       }
 
-      // Both the pattern and the field are lowered only when p_MatchCase is set; without it they
+      // Both the pattern and the field are lowered only when p_MatchCase is not set; with it they
       // are passed to WildcardCompare as they stand.
-      string spPattern = p_MatchCase ? spSub.ToLower(CultureInfo.InvariantCulture) : spSub;
-      string spCheckStr = p_MatchCase ? spStr.ToLower(CultureInfo.InvariantCulture) : spStr;
+      string spPattern = p_MatchCase ? spSub : spSub.ToLower(CultureInfo.InvariantCulture);
+      string spCheckStr = p_MatchCase ? spStr : spStr.ToLower(CultureInfo.InvariantCulture);
       if (LanverexLib.WildcardCompare(spPattern, spCheckStr))
       {
         return true;
@@ -957,10 +957,11 @@ namespace ElveRo.PG5.SymbolManager
       count = position0 = position1 = 0;
 
       // Upper-cased copies are searched but characters are copied from the original, so text
-      // outside the matches keeps its case. The search is case-insensitive whatever bMatchCase
-      // holds.
-      string upperString = original.ToUpper();
-      string upperPattern = pattern.ToUpper();
+      // outside the matches keeps its case. With bMatchCase the original strings are searched
+      // as they stand.
+      string upperString = bMatchCase ? original : original.ToUpper();
+      string upperPattern = bMatchCase ? pattern : pattern.ToUpper();
+      int searchFrom = 0;
 
       // Upper bound on growth when every pattern-length slice is a match; for original length 10,
       // pattern "ab" and replacement "xyz", inc = 5 * 1 = 5 and the buffer holds 15 chars. A
@@ -969,8 +970,13 @@ namespace ElveRo.PG5.SymbolManager
 
       char[] chars = new char[original.Length + Math.Max(0, inc)];
 
-      while ((position1 = upperString.IndexOf(upperPattern, position0)) != -1)
+      while ((position1 = upperString.IndexOf(upperPattern, searchFrom)) != -1)
       {
+        if (bWholeWord && !IsWholeWordAt(original, position1, pattern.Length))
+        {
+          searchFrom = position1 + 1;
+          continue;
+        }
         for (int i = position0; i < position1; ++i)
         {
           chars[count++] = original[i];
@@ -981,6 +987,7 @@ namespace ElveRo.PG5.SymbolManager
         }
 
         position0 = position1 + pattern.Length;
+        searchFrom = position0;
       }
 
       // position0 only moves past a match, so 0 here means nothing was found and the original
@@ -996,6 +1003,16 @@ namespace ElveRo.PG5.SymbolManager
       }
 
       return new string(chars, 0, count);
+    }
+
+    private static bool IsWholeWordAt(string s, int pos, int len)
+    {
+      if (pos > 0 && (Char.IsLetterOrDigit(s[pos - 1]) || s[pos - 1] == '_'))
+      {
+        return false;
+      }
+      int end = pos + len;
+      return end >= s.Length || !(Char.IsLetterOrDigit(s[end]) || s[end] == '_');
     }
 
     private static Regex GetRegExpression(string sSearch, bool bWholeWord, bool bMatchCase)
