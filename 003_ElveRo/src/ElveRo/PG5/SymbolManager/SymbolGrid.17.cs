@@ -172,7 +172,7 @@ namespace ElveRo.PG5.SymbolManager
                 DataRow dr = m_Symbols.SymbolTable.FindByID((int)drSel["ID"]);
                 if (dr != null)
                 {
-                    if ((int)dr["ScopeID"] != (int)Symbols.Scopes.GlobalDeclaration)
+                    if (dr["ScopeID"] == DBNull.Value || (int)dr["ScopeID"] != (int)Symbols.Scopes.GlobalDeclaration)
                     {
                         // A non-global symbol cannot use a local declaration. With one row
                         // selected, or when it is the first row found, the result is plainly
@@ -793,9 +793,9 @@ namespace ElveRo.PG5.SymbolManager
             {
                 //* find symbol row with ID and get symbol object
                 DataRow dr = m_Symbols.SymbolTable.FindByID((int)drl[iRow]["ID"]);
-                // Only symbols with an address override are cleared. A null dr from a missing ID
-                // would throw here.
-                if (m_Symbols.FOverride.ContainsKey(dr["ID"]))
+                // Only symbols with an address override are cleared. A row whose ID is missing
+                // from the symbol table is skipped.
+                if (dr != null && m_Symbols.FOverride.ContainsKey(dr["ID"]))
                 {
                     //* find address def row and clear address definition for symbol
                     dr["Expression"] = m_DB.RemoveAddressDefinition(dr);
@@ -889,6 +889,10 @@ namespace ElveRo.PG5.SymbolManager
 
                 //* find symbol row with ID and get symbol object
                 DataRow dr = m_Symbols.SymbolTable.FindByID((int)drl[iRow]["ID"]);
+                if (dr == null)
+                {
+                    continue;
+                }
 
                 UpdateAddress(dr);
 
