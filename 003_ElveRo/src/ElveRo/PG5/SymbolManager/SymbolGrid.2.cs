@@ -366,9 +366,11 @@ namespace ElveRo.PG5.SymbolManager {
                         ((DataBoundSortGrid)GetGrid()).CurrentCell.Renderer.ReplaceSel("");
                     }
                     else {
-                        // Assumes the renderer's control is a TextBoxBase; other controls give
+                        // Only a TextBoxBase control receives the keystroke; other controls give
                         // null here.
-                        SendMessage(((((DataBoundSortGrid)GetGrid()).CurrentCell.Renderer.Control) as TextBoxBase).Handle, WM_KEYDOWN, (int)Keys.Delete, 0);
+                        TextBoxBase tb = (((DataBoundSortGrid)GetGrid()).CurrentCell.Renderer.Control) as TextBoxBase;
+                        if (tb != null)
+                            SendMessage(tb.Handle, WM_KEYDOWN, (int)Keys.Delete, 0);
                     }
                 }
 
