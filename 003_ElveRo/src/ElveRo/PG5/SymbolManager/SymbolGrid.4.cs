@@ -60,7 +60,7 @@ namespace ElveRo.PG5.SymbolManager
                             // name.
                             if (rows.Length > 0 && ((int)rows[0]["ID"]) != SymbolID)
                             {
-                                row["Name"] = GetNextSymbolName(Name, parent);
+                                row["Name"] = GetNextSymbolName(Name, groupId);
                             }
                             row["GroupID"] = groupId;
                             row["SortID"] = p_SortID;
