@@ -814,8 +814,8 @@ namespace ElveRo.PG5.SymbolManager
                 DataRow dr;
                 if (p_ID >= Symbols.GROUP_OFFSET)
                 {
-                    // For groups, this looks up ID p_ID - GROUP_OFFSET - 1 in the group table.
-                    iID = p_ID - Symbols.GROUP_OFFSET - 1;
+                    // For groups, this looks up ID p_ID - GROUP_OFFSET in the group table.
+                    iID = p_ID - Symbols.GROUP_OFFSET;
                     dr = m_Symbols.GroupTable.FindByID(iID);
                     isGroup = true;
                 }
@@ -926,7 +926,8 @@ namespace ElveRo.PG5.SymbolManager
                         if (range.GetFirstCell(out iRow, out iLeftCol))
                         {
                             DataRow dr = gdbSyms.GetDataRow(iRow);
-                            strSymbols += string.Format("{0}\n", dr["ID"].ToString());
+                            if (dr != null)
+                                strSymbols += string.Format("{0}\n", dr["ID"].ToString());
                         }
                     }
                 }
