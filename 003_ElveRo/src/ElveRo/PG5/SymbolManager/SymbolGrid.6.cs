@@ -259,10 +259,17 @@ namespace ElveRo.PG5.SymbolManager {
                                     // to the copied text.
                                     if (dr != null && (int)dr["New"] != 1 && dr["Type"].ToString() != "GROUP" && dr["Type"].ToString() != "ROOT") {
                                         string sField = gdbSyms.GridBoundColumns[iField].MappingName;
-                                        sbSelect.Append(gdbSyms[iRow, iCol].Text);
+                                        string sCell = gdbSyms[iRow, iCol].Text;
+                                        if (sField == "Name") {
+                                            sCell = dr["FullName"].ToString();
+                                        }
+                                        else if (sField == "ScopeID") {
+                                            sCell = sCell == "1" ? "Public" : sCell == "2" ? "External" : "Local";
+                                        }
+                                        sbSelect.Append(sCell);
                                         sbUnicode.Append(sField);
                                         sbUnicode.Append(":");
-                                        sbUnicode.Append(gdbSyms[iRow, iCol].Text);
+                                        sbUnicode.Append(sCell);
                                         bFirst = false;
                                     }
                                 }
