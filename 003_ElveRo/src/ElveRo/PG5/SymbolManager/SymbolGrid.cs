@@ -574,7 +574,10 @@ namespace ElveRo.PG5.SymbolManager
                     // The outgoing filter keeps its grid state string so that it can be restored
                     // when the filter is selected again.
                     if (m_Filter != null)
+                    {
                         m_Filter.m_sState = GetStateString();
+                        m_Filter.FilterChangedEvent -= OnFilterChangedEvent;
+                    }
                     // store old state
 
                     m_Filter = value;
@@ -596,8 +599,9 @@ namespace ElveRo.PG5.SymbolManager
 
                         CreateViewTables();
 
-                        // Attached on every switch to this filter and never detached here, so a
-                        // filter selected repeatedly gets the handler added each time.
+                        // Attached on every switch to this filter and detached when switching away,
+                        // so the filter holds the handler only once.
+                        m_Filter.FilterChangedEvent -= OnFilterChangedEvent;
                         m_Filter.FilterChangedEvent += OnFilterChangedEvent;
                         if ((m_Filter.m_sState != null) && (m_Filter.m_sState.Length > 0))
                             RestoreStateFromString(m_Filter.m_sState);
