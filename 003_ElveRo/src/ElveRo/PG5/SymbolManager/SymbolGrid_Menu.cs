@@ -266,7 +266,7 @@ namespace ElveRo.PG5.SymbolManager
 
 
                 // Close and change notifications stay off while the import runs; they are turned
-                // back on at the end of the method, but not if an exception is thrown.
+                // back on at the end of the method, also if an exception is thrown.
                 m_DB.EnableCloseSymbolChanged = false;
                 m_lSelectSymbols.Clear();
 
@@ -301,6 +301,8 @@ namespace ElveRo.PG5.SymbolManager
                 GetGrid().BeginUpdate();
 
                 SetUpdateTree(false);
+                try
+                {
                 // The file is loaded into a separate in-memory symbol database first, so conflicts
                 // can be resolved before anything touches the project.
                 SymbolDataBase myDB = new SymbolDataBase();
@@ -741,13 +743,17 @@ namespace ElveRo.PG5.SymbolManager
                 // Newly added or updated symbols stay selected only when there are at most ten of
                 // them.
                 if (m_lSelectSymbols.Count > 10) m_lSelectSymbols.Clear();
+                }
+                finally
+                {
+                    Cursor = Cursors.Default;
+                    GetGrid().FreezePaint = false;
+                    GetGrid().EndUpdate();
 
-                GetGrid().FreezePaint = false;
-                GetGrid().EndUpdate();
-
-                SetUpdateTree(true);
-                GetGrid().Invalidate();
-                m_DB.EnableCloseSymbolChanged = true;
+                    SetUpdateTree(true);
+                    GetGrid().Invalidate();
+                    m_DB.EnableCloseSymbolChanged = true;
+                }
             }
 
             return bOK;
