@@ -829,7 +829,7 @@ namespace ElveRo.PG5.SymbolManager
             {
               if (value == 0)
               {
-                if ((bool) ((DataView)rsm.List).Table.Rows[pos]["Contains"])
+                if (true.Equals(((DataView)rsm.List).Table.Rows[pos]["Contains"]))
                   value = 1;
                 else
                   value = 2;
@@ -919,7 +919,7 @@ namespace ElveRo.PG5.SymbolManager
             {
               // req is 1 when this symbol's own link is expected. A tag with more links than that
               // is used elsewhere and needs confirmation.
-              int req = (bool) ((DataView)rsm.List).Table.Rows[r]["Contains"] ? 1 : 0;
+              int req = true.Equals(((DataView)rsm.List).Table.Rows[r]["Contains"]) ? 1 : 0;
               int id = (int) ((DataView)rsm.List).Table.Rows[r]["ID"];
               tagRow = m_SymDataSet.TagTable.FindByID(id);
               if (tagRow != null && !(bool) tagRow["ReadOnly"])
@@ -1102,7 +1102,7 @@ namespace ElveRo.PG5.SymbolManager
           if (pos < 0 || pos >= ((DataView)rsm.List).Table.Rows.Count)
             continue;
           // Only checked rows are copied, one name per line.
-          if ((bool)((DataView)rsm.List).Table.Rows[pos]["Contains"])
+          if (true.Equals(((DataView)rsm.List).Table.Rows[pos]["Contains"]))
           {
             sb.Append(((DataView)rsm.List).Table.Rows[pos]["Name"]);
             sb.Append("\n");
