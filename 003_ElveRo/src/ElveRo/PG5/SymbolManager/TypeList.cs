@@ -113,6 +113,7 @@ namespace ElveRo.PG5.SymbolManager
                 // filterlist takes over the storage of the loaded instance.
                 filterlist.m_Elements = r.m_Elements; // #1489
                 fread.Close();
+                bRes = true;
             }
             return bRes;
         }
