@@ -168,6 +168,7 @@ namespace ElveRo.PG5.SymbolManager {
 							// The deserialized settings replace the target's whole list; they are
 							// not merged with it.
 							p_viewlist.m_Settings = list.m_Settings;
+							ret = true;
 						}
 					}
 					catch (Exception ex) {
