@@ -228,6 +228,15 @@ namespace Tests
 				v.Menu("OnTransferDisabled");
 				MediaMappingView2.TagData t = (MediaMappingView2.TagData)slot.Tag;
 				Assert.True(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
+				// with an enabled module focused and this disabled one, undo gives each its own state back
+				Node first = v.Root.ChildNodes[1].ChildNodes[0];
+				MediaMappingView2.TagData t0 = (MediaMappingView2.TagData)first.Tag;
+				v.Select(first, v.Root.ChildNodes[1].ChildNodes[1]);
+				v.Menu("OnTransferDisabled");
+				Assert.True(Program.Network.FindModule(t0.StationID, t0.sModuleID).TransferDisabled);
+				v.Undo();
+				Assert.False(Program.Network.FindModule(t0.StationID, t0.sModuleID).TransferDisabled);
+				Assert.True(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
 				v.Undo();
 				Assert.False(Program.Network.FindModule(t.StationID, t.sModuleID).TransferDisabled);
 			}
