@@ -507,6 +507,12 @@ namespace Tests
 				Assert.Equal("", v.Row(2, 1, 0).Cells[3].Text);
 				v.Undo();
 				Assert.Equal("F 300", v.Row(2, 1, 0).Cells[3].Text);
+				// the base address cell alone, its row not selected, is cut too
+				v.Focus(v.Row(2, 1, 0), 3);
+				v.Row(2, 1, 0).Selected = false;
+				v.Mmv.DoCommand("idCut");
+				Assert.Equal("", v.Row(2, 1, 0).Cells[3].Text);
+				Assert.Equal("F 300", Clipboard.GetText().Trim());
 				// text from another program: one name a line onto the symbol column
 				Clipboard.SetText("Lamp_1\r\nLamp_2\r\n");
 				v.Focus(v.Row(2, 1, 1), 1);
