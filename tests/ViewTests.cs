@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ElveRo.PG5.SRIO;
 using Xunit;
@@ -91,6 +92,23 @@ namespace Tests
 		}
 
 		public string StatusBar { get { return ProgramFixture.Field<StatusBarPanel>(ProgramFixture.Field<object>(Form, "statusStrip1"), "panel").Text.Trim(); } }
+
+		[DllImport("libX11")] static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+		[DllImport("libX11")] static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, IntPtr[] xevent);
+		[DllImport("libX11")] static extern int XCloseDisplay(IntPtr display);
+
+		// Presses or lets go of Ctrl: an X key event (type, serial, send_event, display, window, ..., state and keycode, same_screen) to the main window.
+		public void Ctrl(bool down)
+		{
+			IntPtr d = XOpenDisplay(IntPtr.Zero);
+			IntPtr[] e = new IntPtr[24];
+			e[0] = (IntPtr)(down ? 2 : 3); e[3] = d; e[4] = Form.Handle;
+			e[10] = (IntPtr)((long)XKeysymToKeycode(d, (IntPtr)0xffe3) << 32); e[11] = (IntPtr)1;
+			XSendEvent(d, Form.Handle, true, (IntPtr)3, e);
+			XCloseDisplay(d);
+			for (int i = 0; i < 100 && ((Control.ModifierKeys & Keys.Control) != 0) != down; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
+		}
 
 		public void Menu(string handler) { Call(Mmv, handler, Mmv, EventArgs.Empty); }
 		public void Undo() { Call(Form, "OnUndo", Form, EventArgs.Empty); }
@@ -419,11 +437,12 @@ namespace Tests
 				object[] args = { null, false };
 				v.Call(v.Mmv, "GetMarkedSymbols", args);
 				Node target = v.Row(2, 0, 3);
+				int col = 1;
 				v.Tree.EnsureNodeVisible(target);
 				// the drag over scrolls the target into view, the drop comes where it is then
 				Func<DragEventArgs> at = () =>
 				{
-					System.Drawing.Rectangle r = v.Tree.CellBounds(target, 1);
+					System.Drawing.Rectangle r = v.Tree.CellBounds(target, col);
 					System.Drawing.Point p = v.Tree.PointToScreen(new System.Drawing.Point(r.X + 40, r.Y + r.Height / 2));
 					return new DragEventArgs((DataObject)args[0], 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Copy);
 				};
@@ -434,6 +453,19 @@ namespace Tests
 				Assert.Equal("RIO.RIO_01.Input00", v.Sym(2, 0, 3).MasterName);
 				v.Undo();
 				Assert.Equal("RIO.RIO_02.Input02", v.Sym(2, 0, 3).MasterName);
+				// a comment dragged with Ctrl held moves, and undo puts it back at both ends
+				v.Focus(v.Row(1, 0, 2), 4);
+				v.Call(v.Mmv, "GetMarkedComments", args);
+				target = v.Row(2, 0, 5);
+				col = 4;
+				string old = v.Sym(2, 0, 5).MasterComment;
+				v.Ctrl(true);
+				v.Call(v.Mmv, "OnDragOver", v.Tree, at());
+				v.Call(v.Mmv, "OnDragDrop", v.Tree, at());
+				v.Ctrl(false);
+				Assert.Equal(new[] { "", "Digital input 1" }, new[] { v.Sym(1, 0, 2).MasterComment, v.Sym(2, 0, 5).MasterComment });
+				v.Undo();
+				Assert.Equal(new[] { "Digital input 1", old }, new[] { v.Sym(1, 0, 2).MasterComment, v.Sym(2, 0, 5).MasterComment });
 			}
 		}
 
