@@ -186,7 +186,17 @@ namespace Tests
 		{
 			string hw = Dir("RIO_02/RIO_02.5hw");
 			File.WriteAllText(hw, File.ReadAllText(hw).Replace("192.168.12.12", "192.168.12.42"));
+			// the Device Configurator gave slot 0 sixteen inputs (eight named) and put one more in slot 2; the manager uses absolute addresses
+			string dev = Dir("RIO_02/RIO_02.saiadev"), xml = File.ReadAllText(dev), net = Path.Combine(Path.GetDirectoryName(master), Network.RioFileName);
+			string e110 = System.Text.RegularExpressions.Regex.Match(xml, "<Object name=\"pcd3.digitalio.pcd3e110\".*?</Object>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+			xml = new System.Text.RegularExpressions.Regex("<Object name=\"\" />").Replace(xml, e110.Replace("M-0001", "M-0003"), 1);
+			File.WriteAllText(dev, new System.Text.RegularExpressions.Regex("numbermedia0\">8").Replace(xml, "numbermedia0\">16", 1));
+			File.WriteAllText(net, new System.Text.RegularExpressions.Regex("AbsoluteAddressing=0").Replace(File.ReadAllText(net), "AbsoluteAddressing=1", 1));
 			Start("/modified=" + Dir("RIO_02/RIO_02.lanverex5pc"));
+			// the new modules' flags follow the 8 diagnostic flags at 1000
+			Assert.Equal(new[] { 17, 9, 9 }, Program.Network.Stations[1].Modules.Select(m => m.Symbols.Count));
+			Assert.Equal(new[] { "1008", "", "1024" }, Program.Network.Stations[1].Modules.Select(m => m.Symbols[0].MasterAddress));
+			Assert.Equal(3, ReadBack().Stations[1].Modules.Count);
 			Assert.Equal("192.168.12.42", Program.Network.Stations[1].Address);
 			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
 			Assert.Contains(stations.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>(), s => s.Text == "192.168.12.42");
