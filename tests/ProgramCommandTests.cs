@@ -247,17 +247,30 @@ namespace Tests
 		public void ExitAsksToSaveAndWritesTheGlobalSymbolRenames()
 		{
 			Spm();
+			// RIO_01 has a program and a data transfer array, saved
+			string net = Path.Combine(Path.GetDirectoryName(master), Network.RioFileName);
+			File.WriteAllText(net, new System.Text.RegularExpressions.Regex("Program=0").Replace(File.ReadAllText(net), "Program=1", 1));
 			Start();
-			TreeListView.Node slot = Tree.Nodes[0].ChildNodes[1].ChildNodes[0];
-			string old = slot.ChildNodes[1].Cells[1].Text;
-			Tree.ClearSelectedNodes();
-			foreach (TreeListView.Node n in new[] { slot.ChildNodes[2], slot.ChildNodes[1] })
+			Tree.Nodes[0].ChildNodes[1].Selected = Tree.Nodes[0].ChildNodes[1].Item.Focused = true;
+			using (new Dialogs(Dialogs.Press("buttonOK")))
+				ProgramFixture.Field<ToolStripMenuItem>(form.MediaMappingView, "idNewDataTransferArray").PerformClick();
+			Click("idSaveMediaMapping");
+			form.Close();
+			Start();
+			TreeListView.Node slot = Tree.Nodes[0].ChildNodes[1].ChildNodes[0], dta = Tree.Nodes[0].ChildNodes[1].ChildNodes[2];
+			string old = slot.ChildNodes[1].Cells[1].Text, oldSlave = dta.ChildNodes[1].Cells[7].Text;
+			foreach (string id in new[] { "idRenameMasterSymbols", "idRenameSlaveSymbols" })
 			{
-				Tree.EnsureNodeVisible(n);
-				n.Selected = n.Item.Focused = true;
+				TreeListView.Node parent = id == "idRenameMasterSymbols" ? slot : dta;
+				Tree.ClearSelectedNodes();
+				foreach (TreeListView.Node n in new[] { parent.ChildNodes[2], parent.ChildNodes[1] })
+				{
+					Tree.EnsureNodeVisible(n);
+					n.Selected = n.Item.Focused = true;
+				}
+				using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<TextBox>(f, "textBoxTemplate").Text = parent == slot ? "RIO.RIO_01.Door##" : "Pump##")))
+					Click(id);
 			}
-			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<TextBox>(f, "textBoxTemplate").Text = "RIO.RIO_01.Door##")))
-				Click("idRenameMasterSymbols");
 			// a rename that fails leaves its dialog open: it is cancelled then
 			using (Dialogs d = new Dialogs(Dialogs.Answer(DialogResult.Yes), f =>
 			{
@@ -273,6 +286,10 @@ namespace Tests
 			}
 			Assert.True(form.IsDisposed);
 			Assert.Contains(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(master), "Sym", "_RIO Network.saiachg")), l => l.StartsWith(old + "=RIO.RIO_01.Door"));
+			// the RIO symbols' renames go to the RIO's file only
+			Assert.DoesNotContain(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(master), "Sym", "_RIO Network.saiachg")), l => l.StartsWith(oldSlave + "="));
+			Assert.Contains(File.ReadAllLines(Dir("RIO_01/Sym/_RIO Network.saiachg")), l => l.StartsWith(oldSlave + "=Pump"));
+			Assert.DoesNotContain(File.ReadAllLines(Dir("RIO_01/Sym/_RIO Network.saiachg")), l => l.StartsWith(old + "="));
 			Assert.Equal(2, Symbols(ReadBack()).Count(s => s.MasterName.StartsWith("RIO.RIO_01.Door")));
 		}
 
