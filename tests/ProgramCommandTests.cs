@@ -616,6 +616,10 @@ namespace Tests
 		[Fact]
 		public void CopyAndPasteOfARioMakesANewOneWithItsModules()
 		{
+			// a network file without station IDs, read with a device file that changed
+			string net = Path.Combine(Path.GetDirectoryName(master), Network.RioFileName), dev = Dir("RIO_02/RIO_02.saiadev");
+			File.WriteAllLines(net, File.ReadAllLines(net).Where(l => !l.StartsWith("StationID=")));
+			File.WriteAllText(dev, new System.Text.RegularExpressions.Regex("numbermedia0\">8").Replace(File.ReadAllText(dev), "numbermedia0\">16", 1));
 			Spm();
 			Start();
 			ListView stations = ProgramFixture.Field<ListView>(form.NetworkView, "listView1");
@@ -632,6 +636,9 @@ namespace Tests
 			Assert.Equal(2, stn.Modules.Count);
 			Assert.True(File.Exists(Dir("RIO_03/RIO_03.saiadev")));
 			Assert.Equal(3, stations.Items.Count);
+			// each RIO's transfers have IDs no other RIO has
+			int[] ids = Program.Network.Stations.SelectMany(s => s.Modules.SelectMany(m => m.Symbols).Where(y => y.IsBaseSymbol).Select(y => y.TransferID).Distinct()).ToArray();
+			Assert.Equal(ids.Length, ids.Distinct().Count());
 		}
 
 		[Fact]
