@@ -626,6 +626,22 @@ namespace Tests
 			Assert.True(File.Exists(file));
 		}
 
+		// A root range with a negative First and its Last at the end of the type: OK lists the error and the dialog stays.
+		[Fact]
+		public void AddressRangeDialogListsTheErrorOfTheRootRange()
+		{
+			sg.SetAddressMode(true);
+			DataRow root = db.AddressDB.Address.Select("Type = 'Flags' AND Root = 0")[0];
+			string shown = null;
+			int step = 0;
+			Click("mnuAddressRange", o => {
+				if (o is AddressForm && step == 0) { root["First"] = -1; root["Last"] = root["LastUsed"]; step = 1; Run(o, "btOK_Click"); }
+				else if (!(o is AddressForm)) { shown = o.GetType().GetField("msgbox_text", BF)?.GetValue(o) as string ?? o.GetType().Name; step = 2; o.DialogResult = DialogResult.OK; }
+				else o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Contains("The first address is not valid.", shown);
+		}
+
 		// Out of address mode Ctrl+I still opens the address range definition, on the ranges of the symbols' types.
 		[Fact]
 		public void CtrlIOutOfAddressModeOpensTheAddressRanges()
