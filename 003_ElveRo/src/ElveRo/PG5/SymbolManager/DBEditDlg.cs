@@ -660,8 +660,6 @@ namespace ElveRo.PG5.SymbolManager
 				this.btClearAll.Enabled = false;
 				this.btCreate.Enabled = false;
 			}
-			// The dialog texts are always loaded in English.
-			LanguageManager.Language = "en";
 			this.SetLanguage();
 			this.EnableControls();
 			this.gridDB.EndUpdate();
