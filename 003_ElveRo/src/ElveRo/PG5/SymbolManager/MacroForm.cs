@@ -334,7 +334,6 @@ namespace ElveRo.PG5.SymbolManager
             gridTags.KeyDown += new KeyEventHandler(gridTags_KeyDown);
             gridTags.CellDrawn += new GridDrawCellEventHandler(gridTags_CellDrawn);
 
-            LanguageManager.Language = "en";
             gridTags.CurrentCellChanged += new EventHandler(gridTags_CurrentCellChanged);
             SetLanguage();
             gridTags.Focus();
