@@ -190,7 +190,6 @@ namespace ElveRo.PG5.SymbolManager
 
       gridTags.ListBoxSelectionMode = SelectionMode.MultiExtended;
 
-      ElveRo.PG5.LanguageManagement.LanguageManager.Language = "en";
       SetLanguage();
       gridTags.Focus();
     }
