@@ -448,6 +448,9 @@ namespace Tests
 			Click("replacePrefixToolStripMenuItem");
 			ReplaceForm rf = (ReplaceForm)Get("m_ReplaceForm");
 			All(rf).First(c => c.Name == "cbFind").Text = "Motor";
+			All(rf).First(c => c.Name == "cbReplace").Text = "Pu mp";
+			Drive(() => rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty }));
+			Assert.NotNull(Sym("Plant.Motor"));
 			All(rf).First(c => c.Name == "cbReplace").Text = "Pump";
 			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
 			rf.Close();
