@@ -478,6 +478,10 @@ namespace Tests
 		{
 			Click("mnusortSymbols", Press("btOK_Click"));
 			Assert.Equal("Motor,Speed,Temp,Tab", string.Join(",", db.GetDataSet().SymbolTable.Select("", "SortIndex").Select(r => r["Name"])));
+			string saved = ElveRo.PG5.LanverexLib.GetUserLocalAppDataDir() + @"\SortSym.saiacfg";
+			File.WriteAllText(saved, "Tags DESC \n");
+			Click("mnusortSymbols", Press("btOK_Click"));
+			Assert.Equal("Tags DESC", File.ReadAllText(saved).Trim());
 		}
 
 		[Fact]
