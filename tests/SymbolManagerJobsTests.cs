@@ -527,13 +527,17 @@ namespace Tests
 		[Fact]
 		public void AssignTagsTagsTheSelectedSymbols()
 		{
+			Edit("Temp", "Tags", "Spare");
 			SelectRow("Motor");
 			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(Row("Temp")));
 			Click("mnuchangeTags", o => {
+				var tags = All(o).OfType<Syncfusion.Windows.Forms.Grid.GridDataBoundGrid>().First();
+				tags.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Row(1));
+				tags.Model.CutPaste.Copy(); // "Spare" is on Temp only
 				((DataTable)o.GetType().GetField("m_tagTable", BF).GetValue(o)).Rows.Add(null, "Drives");
 				Run(o, "btOK_Click");
 			});
-			Assert.Equal("Drives|Drives", Sym("Plant.Motor")["Tags"] + "|" + Sym("Plant.Temp")["Tags"]);
+			Assert.Equal("Drives|Spare,Drives", Sym("Plant.Motor")["Tags"] + "|" + Sym("Plant.Temp")["Tags"]);
 		}
 
 		[Fact]
