@@ -569,6 +569,7 @@ namespace Tests
 				o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
 				DataRow r = ((DataTable)o.GetType().GetField("m_Table", BF).GetValue(o)).Rows[0];
 				r["Use"] = true; r["Action"] = MacroClass.Actions.Set; r["Field"] = MacroClass.Columns.Comment; r["Param"] = "checked";
+				r["Description"] = DBNull.Value; // a cleared cell
 				((ViewFilter)r["Filter"]).NameFilter = "T*";
 				o.GetType().GetMethod("btRun_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
 				o.DialogResult = DialogResult.Cancel;
