@@ -577,6 +577,31 @@ namespace Tests
 			Assert.Equal("motor on|checked|checked", Sym("Plant.Motor")["Comment"] + "|" + Sym("Plant.Temp")["Comment"] + "|" + Sym("Plant.Tab")["Comment"]);
 		}
 
+		// In a group's view Move Up moves the macro of the current row before the one shown above it, with the edits.
+		[Fact]
+		public void MoveUpInAGroupMovesTheMacroOfTheRowWithItsEdits()
+		{
+			File.Delete(ElveRo.PG5.LanverexLib.GetUserLocalAppDataDir() + @"\SRM52Mac.xml");
+			string names = null;
+			Click("macrosToolStripMenuItem", o => {
+				if (!(o is MacroForm))
+					return;
+				DataTable t = (DataTable)o.GetType().GetField("m_Table", BF).GetValue(o);
+				for (int i = 0; i < 3; i++) {
+					o.GetType().GetMethod("btNew_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+					t.Rows[i]["Name"] = "M" + i; t.Rows[i]["Set"] = i == 0 ? "" : "G";
+				}
+				((ComboBox)All(o).First(c => c.Name == "cbSets")).SelectedItem = "G";
+				t.Rows[1]["Name"] = "Edited";
+				var g = All(o).OfType<Syncfusion.Windows.Forms.Grid.GridDataBoundGrid>().First();
+				g.CurrentCell.MoveTo(2, g.Model.NameToColIndex("Name"));
+				o.GetType().GetMethod("moveUpToolStripMenuItem_Click", BF).Invoke(o, new object[] { null, EventArgs.Empty });
+				names = string.Join(",", t.Rows.Cast<DataRow>().Select(r => r["Name"]));
+				o.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Equal("Edited,M1", names);
+		}
+
 		[Fact]
 		public void AUserFunctionIsCompiledAndRunForTheMacrosOfItsSet()
 		{
