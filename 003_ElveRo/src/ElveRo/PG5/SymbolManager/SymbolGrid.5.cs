@@ -123,7 +123,8 @@ namespace ElveRo.PG5.SymbolManager
                     else
                     {
                         TextBoxBase tbBase = GetGrid().CurrentCell.Renderer.Control as TextBoxBase;
-                        SendMessage(tbBase.Handle, WM_KEYDOWN, (int)Keys.Delete, 0);
+                        if (tbBase != null)
+                            SendMessage(tbBase.Handle, WM_KEYDOWN, (int)Keys.Delete, 0);
                     }
                 }
             }
