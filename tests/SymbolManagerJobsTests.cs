@@ -118,6 +118,18 @@ namespace Tests
 			Assert.Null(Sym("Plant.Motor"));
 		}
 
+		// Delete on selected cells empties those cells of their own symbol, and no other cell.
+		[Fact]
+		public void DeleteOnSelectedCellsEmptiesThoseCells()
+		{
+			Edit("Motor", "Tags", "Drives");
+			Select("Motor", "Expression");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cell(Row("Motor"), grid.Model.NameToColIndex("Expression")));
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cell(Row("Motor"), grid.Model.NameToColIndex("Tags")));
+			Click("deleteToolStripMenuItem1");
+			Assert.Equal("||R", Sym("Plant.Motor")["Expression"] + "|" + Sym("Plant.Motor")["Tags"] + "|" + Sym("Plant.Temp")["Type"]);
+		}
+
 		[Fact]
 		public void NewGroupAddsAGroupBesideTheSymbol()
 		{
