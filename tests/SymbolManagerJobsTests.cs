@@ -465,8 +465,16 @@ namespace Tests
 			Assert.NotNull(Sym("Plant.Motor"));
 			All(rf).First(c => c.Name == "cbReplace").Text = "Pump";
 			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
+			// in the comments, with Match case and Whole word: only the occurrences of that case standing alone
+			Edit("Speed", "Comment", "Pump or pump, pumps");
+			foreach (CheckBox c in All(rf).OfType<CheckBox>().Where(c => c.Name == "cbComment" || c.Name == "cbCase" || c.Name == "cbWhole"))
+				c.Checked = true;
+			All(rf).First(c => c.Name == "cbFind").Text = "pump";
+			All(rf).First(c => c.Name == "cbReplace").Text = "fan";
+			rf.GetType().GetMethod("btReplaceAll_Click", BF).Invoke(rf, new object[] { null, EventArgs.Empty });
 			rf.Close();
 			Assert.Equal("100", Sym("Plant.Pump")["Expression"]);
+			Assert.Equal("Pump or fan, pumps", Sym("Speed")["Comment"]);
 		}
 
 		[Fact]
