@@ -651,6 +651,7 @@ namespace Tests
 			string before = headers();
 			sg.SetAddressMode(true);
 			Select("Plant.Motor");
+			grid.Selections.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Rows(1, Row("Plant.Motor"))); // from the file's row, no symbol
 			Click("mnuclearAddress");
 			Assert.Equal("", Sym("Plant.Motor")["Expression"]);
 			Click("mnuassignAddress");
