@@ -1,4 +1,4 @@
-// Stand-in for the ExcelLikeUI mouse controllers (fill handle, formula range selection), written from their callers in SymbolGrid.2/.4/.5/.11/.17.cs and DBEditDlg.cs.
+// Stand-in for the ExcelLikeUI mouse controllers (fill handle, formula range selection), written from their callers in SymbolGrid.Initialize/.CutCopyPaste/.Commands/.AddRows/.AdvancedMenu.cs and DBEditDlg.cs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Stand-in for the TreeListView control library (in-place cell editing), written from its callers in MediaMappingView2*.cs and MediaMappingView.Clipboard2.cs.
+// Stand-in for the TreeListView control library (in-place cell editing), written from its callers in MediaMappingView2*.cs.
 using System.Drawing;
 using System.Windows.Forms;
 

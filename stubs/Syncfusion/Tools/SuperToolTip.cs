@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion SuperToolTip and ToolTipInfo, written from their callers in DBEditDlg.cs and SymbolGrid.cs/.2/.3/.8.cs.
+// Stand-in for the Syncfusion SuperToolTip and ToolTipInfo, written from their callers in DBEditDlg.cs and SymbolGrid.cs/.Initialize/.GridEvents/.DragDrop.cs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
