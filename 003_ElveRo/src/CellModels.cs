@@ -31,7 +31,7 @@ class GridTreeCellRenderer : GridDataBoundTreeCellRenderer
     protected override void OnDraw(Graphics g, Rectangle clientRectangle,
      int rowIndex, int colIndex, GridStyleInfo style)
     {
-        Rectangle rect = new Rectangle(); // #1173
+        Rectangle rect = new Rectangle();
         rect = GetButton(0).Bounds;
         // The image goes 20 px right of the expand button, inside the same column.
         rect.X += 20;
@@ -47,7 +47,7 @@ class GridTreeCellRenderer : GridDataBoundTreeCellRenderer
         {
             // image
             if (rect.X < maxX) 
-            { // #1173 we need to add 20 as the button is at the left edge of the current column,
+            { // we need to add 20 as the button is at the left edge of the current column,
                 // and the image should be added to that column when there is enough space!
                 GridStaticCellRenderer.DrawImage(g, images, style.ImageIndex, rect, false);
             }

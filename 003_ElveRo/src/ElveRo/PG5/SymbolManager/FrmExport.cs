@@ -36,7 +36,7 @@ namespace ElveRo.PG5.SymbolManager
             Load += new System.EventHandler(FrmExport_Load);
             FormClosing += new FormClosingEventHandler(FrmExport_FormClosing);
 
-            helpMan.HelpFiles = Properties.Settings.Default.HelpFile; // #2324
+            helpMan.HelpFiles = Properties.Settings.Default.HelpFile;
         }
 
         void FrmExport_FormClosing(object sender, FormClosingEventArgs e)
@@ -60,7 +60,7 @@ namespace ElveRo.PG5.SymbolManager
 		{
             // The help file setting is read again on each click, so a change made after the dialog
             // was built is still used.
-            helpMan.HelpFiles = Properties.Settings.Default.HelpFile; // #2324
+            helpMan.HelpFiles = Properties.Settings.Default.HelpFile;
             helpMan.ShowTopic("Export_Options");
 		}
 

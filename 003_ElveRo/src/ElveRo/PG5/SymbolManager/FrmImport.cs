@@ -11,7 +11,7 @@ namespace ElveRo.PG5.SymbolManager
     /// Import choices passed in and out of FrmImport. Every flag defaults to true, so a dialog
     /// given no options opens with all boxes checked.
     /// </summary>
-    public class ImportOptions // #1483
+    public class ImportOptions
     {
         public bool UpdateName = true;
         public bool UpdateType = true;
@@ -19,7 +19,7 @@ namespace ElveRo.PG5.SymbolManager
         public bool UpdateComment = true;
         public bool UpdateTag = true;
         public bool UpdateScope = true;
-        public bool UpdateContent = true;    // #1345
+        public bool UpdateContent = true;
         public bool AddNew = true;
         public bool CheckCollision = true;
     }
@@ -29,7 +29,7 @@ namespace ElveRo.PG5.SymbolManager
     public class FrmImport : Form
 	{
         public LanguageManagement.LanguageManager languageManager;
-        private ImportOptions m_options = new ImportOptions(); // #1483
+        private ImportOptions m_options = new ImportOptions();
 		private HelpManager helpMan = new HelpManager();
 
 		public FrmImport()
@@ -39,7 +39,7 @@ namespace ElveRo.PG5.SymbolManager
             this.Load += new EventHandler(FrmImport_Load);
             this.FormClosing += new FormClosingEventHandler(FrmImport_FormClosing);
 
-            helpMan.HelpFiles = Properties.Settings.Default.HelpFile; // #2324
+            helpMan.HelpFiles = Properties.Settings.Default.HelpFile;
         }
 
         /// <summary>
@@ -64,14 +64,13 @@ namespace ElveRo.PG5.SymbolManager
         /// </summary>
         void FrmImport_Load(object sender, EventArgs e)
         {
-            // #1483
             cbType.Checked = m_options.UpdateType;
             cbComment.Checked = m_options.UpdateComment;
             cbValue.Checked = m_options.UpdateAddress;
             cbTags.Checked = m_options.UpdateTag;
             cbScope.Checked = m_options.UpdateScope;
             cbAddNew.Checked = m_options.AddNew;
-            cbContent.Checked = m_options.UpdateContent;            // #1345
+            cbContent.Checked = m_options.UpdateContent;
             cbCheckCollision.Checked = m_options.CheckCollision;
             // The collision check is only offered while new symbols are being added.
             cbCheckCollision.Enabled = m_options.AddNew;
@@ -100,7 +99,7 @@ namespace ElveRo.PG5.SymbolManager
         {
             // OK needs updating or adding to be chosen. Otherwise it beeps and the dialog stays
             // open, because DialogResult is left unset.
-            if (cbUpdateSymbols.Checked || cbAddNew.Checked)  // #1524
+            if (cbUpdateSymbols.Checked || cbAddNew.Checked)
             {
                 m_options.UpdateType = cbType.Checked;
                 m_options.UpdateComment = cbComment.Checked;
@@ -115,7 +114,7 @@ namespace ElveRo.PG5.SymbolManager
                 this.DialogResult = DialogResult.OK;
             }
             else
-                SystemSounds.Hand.Play(); // #1485
+                SystemSounds.Hand.Play();
         }
 
 		private void cbAddNew_CheckedChanged(object sender, EventArgs e)
@@ -137,22 +136,22 @@ namespace ElveRo.PG5.SymbolManager
         /// <summary>
         /// Shared by the type, comment, value, tags and content boxes.
         /// </summary>
-        private void cbType_CheckedChanged(object sender, EventArgs e)   //#1374
+        private void cbType_CheckedChanged(object sender, EventArgs e)
         {
-            if (bUpdateCheck == true) // #1483 you get here when bUpdateCheck is set in cbUpdateSymbols_CheckedChanged 
+            if (bUpdateCheck == true) // you get here when bUpdateCheck is set in cbUpdateSymbols_CheckedChanged 
                 return;
             // Detached so that setting the master does not cascade back. Otherwise, checking one
             // field while the master is clear would check all five fields.
             cbUpdateSymbols.CheckedChanged -= this.cbUpdateSymbols_CheckedChanged;
             cbUpdateSymbols.Checked =
 			cbType.Checked || cbComment.Checked ||
-			cbValue.Checked || cbTags.Checked || cbContent.Checked; // #1451
+			cbValue.Checked || cbTags.Checked || cbContent.Checked;
             cbUpdateSymbols.CheckedChanged += this.cbUpdateSymbols_CheckedChanged;
         }
 
 		private void btHelp_Click(object sender, EventArgs e)
 		{
-            helpMan.HelpFiles = Properties.Settings.Default.HelpFile; // #2324
+            helpMan.HelpFiles = Properties.Settings.Default.HelpFile;
             helpMan.ShowTopic("Import_Options");
 		}
 

@@ -14,7 +14,7 @@ namespace ElveRo.PG5.SymbolManager
             : base(grid)
         {
             // Size of the button bar that holds the usage bar drawn by MyCellButton.
-            this.ButtonBarSize = new Size(100, 20); // #1401
+            this.ButtonBarSize = new Size(100, 20);
         }
 
         public override GridCellRendererBase CreateRenderer(GridControlBase control)
@@ -33,7 +33,6 @@ namespace ElveRo.PG5.SymbolManager
         }
     }
 
-    // #1401
     public class MyCellButton : GridCellButton
     {
         public MyCellButton(MyHeaderCellRenderer r)
@@ -50,7 +49,7 @@ namespace ElveRo.PG5.SymbolManager
         public override void DrawButton(Graphics g, Rectangle rect, ButtonState buttonState, GridStyleInfo style)
         {
             // Leaves a 3 px margin on every side of the bar.
-            rect.Inflate(-3, -3); // #1401
+            rect.Inflate(-3, -3);
             // Tag must be a DataRow with int "Free" and "Used" columns, or null to draw nothing.
             // Any other column type throws on the unbox.
             DataRow dr = ((DataRow)style.Tag);
@@ -68,7 +67,7 @@ namespace ElveRo.PG5.SymbolManager
                     // Used share of the width, multiplied before dividing to keep integer
                     // precision. For example, width 94, used 30 and free 70 give 28 px. A zero
                     // total draws no used part instead of dividing by zero.
-                    if (free + used == 0) rectUsed.Width = 0; else rectUsed.Width = rectUsed.Width * used / (free + used); // #1520
+                    if (free + used == 0) rectUsed.Width = 0; else rectUsed.Width = rectUsed.Width * used / (free + used);
                     BrushPaint.FillRectangle(g, rectUsed, new BrushInfo(GradientStyle.Horizontal, Color.Blue, Color.RoyalBlue));
                     // The remaining part of the bar is drawn white.
                     rect.Width -= rectUsed.Width;
@@ -80,7 +79,7 @@ namespace ElveRo.PG5.SymbolManager
 
         protected override void OnClicked(GridCellEventArgs e)
         {
-            base.OnClicked(e); // #1401
+            base.OnClicked(e);
         }
     }
 }

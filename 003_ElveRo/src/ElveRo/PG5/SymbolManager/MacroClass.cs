@@ -40,7 +40,7 @@ namespace ElveRo.PG5.SymbolManager
         }
 
 
-        private int m_iCount = -1; // #1356
+        private int m_iCount = -1;
         
         private string m_sDescription;
         [XmlElement("Description")]
@@ -108,7 +108,7 @@ namespace ElveRo.PG5.SymbolManager
         /// <summary>
         /// Starts empty, not null.
         /// </summary>
-        private string m_sSets = string.Empty; // #1356
+        private string m_sSets = string.Empty;
         [XmlElement("Sets")]
         public string Sets
         {

@@ -96,7 +96,7 @@ namespace ElveRo.PG5.SymbolManager
         /// Loads into filterlist, not into this instance. A missing file leaves filterlist
         /// unchanged.
         /// </summary>
-        public bool Load(TypeList<T> filterlist, string filename)   // #1489
+        public bool Load(TypeList<T> filterlist, string filename)
         {
             bool bRes = false;
 
@@ -104,14 +104,14 @@ namespace ElveRo.PG5.SymbolManager
             {
                 TextReader fread = new StreamReader(filename);
 
-                XmlSerializer xs = new XmlSerializer(typeof(TypeList<T>)); // #1489
+                XmlSerializer xs = new XmlSerializer(typeof(TypeList<T>));
                 XmlReaderSettings settings = new XmlReaderSettings();
                 // No DTD and no resolver, so the file cannot pull in external entities.
                 settings.DtdProcessing = DtdProcessing.Prohibit;
                 settings.XmlResolver = null;
-                TypeList<T> r = (TypeList<T>)xs.Deserialize(XmlReader.Create(fread, settings)); // #1489
+                TypeList<T> r = (TypeList<T>)xs.Deserialize(XmlReader.Create(fread, settings));
                 // filterlist takes over the storage of the loaded instance.
-                filterlist.m_Elements = r.m_Elements; // #1489
+                filterlist.m_Elements = r.m_Elements;
                 fread.Close();
                 bRes = true;
             }
