@@ -235,7 +235,7 @@ internal partial class Module1
 
 	internal static unsafe CUpdateView* CUpdateView_Construct(CUpdateView* v)
 	{
-		*(int*)v = (int)Sfup52.Module1.cig();
+		*(int*)v = (int)Sfup52.Module1.CUpdateView_GetThisClass();
 		return v;
 	}
 

@@ -52,9 +52,6 @@ namespace Sfup52
 		internal static unsafe uint RegisterWindowMessageW(char* name) => global::Module1.RegisterWindowMessageW(name);
 		internal static unsafe HWND__* GetFocus() => global::Module1.GetFocus();
 		internal static unsafe HWND__* GetParent(HWND__* h) => global::Module1.GetParent(h);
-		internal static unsafe CWnd* cmz(HWND__* h) => global::Module1.CWnd_FromHandle(h);
-		internal static unsafe CWnd* cna(HWND__* h, uint id, int deep) => global::Module1.CWnd_GetDescendantWindow(h, (int)id, deep);
-		internal static unsafe int cno(CObject* o, CRuntimeClass* c) => global::Module1.CObject_IsKindOf(o, c);
 		internal static unsafe void cpm(CWnd* w) => global::Module1.DestroyWindow(w);
 
 		// The names' data is not in the source.
@@ -63,50 +60,46 @@ namespace Sfup52
 
 		// Runtime classes of the views, message maps, view construction.
 		static unsafe CRuntimeClass* s_rcAdjust, s_rcUpdate, s_rcFind, s_rcMessage;
-		internal static unsafe CRuntimeClass* cpn() => global::Module1.WinFormsView_GetThisClass();
-		internal static unsafe CRuntimeClass* bim() => global::Module1.RuntimeClass(ref s_rcAdjust, cpn());
-		internal static unsafe CRuntimeClass* cig() => global::Module1.RuntimeClass(ref s_rcUpdate, cpn());
+		internal static unsafe CRuntimeClass* CAdjustView_GetThisClass() => global::Module1.RuntimeClass(ref s_rcAdjust, global::Module1.WinFormsView_GetThisClass());
+		internal static unsafe CRuntimeClass* CUpdateView_GetThisClass() => global::Module1.RuntimeClass(ref s_rcUpdate, global::Module1.WinFormsView_GetThisClass());
 		internal static unsafe AFX_MSGMAP* bir() => global::Module1.SymbolView_GetThisMessageMap();
 		internal static unsafe AFX_MSGMAP* blp() => bir();
 		internal static unsafe AFX_MSGMAP* boy() => bir();
-		internal static unsafe int cpr(CView* v, tagCREATESTRUCTW* cs) => 1;
-		internal static unsafe int cpp(CView* v, CPrintInfo* pInfo) => 0;
-		internal static unsafe void cps(CWinFormsView* v) { }
 
-		internal static unsafe CAdjustView* bio(CAdjustView* v)
+		internal static unsafe CAdjustView* CAdjustView_Construct(CAdjustView* v)
 		{
-			*(int*)v = (int)bim();
+			*(int*)v = (int)CAdjustView_GetThisClass();
 			AllocHandle((bs*)((byte*)&v->m_thisEvents + 4));
 			return v;
 		}
 
-		internal static unsafe CFindView* blm(CFindView* v)
+		internal static unsafe CFindView* CFindView_Construct(CFindView* v)
 		{
-			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcFind, cpn());
+			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcFind, global::Module1.WinFormsView_GetThisClass());
 			AllocHandle((fl*)((byte*)&v->m_thisEvents + 4));
 			return v;
 		}
 
-		internal static unsafe CMessageView* bov(CMessageView* v)
+		internal static unsafe CMessageView* CMessageView_Construct(CMessageView* v)
 		{
-			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcMessage, cpn());
+			*(int*)v = (int)global::Module1.RuntimeClass(ref s_rcMessage, global::Module1.WinFormsView_GetThisClass());
 			global::Module1.GcRootInit((GcRootProxy*)((byte*)&v->m_thisEvents + 4));
 			return v;
 		}
 
 		internal static unsafe CMessageView.delegate_proxy_type bpo(fq* f, CMessageView* v) => global::Module1.GetProxy((msclr.delegate_map.@internal.DelegateProxyFactory*)f, v);
-		internal static unsafe FBoxUpdates cio(CUpdateView* v) => (FBoxUpdates)GetSiteControl(v->m_pSite);
+		internal static unsafe FBoxUpdates CUpdateView_GetControl(CUpdateView* v) => (FBoxUpdates)GetSiteControl(v->m_pSite);
 		internal static unsafe void cip(CUpdateView* v, CObject* manager) { }
 
 		// The editor's adjust manager handlers and its block's adjust variables.
-		internal static unsafe void bkx(CObject* manager, int data, int data1) { }
+		internal static unsafe void MessageManager_ReplaceMessage(CObject* manager, int data, int data1) { }
 		internal static unsafe void bfy(CAdjustManager* m) { }
-		internal static unsafe void bgd(CAdjustManager* m, int fbox, int index) { }
-		internal static unsafe void bgg(CAdjustManager* m, int fbox, int index) { }
-		internal static unsafe void bgh(CAdjustManager* m, int fbox, int index) { }
-		internal static unsafe void bgj(CAdjustManager* m, int fbox, int index) { }
-		internal static unsafe void bgk(CAdjustManager* m, int fbox, int index) { }
-		internal static unsafe CFB_ADJUST_VAR* cop(CFBox* f) => f->m_pFirstVar;
+		internal static unsafe void CAdjustManager_ReadValue(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void CAdjustManager_ButtonClicked(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void CAdjustManager_DownloadValue(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void CAdjustManager_SelectFBox(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe void CAdjustManager_CheckAdjustValue(CAdjustManager* m, int fbox, int index) { }
+		internal static unsafe CFB_ADJUST_VAR* CFBox_GetFirstVar(CFBox* f) => f->m_pFirstVar;
 		internal static unsafe int cnx(CFB_ADJUST_VAR* v) => 1;
 		internal static unsafe void cnq(CFB_ADJUST_VAR* v) { }
 		internal static unsafe void cnr(CFB_ADJUST_VAR* v) { }

@@ -177,7 +177,7 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe CFB_ADJUST_VAR* GetAdjustVar(CAdjustManager* o, CFBox* p_FBox, int p_index)
 		{
-			CFB_ADJUST_VAR* pFirstVar = Module1.cop(p_FBox);
+			CFB_ADJUST_VAR* pFirstVar = Module1.CFBox_GetFirstVar(p_FBox);
 			bool flag = pFirstVar != null;
 			if (flag)
 			{
@@ -227,26 +227,26 @@ namespace Sfup52
 
 		/// <summary>
 		/// Returns 1 when the focused window or any ancestor passes the runtime-class test with
-		/// bim; reaching a window with no MFC object ends the search with 0.
+		/// CAdjustView_GetThisClass; reaching a window with no MFC object ends the search with 0.
 		/// </summary>
 		internal static unsafe int HasAdjustFocus(CAdjustManager* o)
 		{
 			bool flag = o->m_pCtrl != null;
 			if (flag)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cmz(GetFocus());
+				CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
 				bool flag2 = ptr != null;
 				if (flag2)
 				{
 					for (;;)
 					{
-						bool flag3 = global::Sfup52.Module1.cno((CObject*)ptr, global::Sfup52.Module1.bim()) != 0;
+						bool flag3 = global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CAdjustView_GetThisClass()) != 0;
 						if (flag3)
 						{
 							break;
 						}
 						HWND__* hwnd = ptr->m_hWnd;
-						ptr = (CWnd*)global::Sfup52.Module1.cmz(GetParent((HWND__*)hwnd));
+						ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
 						bool flag4 = ptr == null;
 						if (flag4)
 						{
@@ -301,11 +301,11 @@ namespace Sfup52
 			bool flag2 = pWnd != null;
 			if (flag2)
 			{
-				// 59648 is passed as the child ID to cna on the frame window; the view is taken
+				// 59648 is passed as the child ID to CWnd_GetDescendantWindow on the frame window; the view is taken
 				// only when it also passes the class test, otherwise the manager is left unchanged
 				// and false is returned.
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
-				bool flag3 = ptr != null && global::Sfup52.Module1.cno((CObject*)ptr, global::Sfup52.Module1.cig()) != 0;
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
+				bool flag3 = ptr != null && global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0;
 				if (flag3)
 				{
 					o->m_pAdjustView = ptr;
@@ -317,7 +317,7 @@ namespace Sfup52
 		}
 
 		/// <summary>
-		/// Same ancestor walk as HasAdjustFocus, but tested against the cig class used by
+		/// Same ancestor walk as HasAdjustFocus, but tested against the CUpdateView class used by
 		/// AttachUpdateView.
 		/// </summary>
 		internal static unsafe int HasUpdateFocus(CAdjustManager* o)
@@ -325,19 +325,19 @@ namespace Sfup52
 			bool flag = o->m_pCtrl != null;
 			if (flag)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cmz(GetFocus());
+				CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
 				bool flag2 = ptr != null;
 				if (flag2)
 				{
 					for (;;)
 					{
-						bool flag3 = global::Sfup52.Module1.cno((CObject*)ptr, global::Sfup52.Module1.cig()) != 0;
+						bool flag3 = global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0;
 						if (flag3)
 						{
 							break;
 						}
 						HWND__* hwnd = ptr->m_hWnd;
-						ptr = (CWnd*)global::Sfup52.Module1.cmz(GetParent((HWND__*)hwnd));
+						ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
 						bool flag4 = ptr == null;
 						if (flag4)
 						{
@@ -352,7 +352,7 @@ namespace Sfup52
 
 		internal static unsafe void ClearUpdateView(CAdjustManager* o)
 		{
-			global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).InvalidateAndClear();
+			global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).InvalidateAndClear();
 		}
 
 		internal static unsafe int ShowUpdateList(CAdjustManager* o, char* p_sFile, CFuplaDoc* pDoc)
@@ -362,7 +362,7 @@ namespace Sfup52
 			int result;
 			if (flag)
 			{
-				result = (global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).ShowFBoxUpdateList(new string(p_sFile)) ? 1 : 0);
+				result = (global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).ShowFBoxUpdateList(new string(p_sFile)) ? 1 : 0);
 			}
 			else
 			{
@@ -374,22 +374,22 @@ namespace Sfup52
 		internal static unsafe void UpdateProgress(CAdjustManager* o, int iState, char* p_sText, int bError)
 		{
 			bool isError = bError != 0;
-			global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).UpdateProgress(iState, new string(p_sText), isError);
+			global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).UpdateProgress(iState, new string(p_sText), isError);
 		}
 
 		internal static unsafe void SetError(CAdjustManager* o, int fboxid, int err)
 		{
-			global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).SetError(fboxid, err);
+			global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).SetError(fboxid, err);
 		}
 
 		internal static unsafe void CloseUpdate(CAdjustManager* o)
 		{
-			global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).CloseUpdate();
+			global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).CloseUpdate();
 		}
 
 		internal static unsafe int IsUpdateRunning(CAdjustManager* o)
 		{
-			return global::Sfup52.Module1.cio((CUpdateView*)o->m_pAdjustView).UpdateRunning() ? 1 : 0;
+			return global::Sfup52.Module1.CUpdateView_GetControl((CUpdateView*)o->m_pAdjustView).UpdateRunning() ? 1 : 0;
 		}
 
 		internal static unsafe int DeleteLogFile(CAdjustManager* o)
@@ -584,7 +584,7 @@ namespace Sfup52
 				bool flag2 = ptr != null;
 				if (flag2)
 				{
-					result = global::Sfup52.Module1.bio(ptr);
+					result = global::Sfup52.Module1.CAdjustView_Construct(ptr);
 					flag = true;
 				}
 				else
@@ -606,7 +606,7 @@ namespace Sfup52
 
 		internal static unsafe CRuntimeClass* GetAdjustViewBaseClass()
 		{
-			return global::Sfup52.Module1.cpn();
+			return global::Module1.WinFormsView_GetThisClass();
 		}
 
 		internal static unsafe AFX_MSGMAP* GetAdjustViewMessageMap(CAdjustView* o)
@@ -616,7 +616,7 @@ namespace Sfup52
 
 		internal static unsafe int PreCreateAdjustView(CAdjustView* o, tagCREATESTRUCTW* cs)
 		{
-			return global::Sfup52.Module1.cpr((CView*)o, cs);
+			return global::Module1.CView_PreCreateWindow((CView*)o, cs);
 		}
 
 		/// <summary>
@@ -657,7 +657,7 @@ namespace Sfup52
 
 		internal static unsafe void OnReadValue(CAdjustView* o, int p_fbox, int p_index)
 		{
-			global::Sfup52.Module1.bgd(o->m_pAdjustManager, p_fbox, p_index);
+			global::Sfup52.Module1.CAdjustManager_ReadValue(o->m_pAdjustManager, p_fbox, p_index);
 		}
 
 		internal static unsafe void OnWriteValue(CAdjustView* o, int p_fbox, int p_index)
@@ -667,12 +667,12 @@ namespace Sfup52
 
 		internal static unsafe void OnDownloadValue(CAdjustView* o, int p_fbox, int p_index)
 		{
-			global::Sfup52.Module1.bgh(o->m_pAdjustManager, p_fbox, p_index);
+			global::Sfup52.Module1.CAdjustManager_DownloadValue(o->m_pAdjustManager, p_fbox, p_index);
 		}
 
 		internal static unsafe void OnButtonClicked(CAdjustView* o, int p_fbox, int p_index)
 		{
-			global::Sfup52.Module1.bgg(o->m_pAdjustManager, p_fbox, p_index);
+			global::Sfup52.Module1.CAdjustManager_ButtonClicked(o->m_pAdjustManager, p_fbox, p_index);
 		}
 
 		internal static unsafe void OnShowHistory(CAdjustView* o, int p_fbox, int p_index)
@@ -682,17 +682,17 @@ namespace Sfup52
 
 		internal static unsafe void OnSelectFBox(CAdjustView* o, int p_fbox, int p_index)
 		{
-			global::Sfup52.Module1.bgj(o->m_pAdjustManager, p_fbox, p_index);
+			global::Sfup52.Module1.CAdjustManager_SelectFBox(o->m_pAdjustManager, p_fbox, p_index);
 		}
 
 		internal static unsafe void OnCheckAdjustValue(CAdjustView* o, int p_fbox, int p_index)
 		{
-			global::Sfup52.Module1.bgk(o->m_pAdjustManager, p_fbox, p_index);
+			global::Sfup52.Module1.CAdjustManager_CheckAdjustValue(o->m_pAdjustManager, p_fbox, p_index);
 		}
 
 		internal static unsafe void OnAdjustViewInitialUpdate(CAdjustView* o)
 		{
-			global::Sfup52.Module1.cps((CWinFormsView*)o);
+			global::Module1.CWinFormsView_OnInitialUpdate((CWinFormsView*)o);
 			object obj = global::Sfup52.Module1.GetAdjustWnd(o);
 			bool flag = obj != null;
 			if (flag)
@@ -710,7 +710,7 @@ namespace Sfup52
 
 		internal static unsafe int OnAdjustViewPreparePrinting(CAdjustView* o, CPrintInfo* pInfo)
 		{
-			return global::Sfup52.Module1.cpp((CView*)o, pInfo);
+			return global::Module1.CView_DoPreparePrinting((CView*)o, pInfo);
 		}
 
 		internal static unsafe void OnAdjustViewBeginPrinting(CAdjustView* o, CDC* pDC, CPrintInfo* pInfo)
@@ -863,7 +863,7 @@ namespace Sfup52
 				bool flag2 = o != null;
 				if (flag2)
 				{
-					result = global::Sfup52.Module1.blm(o);
+					result = global::Sfup52.Module1.CFindView_Construct(o);
 					flag = true;
 				}
 				else
@@ -885,7 +885,7 @@ namespace Sfup52
 
 		internal static unsafe CRuntimeClass* GetFindViewBaseClass()
 		{
-			return global::Sfup52.Module1.cpn();
+			return global::Module1.WinFormsView_GetThisClass();
 		}
 
 		internal static unsafe AFX_MSGMAP* GetFindViewMessageMap(CFindView* o)
@@ -895,7 +895,7 @@ namespace Sfup52
 
 		internal static unsafe int PreCreateFindView(CFindView* o, tagCREATESTRUCTW* cs)
 		{
-			return global::Sfup52.Module1.cpr((CView*)o, cs);
+			return global::Module1.CView_PreCreateWindow((CView*)o, cs);
 		}
 
 		internal static unsafe MsgWnd GetFindWnd(CFindView* o)
@@ -923,12 +923,12 @@ namespace Sfup52
 
 		internal static unsafe void ReplaceMessage(CFindView* o, int pData, int pData1)
 		{
-			global::Sfup52.Module1.bkx(o->m_pMessageManager, pData, pData1);
+			global::Sfup52.Module1.MessageManager_ReplaceMessage(o->m_pMessageManager, pData, pData1);
 		}
 
 		internal static unsafe void OnFindViewInitialUpdate(CFindView* o)
 		{
-			global::Sfup52.Module1.cps((CWinFormsView*)o);
+			global::Module1.CWinFormsView_OnInitialUpdate((CWinFormsView*)o);
 			object obj = global::Sfup52.Module1.GetFindWnd(o);
 			bool flag = obj != null;
 			if (flag)
@@ -944,7 +944,7 @@ namespace Sfup52
 
 		internal static unsafe int OnFindViewPreparePrinting(CFindView* o, CPrintInfo* pInfo)
 		{
-			return global::Sfup52.Module1.cpp((CView*)o, pInfo);
+			return global::Module1.CView_DoPreparePrinting((CView*)o, pInfo);
 		}
 
 		internal static unsafe void OnFindViewBeginPrinting(CFindView* o, CDC* pDC, CPrintInfo* pInfo)
@@ -1042,7 +1042,7 @@ namespace Sfup52
 			{
 				// Unlike AttachUpdateView there is no runtime-class check here; bErrorWnd alone
 				// decides whether the child is treated as a message view or a find view.
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
 				bool flag3 = ptr != null;
 				if (flag3)
 				{
@@ -1071,7 +1071,7 @@ namespace Sfup52
 			bool flag = pWnd != null;
 			if (flag)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
 				bool flag2 = ptr != null;
 				if (flag2)
 				{
@@ -1114,7 +1114,7 @@ namespace Sfup52
 			bool flag = pWnd != null;
 			if (flag)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
 				bool flag2 = ptr != null;
 				if (flag2)
 				{
@@ -1129,7 +1129,7 @@ namespace Sfup52
 		{
 			if (pWnd != null)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
 				if (ptr != null)
 				{
 					global::Sfup52.Module1.GetMessageWnd((CMessageView*)ptr).Clear();
@@ -1143,7 +1143,7 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe int HasFocus(CMessageManager* o, CWnd* p_pWnd)
 		{
-			CWnd* ptr = (CWnd*)global::Sfup52.Module1.cmz(GetFocus());
+			CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
 			bool flag = ptr != null;
 			if (flag)
 			{
@@ -1155,7 +1155,7 @@ namespace Sfup52
 						break;
 					}
 					HWND__* hwnd = ptr->m_hWnd;
-					ptr = (CWnd*)global::Sfup52.Module1.cmz(GetParent((HWND__*)hwnd));
+					ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
 					bool flag3 = ptr == null;
 					if (flag3)
 					{
@@ -1171,7 +1171,7 @@ namespace Sfup52
 		{
 			if (pWnd != null)
 			{
-				CWnd* ptr = (CWnd*)global::Sfup52.Module1.cna((HWND__*)pWnd->m_hWnd, 59648U, 1);
+				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
 				if (ptr != null)
 				{
 					global::Sfup52.Module1.GetMessageWnd((CMessageView*)ptr).SelectAll();
@@ -1194,7 +1194,7 @@ namespace Sfup52
 				bool flag2 = o != null;
 				if (flag2)
 				{
-					result = global::Sfup52.Module1.bov(o);
+					result = global::Sfup52.Module1.CMessageView_Construct(o);
 					flag = true;
 				}
 				else
@@ -1216,7 +1216,7 @@ namespace Sfup52
 
 		internal static unsafe CRuntimeClass* GetMessageViewBaseClass()
 		{
-			return global::Sfup52.Module1.cpn();
+			return global::Module1.WinFormsView_GetThisClass();
 		}
 
 		internal static unsafe AFX_MSGMAP* GetMessageViewMessageMap(CMessageView* o)
@@ -1226,7 +1226,7 @@ namespace Sfup52
 
 		internal static unsafe int PreCreateMessageView(CMessageView* o, tagCREATESTRUCTW* cs)
 		{
-			return global::Sfup52.Module1.cpr((CView*)o, cs);
+			return global::Module1.CView_PreCreateWindow((CView*)o, cs);
 		}
 
 		internal static unsafe MsgWnd GetMessageWnd(CMessageView* o)
