@@ -977,7 +977,7 @@ internal partial class Module1
 		return (*pElement1 == *pElement2) ? 1 : 0;
 	}
 
-	internal unsafe static void chq()
+	internal unsafe static void _Register_msg2()
 	{
 		// Registers a second message name, kept separately from uWndFindMsgId.
 		uWndFindMsgId2 = RegisterWindowMessageW(_Msg_name_5);

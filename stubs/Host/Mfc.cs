@@ -47,7 +47,7 @@ namespace ATL
 	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct CSimpleStringW { }
 	public struct aw { }
 	// CW2AEX<128>: +0 char* m_psz, +4 the inline buffer.
-	public unsafe struct bn { public int m_psz; public fixed byte m_szBuffer[128]; }
+	public unsafe struct CW2AEX { public int m_psz; public fixed byte m_szBuffer[128]; }
 }
 
 namespace msclr.delegate_map.@internal

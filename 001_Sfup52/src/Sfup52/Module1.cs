@@ -406,7 +406,7 @@ namespace Sfup52
 		/// Only a heap-allocated buffer is freed; when the pointer still refers to the inline area
 		/// at offset 4 there is nothing to release.
 		/// </summary>
-		internal static unsafe void FreeConversionBuffer(ATL.bn* o)
+		internal static unsafe void FreeConversionBuffer(ATL.CW2AEX* o)
 		{
 			sbyte* ptr = *(sbyte**)o;
 			bool flag = (void*)ptr != (void*)((byte*)o + 4);
@@ -421,7 +421,7 @@ namespace Sfup52
 		/// area at offset 4 for short results. A null input leaves a null pointer and does no
 		/// conversion.
 		/// </summary>
-		internal static unsafe void InitConversion(ATL.bn* o, char* psz, uint nConvertCodePage)
+		internal static unsafe void InitConversion(ATL.CW2AEX* o, char* psz, uint nConvertCodePage)
 		{
 			bool flag = psz == null;
 			if (flag)

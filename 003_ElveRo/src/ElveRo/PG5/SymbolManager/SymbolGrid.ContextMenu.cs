@@ -232,15 +232,15 @@ namespace ElveRo.PG5.SymbolManager
                             }
                             else
                             {
-                                if (info.GetFirstCell(out iCol, out iRow) && gdbSyms[iCol, iRow].Text.Length > 0)
+                                if (info.GetFirstCell(out iRow, out iCol) && gdbSyms[iRow, iCol].Text.Length > 0)
                                 {
-                                    arrCells.Add(new Point(iCol, iRow));
+                                    arrCells.Add(new Point(iRow, iCol));
                                 }
-                                while (info.GetNextCell(ref iCol, ref iRow))
+                                while (info.GetNextCell(ref iRow, ref iCol))
                                 {
-                                    if (gdbSyms[iCol, iRow].Text.Length > 0)
+                                    if (gdbSyms[iRow, iCol].Text.Length > 0)
                                     {
-                                        arrCells.Add(new Point(iCol, iRow));
+                                        arrCells.Add(new Point(iRow, iCol));
                                     }
                                 }
                             }
