@@ -21,8 +21,7 @@ namespace Sfup52
 		{
 			// The out-of-memory HRESULT maps to MFC's memory exception so callers catching that
 			// type still see allocation failures; every other code becomes an OLE exception.
-			bool flag = hr == -2147024882;
-			if (flag)
+			if (hr == -2147024882)
 			{
 				AfxThrowMemoryException();
 			}
@@ -83,15 +82,13 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe void SetOfflineDialog(CFuplaApp* o, int bState)
 		{
-			bool flag = bState != 0;
-			if (flag)
+			if (bState != 0)
 			{
 				o->m_nOfflineDlg++;
 			}
 			else
 			{
-				bool flag2 = o->m_nOfflineDlg > 0;
-				if (flag2)
+				if (o->m_nOfflineDlg > 0)
 				{
 					o->m_nOfflineDlg--;
 				}
@@ -108,14 +105,12 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe int ReleaseAddCount(CFB_ADJUST_VAR* o)
 		{
-			bool flag = o->m_addcount < 0;
-			if (flag)
+			if (o->m_addcount < 0)
 			{
 				o->m_addcount = 0;
 			}
 			int addcount = o->m_addcount;
-			bool flag2 = addcount > 0;
-			if (flag2)
+			if (addcount > 0)
 			{
 				o->m_addcount = addcount - 1;
 			}
@@ -137,8 +132,7 @@ namespace Sfup52
 			// Nothing is forwarded while no control is attached, so online or read-only changes
 			// made before attachment are not replayed.
 			uint pCtrl = (uint)o->m_pCtrl;
-			bool flag = pCtrl > 0U;
-			if (flag)
+			if (pCtrl > 0U)
 			{
 				bool flag2 = p_bOnline != 0;
 				bool online;
@@ -146,8 +140,7 @@ namespace Sfup52
 				{
 					// Going online while read-only first calls bfy on the manager, before the
 					// window is switched online.
-					bool flag3 = o->m_bReadOnly != 0;
-					if (flag3)
+					if (o->m_bReadOnly != 0)
 					{
 						Module1.bfy(o);
 					}
@@ -164,8 +157,7 @@ namespace Sfup52
 		internal static unsafe void SetReadOnly(CAdjustManager* o, int p_bReadOnly)
 		{
 			uint pCtrl = (uint)o->m_pCtrl;
-			bool flag = pCtrl > 0U;
-			if (flag)
+			if (pCtrl > 0U)
 			{
 				global::Sfup52.Module1.GetAdjustWnd((CAdjustView*)pCtrl).SetReadOnly(p_bReadOnly != 0);
 			}
@@ -178,8 +170,7 @@ namespace Sfup52
 		internal static unsafe CFB_ADJUST_VAR* GetAdjustVar(CAdjustManager* o, CFBox* p_FBox, int p_index)
 		{
 			CFB_ADJUST_VAR* pFirstVar = Module1.CFBox_GetFirstVar(p_FBox);
-			bool flag = pFirstVar != null;
-			if (flag)
+			if (pFirstVar != null)
 			{
 				int num = 0;
 				CFB_ADJUST_VAR* ptr = pFirstVar;
@@ -187,8 +178,7 @@ namespace Sfup52
 				{
 					ptr = ptr->pNextVar;
 					num++;
-					bool flag2 = ptr != null;
-					if (!flag2)
+					if (ptr == null)
 					{
 						return null;
 					}
@@ -203,8 +193,7 @@ namespace Sfup52
 			// GetAdjustVar may return null for an unknown index, and this dereference has no
 			// guard, so callers must pass an index that exists.
 			CFB_ADJUST_VAR* ptr = Module1.GetAdjustVar(o, (CFBox*)p_fbox, p_index);
-			bool flag = ptr->m_bMinMaxSet == 0 && ptr->bExprMode != 0 && Module1.cnx(ptr) != 0;
-			if (flag)
+			if (ptr->m_bMinMaxSet == 0 && ptr->bExprMode != 0 && Module1.cnx(ptr) != 0)
 			{
 				Module1.cnq(ptr);
 			}
@@ -213,8 +202,7 @@ namespace Sfup52
 		internal static unsafe void HandleReadExpression(CAdjustManager* o, int p_fbox, int p_index)
 		{
 			CFB_ADJUST_VAR* ptr = Module1.GetAdjustVar(o, (CFBox*)p_fbox, p_index);
-			bool flag = ptr->m_bExprRead != 0 && Module1.cnx(ptr) != 0;
-			if (flag)
+			if (ptr->m_bExprRead != 0 && Module1.cnx(ptr) != 0)
 			{
 				Module1.cnr(ptr);
 			}
@@ -231,24 +219,20 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe int HasAdjustFocus(CAdjustManager* o)
 		{
-			bool flag = o->m_pCtrl != null;
-			if (flag)
+			if (o->m_pCtrl != null)
 			{
 				CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					for (;;)
 					{
-						bool flag3 = global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CAdjustView_GetThisClass()) != 0;
-						if (flag3)
+						if (global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CAdjustView_GetThisClass()) != 0)
 						{
 							break;
 						}
 						HWND__* hwnd = ptr->m_hWnd;
 						ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
-						bool flag4 = ptr == null;
-						if (flag4)
+						if (ptr == null)
 						{
 							return 0;
 						}
@@ -298,15 +282,13 @@ namespace Sfup52
 		internal static unsafe bool AttachUpdateView(CAdjustManager* o, CWnd* pWnd)
 		{
 			bool flag = false;
-			bool flag2 = pWnd != null;
-			if (flag2)
+			if (pWnd != null)
 			{
 				// 59648 is passed as the child ID to CWnd_GetDescendantWindow on the frame window; the view is taken
 				// only when it also passes the class test, otherwise the manager is left unchanged
 				// and false is returned.
 				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
-				bool flag3 = ptr != null && global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0;
-				if (flag3)
+				if (ptr != null && global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0)
 				{
 					o->m_pAdjustView = ptr;
 					global::Sfup52.Module1.cip((CUpdateView*)ptr, (CObject*)o);
@@ -322,24 +304,20 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe int HasUpdateFocus(CAdjustManager* o)
 		{
-			bool flag = o->m_pCtrl != null;
-			if (flag)
+			if (o->m_pCtrl != null)
 			{
 				CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					for (;;)
 					{
-						bool flag3 = global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0;
-						if (flag3)
+						if (global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0)
 						{
 							break;
 						}
 						HWND__* hwnd = ptr->m_hWnd;
 						ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
-						bool flag4 = ptr == null;
-						if (flag4)
+						if (ptr == null)
 						{
 							return 0;
 						}
@@ -409,8 +387,7 @@ namespace Sfup52
 		internal static unsafe void FreeConversionBuffer(ATL.CW2AEX* o)
 		{
 			sbyte* ptr = *(sbyte**)o;
-			bool flag = (void*)ptr != (void*)((byte*)o + 4);
-			if (flag)
+			if ((void*)ptr != (void*)((byte*)o + 4))
 			{
 				global::Sfup52.Module1.free((void*)ptr);
 			}
@@ -423,16 +400,14 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe void InitConversion(ATL.CW2AEX* o, char* psz, uint nConvertCodePage)
 		{
-			bool flag = psz == null;
-			if (flag)
+			if (psz == null)
 			{
 				*(sbyte**)o = null;
 			}
 			else
 			{
 				short* ptr = (short*)psz;
-				bool flag2 = *(short*)psz != 0;
-				if (flag2)
+				if (*(short*)psz != 0)
 				{
 					do
 					{
@@ -447,19 +422,16 @@ namespace Sfup52
 				// the insufficient-buffer branch below asks for the exact size.
 				int nLen = num << 2;
 				global::Sfup52.Module1.AllocConversionBuffer((sbyte**)o, nLen, (sbyte*)((byte*)o + 4), 128);
-				bool flag3 = WideCharToMultiByte(nConvertCodePage, 0U, psz, num, *(sbyte**)o, nLen, null, null) == 0;
-				if (flag3)
+				if (WideCharToMultiByte(nConvertCodePage, 0U, psz, num, *(sbyte**)o, nLen, null, null) == 0)
 				{
 					// Error 122 is the insufficient-buffer case: the required size is queried with
 					// a null output buffer, the buffer regrown, and the conversion retried once.
 					// Any other failure, or a failed retry, throws from the last Win32 error.
-					bool flag4 = GetLastError() == 122U;
-					if (flag4)
+					if (GetLastError() == 122U)
 					{
 						nLen = WideCharToMultiByte(nConvertCodePage, 0U, psz, num, null, 0, null, null);
 						global::Sfup52.Module1.AllocConversionBuffer((sbyte**)o, nLen, (sbyte*)((byte*)o + 4), 128);
-						bool flag5 = WideCharToMultiByte(nConvertCodePage, 0U, psz, num, *(sbyte**)o, nLen, null, null) != 0;
-						if (flag5)
+						if (WideCharToMultiByte(nConvertCodePage, 0U, psz, num, *(sbyte**)o, nLen, null, null) != 0)
 						{
 							return;
 						}
@@ -476,36 +448,30 @@ namespace Sfup52
 		/// </summary>
 		internal static unsafe void AllocConversionBuffer(sbyte** ppBuff, int nLength, sbyte* pszFixedBuffer, int nFixedBufferLength)
 		{
-			bool flag = ppBuff == null;
-			if (flag)
+			if (ppBuff == null)
 			{
 				global::Sfup52.Module1.ThrowHResult(-2147024809);
 			}
-			bool flag2 = nLength < 0;
-			if (flag2)
+			if (nLength < 0)
 			{
 				global::Sfup52.Module1.ThrowHResult(-2147024809);
 			}
-			bool flag3 = pszFixedBuffer == null;
-			if (flag3)
+			if (pszFixedBuffer == null)
 			{
 				global::Sfup52.Module1.ThrowHResult(-2147024809);
 			}
 			uint num = (uint)(*(int*)ppBuff);
 			// The pointer still equal to the fixed buffer means nothing was heap-allocated yet, so
 			// the else branch allocates fresh instead of reallocating.
-			bool flag4 = num != (uint)((UIntPtr)((void*)pszFixedBuffer));
-			if (flag4)
+			if (num != (uint)((UIntPtr)((void*)pszFixedBuffer)))
 			{
-				bool flag5 = nLength > nFixedBufferLength;
-				if (flag5)
+				if (nLength > nFixedBufferLength)
 				{
 					// Growing an existing heap buffer uses _recalloc so the old block is reused or
 					// moved; if it fails the old block stays owned by *ppBuff and the exception is
 					// thrown before it is overwritten.
 					sbyte* ptr = (sbyte*)global::Sfup52.Module1._recalloc((void*)num, (uint)nLength, 1U);
-					bool flag6 = ptr == null;
-					if (flag6)
+					if (ptr == null)
 					{
 						global::Sfup52.Module1.ThrowHResult(-2147024882);
 					}
@@ -521,8 +487,7 @@ namespace Sfup52
 			}
 			else
 			{
-				bool flag8 = nLength > nFixedBufferLength;
-				if (flag8)
+				if (nLength > nFixedBufferLength)
 				{
 					*ppBuff = (sbyte*)global::Sfup52.Module1.calloc((uint)nLength, 1U);
 				}
@@ -533,8 +498,7 @@ namespace Sfup52
 			}
 			// Single final check covers the calloc path, which has no check of its own; a null
 			// result is reported as out of memory.
-			bool flag7 = *(int*)ppBuff == 0;
-			if (flag7)
+			if (*(int*)ppBuff == 0)
 			{
 				global::Sfup52.Module1.ThrowHResult(-2147024882);
 			}
@@ -581,8 +545,7 @@ namespace Sfup52
 			CAdjustView* result;
 			try
 			{
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					result = global::Sfup52.Module1.CAdjustView_Construct(ptr);
 					flag = true;
@@ -595,8 +558,7 @@ namespace Sfup52
 			}
 			finally
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					global::Sfup52.Module1.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&global::Sfup52.Module1.DeleteObject), (void*)ptr);
 				}
@@ -627,8 +589,7 @@ namespace Sfup52
 		{
 			CWinFormsControlSite* ptr = (CWinFormsControlSite*)o->m_pSite;
 			Control control = null;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				control = global::Sfup52.Module1.GetSiteControl(ptr);
 			}
@@ -694,8 +655,7 @@ namespace Sfup52
 		{
 			global::Module1.CWinFormsView_OnInitialUpdate((CWinFormsView*)o);
 			object obj = global::Sfup52.Module1.GetAdjustWnd(o);
-			bool flag = obj != null;
-			if (flag)
+			if (obj != null)
 			{
 				// A zero minimum size stops the hosted control from showing scroll bars of its
 				// own; the view sizes it instead.
@@ -790,8 +750,7 @@ namespace Sfup52
 		internal unsafe static CAdjustView.delegate_proxy_type GetAdjustViewProxy(bq* o, CAdjustView* pNativeTarget)
 		{
 			bs* ptr = (bs*)((byte*)o + 4);
-			bool flag = global::Sfup52.Module1.GetHandleTarget(ptr) == null;
-			if (flag)
+			if (global::Sfup52.Module1.GetHandleTarget(ptr) == null)
 			{
 				global::Sfup52.Module1.SetHandleTarget(ptr, new CAdjustView.delegate_proxy_type(pNativeTarget));
 			}
@@ -860,8 +819,7 @@ namespace Sfup52
 			CFindView* result;
 			try
 			{
-				bool flag2 = o != null;
-				if (flag2)
+				if (o != null)
 				{
 					result = global::Sfup52.Module1.CFindView_Construct(o);
 					flag = true;
@@ -874,8 +832,7 @@ namespace Sfup52
 			}
 			finally
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					global::Sfup52.Module1.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&global::Sfup52.Module1.DeleteObject), (void*)o);
 				}
@@ -902,8 +859,7 @@ namespace Sfup52
 		{
 			CWinFormsControlSite* ptr = (CWinFormsControlSite*)o->m_pSite;
 			Control control = null;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				control = global::Sfup52.Module1.GetSiteControl(ptr);
 			}
@@ -930,8 +886,7 @@ namespace Sfup52
 		{
 			global::Module1.CWinFormsView_OnInitialUpdate((CWinFormsView*)o);
 			object obj = global::Sfup52.Module1.GetFindWnd(o);
-			bool flag = obj != null;
-			if (flag)
+			if (obj != null)
 			{
 				Size autoScrollMinSize = new Size(0, 0);
 				((ScrollableControl)obj).AutoScrollMinSize = autoScrollMinSize;
@@ -970,8 +925,7 @@ namespace Sfup52
 		internal unsafe static CFindView.delegate_proxy_type GetFindViewProxy(fk* o, CFindView* pNativeTarget)
 		{
 			fl* ptr = (fl*)((byte*)o + 4);
-			bool flag = global::Sfup52.Module1.GetHandleTarget(ptr) == null;
-			if (flag)
+			if (global::Sfup52.Module1.GetHandleTarget(ptr) == null)
 			{
 				global::Sfup52.Module1.SetHandleTarget(ptr, new CFindView.delegate_proxy_type(pNativeTarget));
 			}
@@ -1037,17 +991,14 @@ namespace Sfup52
 		internal static unsafe bool AttachMessageView(CMessageManager* o, CWnd* pWnd, int bErrorWnd)
 		{
 			bool flag = false;
-			bool flag2 = pWnd != null;
-			if (flag2)
+			if (pWnd != null)
 			{
 				// Unlike AttachUpdateView there is no runtime-class check here; bErrorWnd alone
 				// decides whether the child is treated as a message view or a find view.
 				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
-				bool flag3 = ptr != null;
-				if (flag3)
+				if (ptr != null)
 				{
-					bool flag4 = bErrorWnd != 0;
-					if (flag4)
+					if (bErrorWnd != 0)
 					{
 						global::Sfup52.Module1.GetMessageWnd((CMessageView*)ptr).Init(global::ElveRo.PG5.MessageWindow.WndType.ERRORWND);
 						global::Sfup52.Module1.SetMessageManager((CMessageView*)ptr, (CObject*)o);
@@ -1068,24 +1019,20 @@ namespace Sfup52
 			// -1 means no window or no view was found, distinct from the index the message window
 			// returns.
 			int result = -1;
-			bool flag = pWnd != null;
-			if (flag)
+			if (pWnd != null)
 			{
 				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					StMessage stmessage = default(StMessage);
 					// Type 0 is an error, 1 a warning, and any other value falls through to info.
-					bool flag3 = pType == 0;
-					if (flag3)
+					if (pType == 0)
 					{
 						stmessage.type = global::ElveRo.PG5.MessageWindow.MsgType.MT_ERROR;
 					}
 					else
 					{
-						bool flag4 = pType == 1;
-						if (flag4)
+						if (pType == 1)
 						{
 							stmessage.type = global::ElveRo.PG5.MessageWindow.MsgType.MT_WARNING;
 						}
@@ -1111,12 +1058,10 @@ namespace Sfup52
 			// Returns -1 when no view is found, otherwise 1 or 0 for whether a message matched
 			// pDataStr.
 			int result = -1;
-			bool flag = pWnd != null;
-			if (flag)
+			if (pWnd != null)
 			{
 				CWnd* ptr = global::Module1.CWnd_GetDescendantWindow((HWND__*)pWnd->m_hWnd, 59648, 1);
-				bool flag2 = ptr != null;
-				if (flag2)
+				if (ptr != null)
 				{
 					string pDataStr2 = new string(pDataStr);
 					result = (global::Sfup52.Module1.GetMessageWnd((CMessageView*)ptr).RemoveMessageFromStr(pDataStr2) ? 1 : 0);
@@ -1144,20 +1089,17 @@ namespace Sfup52
 		internal static unsafe int HasFocus(CMessageManager* o, CWnd* p_pWnd)
 		{
 			CWnd* ptr = global::Module1.CWnd_FromHandle(GetFocus());
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				for (;;)
 				{
-					bool flag2 = ptr == (CWnd*)p_pWnd;
-					if (flag2)
+					if (ptr == (CWnd*)p_pWnd)
 					{
 						break;
 					}
 					HWND__* hwnd = ptr->m_hWnd;
 					ptr = global::Module1.CWnd_FromHandle(GetParent((HWND__*)hwnd));
-					bool flag3 = ptr == null;
-					if (flag3)
+					if (ptr == null)
 					{
 						return 0;
 					}
@@ -1191,8 +1133,7 @@ namespace Sfup52
 			CMessageView* result;
 			try
 			{
-				bool flag2 = o != null;
-				if (flag2)
+				if (o != null)
 				{
 					result = global::Sfup52.Module1.CMessageView_Construct(o);
 					flag = true;
@@ -1205,8 +1146,7 @@ namespace Sfup52
 			}
 			finally
 			{
-				bool flag3 = !flag;
-				if (flag3)
+				if (!flag)
 				{
 					global::Sfup52.Module1.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&global::Sfup52.Module1.DeleteObject), (void*)o);
 				}
@@ -1233,8 +1173,7 @@ namespace Sfup52
 		{
 			CWinFormsControlSite* ptr = (CWinFormsControlSite*)o->m_pSite;
 			Control control = null;
-			bool flag = ptr != null;
-			if (flag)
+			if (ptr != null)
 			{
 				control = global::Sfup52.Module1.GetSiteControl(ptr);
 			}
