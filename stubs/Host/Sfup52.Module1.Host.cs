@@ -62,9 +62,9 @@ namespace Sfup52
 		static unsafe CRuntimeClass* s_rcAdjust, s_rcUpdate, s_rcFind, s_rcMessage;
 		internal static unsafe CRuntimeClass* CAdjustView_GetThisClass() => global::Module1.RuntimeClass(ref s_rcAdjust, global::Module1.WinFormsView_GetThisClass());
 		internal static unsafe CRuntimeClass* CUpdateView_GetThisClass() => global::Module1.RuntimeClass(ref s_rcUpdate, global::Module1.WinFormsView_GetThisClass());
-		internal static unsafe AFX_MSGMAP* bir() => global::Module1.SymbolView_GetThisMessageMap();
-		internal static unsafe AFX_MSGMAP* blp() => bir();
-		internal static unsafe AFX_MSGMAP* boy() => bir();
+		internal static unsafe AFX_MSGMAP* CAdjustView_GetThisMessageMap() => global::Module1.SymbolView_GetThisMessageMap();
+		internal static unsafe AFX_MSGMAP* CFindView_GetThisMessageMap() => CAdjustView_GetThisMessageMap();
+		internal static unsafe AFX_MSGMAP* CMessageView_GetThisMessageMap() => CAdjustView_GetThisMessageMap();
 
 		internal static unsafe CAdjustView* CAdjustView_Construct(CAdjustView* v)
 		{
@@ -87,9 +87,9 @@ namespace Sfup52
 			return v;
 		}
 
-		internal static unsafe CMessageView.delegate_proxy_type bpo(fq* f, CMessageView* v) => global::Module1.GetProxy((msclr.delegate_map.@internal.DelegateProxyFactory*)f, v);
+		internal static unsafe CMessageView.delegate_proxy_type GetMessageViewProxy(fq* f, CMessageView* v) => global::Module1.GetProxy((msclr.delegate_map.@internal.DelegateProxyFactory*)f, v);
 		internal static unsafe FBoxUpdates CUpdateView_GetControl(CUpdateView* v) => (FBoxUpdates)GetSiteControl(v->m_pSite);
-		internal static unsafe void cip(CUpdateView* v, CObject* manager) { }
+		internal static unsafe void CUpdateView_SetManager(CUpdateView* v, CObject* manager) { }
 
 		// The editor's adjust manager handlers and its block's adjust variables.
 		internal static unsafe void MessageManager_ReplaceMessage(CObject* manager, int data, int data1) { }

@@ -291,7 +291,7 @@ namespace Sfup52
 				if (ptr != null && global::Module1.CObject_IsKindOf((CObject*)ptr, global::Sfup52.Module1.CUpdateView_GetThisClass()) != 0)
 				{
 					o->m_pAdjustView = ptr;
-					global::Sfup52.Module1.cip((CUpdateView*)ptr, (CObject*)o);
+					global::Sfup52.Module1.CUpdateView_SetManager((CUpdateView*)ptr, (CObject*)o);
 					flag = true;
 				}
 			}
@@ -573,7 +573,7 @@ namespace Sfup52
 
 		internal static unsafe AFX_MSGMAP* GetAdjustViewMessageMap(CAdjustView* o)
 		{
-			return global::Sfup52.Module1.bir();
+			return global::Sfup52.Module1.CAdjustView_GetThisMessageMap();
 		}
 
 		internal static unsafe int PreCreateAdjustView(CAdjustView* o, tagCREATESTRUCTW* cs)
@@ -847,7 +847,7 @@ namespace Sfup52
 
 		internal static unsafe AFX_MSGMAP* GetFindViewMessageMap(CFindView* o)
 		{
-			return global::Sfup52.Module1.blp();
+			return global::Sfup52.Module1.CFindView_GetThisMessageMap();
 		}
 
 		internal static unsafe int PreCreateFindView(CFindView* o, tagCREATESTRUCTW* cs)
@@ -1161,7 +1161,7 @@ namespace Sfup52
 
 		internal static unsafe AFX_MSGMAP* GetMessageViewMessageMap(CMessageView* o)
 		{
-			return global::Sfup52.Module1.boy();
+			return global::Sfup52.Module1.CMessageView_GetThisMessageMap();
 		}
 
 		internal static unsafe int PreCreateMessageView(CMessageView* o, tagCREATESTRUCTW* cs)
@@ -1186,8 +1186,8 @@ namespace Sfup52
 			fq* ptr2;
 			MsgWnd msgWnd = global::Sfup52.Module1.GetMessageWnd(o);
 			ptr2 = (fq*)(&o->m_thisEvents);
-			msgWnd.MessageActivatedEvent += new global::ElveRo.PG5.MessageWindow.MessageActivatedDelegate(global::Sfup52.Module1.bpo((fq*)ptr2, o).OnSelectionChanged);
-			msgWnd.MessagesClearedEvent += new global::ElveRo.PG5.MessageWindow.MessagesClearedDelegate(global::Sfup52.Module1.bpo((fq*)ptr2, o).OnMessageCleared);
+			msgWnd.MessageActivatedEvent += new global::ElveRo.PG5.MessageWindow.MessageActivatedDelegate(global::Sfup52.Module1.GetMessageViewProxy((fq*)ptr2, o).OnSelectionChanged);
+			msgWnd.MessagesClearedEvent += new global::ElveRo.PG5.MessageWindow.MessagesClearedDelegate(global::Sfup52.Module1.GetMessageViewProxy((fq*)ptr2, o).OnMessageCleared);
 		}
 	}
 }
