@@ -607,10 +607,16 @@ namespace Tests
 			Start();
 			foreach (ListViewItem i in ProgramFixture.Field<ListView>(form.NetworkView, "listView1").Items)
 				i.Selected = true;
-			using (new Dialogs(Dialogs.Press("buttonOK", f => Dialogs.Get<TextBox>(f, "textBoxAddress").Text = "10.0.0.7")))
+			using (new Dialogs(Dialogs.Press("buttonOK", f =>
+			{
+				Dialogs.Get<TextBox>(f, "textBoxAddress").Text = "10.0.0.7";
+				Dialogs.Get<CheckBox>(f, "checkBoxRouter").Checked = true;
+				Dialogs.Get<TextBox>(f, "textBoxRouter").Text = "10.0.0.1";
+			})))
 				Click("idRenumberIPAddresses");
 			Assert.Equal(new[] { "10.0.0.7", "10.0.0.8" }, ReadBack().Stations.Select(s => s.Address));
 			Assert.Contains("IPAddress=10.0.0.8", File.ReadAllText(Dir("RIO_02/RIO_02.5hw")));
+			Assert.Contains("IPDefaultRouter=10.0.0.1", File.ReadAllText(Dir("RIO_02/RIO_02.5hw")));
 		}
 
 		[Fact]

@@ -941,8 +941,8 @@ namespace ElveRo.PG5.SRIO
                 return;
             }
             ColNum iSelCell = (ColNum)treeListView1.SelectedCellIndex;
-            // Every selected cell index up to and including Dir counts as the manager side.
-            bool bMaster = iSelCell <= ColNum.Dir;
+            // Every selected cell index before Dir counts as the manager side.
+            bool bMaster = iSelCell < ColNum.Dir;
             bool bEditWithDC = false;
             bool bReadOnly = Program.Network.IsReadOnly;
             List<TagData> symbols = new List<TagData>();
